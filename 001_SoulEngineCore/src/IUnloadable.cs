@@ -1,0 +1,10 @@
+namespace SoulEngine.Core
+{
+    /// <summary>
+    /// Frees resources the object loaded itself.
+    /// </summary>
+    public interface IUnloadable
+    {
+        void Unload();
+    }
+}

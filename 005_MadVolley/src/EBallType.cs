@@ -1,0 +1,14 @@
+namespace MadVolley
+{
+	public enum EBallType
+	{
+		Normal,
+		Orange,
+		Basket,
+	
+		/// <summary>
+		/// Number counts the ball types and must stay last.
+		/// </summary>
+		Number
+	}
+}

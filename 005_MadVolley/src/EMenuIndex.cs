@@ -1,0 +1,37 @@
+namespace MadVolley
+{
+	//! \brief  Available menu in game.
+	public enum	EMenuIndex
+	{
+		/// <summary>
+		/// Order gives each menu its index; NUMBER_OF_MENU counts them and must stay last.
+		/// </summary>
+		MENU_LOGO,
+		MENU_START,
+		MENU_OPTIONS,
+		MENU_CREDITS,
+		MENU_PARAMS,
+		MENU_HERO_SELECTION,
+		MENU_GAME,
+		MENU_PAUSE,
+		MENU_GAME_OVER,
+		MENU_STORY_ENDED,
+		MENU_TOURNAMENT_TREE,
+		MENU_TOURNAMENT_ENDED,
+		MENU_XBOX_LIVE,
+		MENU_STATS,
+		MENU_VERSUS,
+		MENU_MINI_GAMES,
+		MENU_MINI_GAMES_LOADING,
+		MENU_MINI_GAMES_SCORES,
+		MENU_LOCAL_GAME,
+		MENU_TUTO,
+		MENU_HELP_OPTIONS,
+		MENU_ONLINE_GAME,
+		MENU_SERVER_LIST,
+		MENU_TOURNAMENT_PARAMS,
+		MENU_TOURNAMENT_TEAM,
+		
+		NUMBER_OF_MENU
+	}
+}
