@@ -52,6 +52,7 @@ namespace SoulEngine.Services
 	        Keys.Right,		// KEYBOARD_RIGHT,
 	        Keys.Up,		// KEYBOARD_UP,
 	        Keys.Down,		// KEYBOARD_DOWN,
+	        Keys.Escape,		// KEYBOARD_ESCAPE,
         };
 
 

@@ -102,7 +102,7 @@ namespace SoulEngine.Graphic
                 {
                     m_fCurrentTime -= m_fTotalTime;
                 }
-                else if (m_eMoveType == EMoveType.One_Way)
+                else if (m_eMoveType == EMoveType.Single)
                 {
                     m_fCurrentTime = m_fTotalTime;
                     bEnded = true;
@@ -125,7 +125,7 @@ namespace SoulEngine.Graphic
                 {
                     m_fCurrentTime += m_fTotalTime;
                 }
-                else if (m_eMoveType == EMoveType.One_Way || m_eMoveType == EMoveType.Back_Forth)
+                else if (m_eMoveType == EMoveType.Single || m_eMoveType == EMoveType.Back_Forth)
                 {
                     m_fCurrentTime = 0.0f;
                     bEnded = true;
@@ -144,7 +144,8 @@ namespace SoulEngine.Graphic
 
             //Matrix creation
             float fRatio = m_fCurrentTime / m_fTotalTime;
-            if (m_bSmoothMove)
+            // MT_SINUS sways back and forth like Loop_Back_Forth, always smoothed.
+            if (m_bSmoothMove || m_eMoveType == EMoveType.MT_SINUS)
             {
                 //Interval [0,1] -> 3x2 - 2x3 -> [0,1]
                 fRatio = 6 * (0.5f * fRatio * fRatio - fRatio * fRatio * fRatio / 3f);
@@ -159,11 +160,11 @@ namespace SoulEngine.Graphic
             // Axes come from the start matrix, not the rotated one, so the three rotations do not
             // tilt each other's axes.
             Quaternion Q = Quaternion.CreateFromAxisAngle(m_StartMatrix.Forward, fAtRotation);
-            NewMatrix = Matrix.Transform(NewMatrix, Q);
+            NewMatrix = NewMatrix * Matrix.CreateFromQuaternion(Q);
             Q = Quaternion.CreateFromAxisAngle(m_StartMatrix.Right, fRightRotation);
-            NewMatrix = Matrix.Transform(NewMatrix, Q);
+            NewMatrix = NewMatrix * Matrix.CreateFromQuaternion(Q);
             Q = Quaternion.CreateFromAxisAngle(m_StartMatrix.Up, fUpRotation);
-            NewMatrix = Matrix.Transform(NewMatrix, Q);
+            NewMatrix = NewMatrix * Matrix.CreateFromQuaternion(Q);
             NewMatrix.Translation = m_StartMatrix.Translation + v3Translation;
            
             Vector3 Offset = Vector3.Zero;

@@ -15,10 +15,13 @@ namespace SoulEngine.Graphic
 
     public enum EGraphicPriority
     {
-        Normal=0,
+        Background=0,
+        Field,
+        Normal,
         Shadow,
         Alpha,
         Particle,
+        Front,
         Number
     }
 
@@ -121,7 +124,7 @@ namespace SoulEngine.Graphic
             {
                 // Needs the graphics device to exist, so call it after the game has initialised
                 // the device, not straight after InitializeGraphicManager.
-                m_aEffects[i] = new BasicEffect(m_GraphicsDeviceMgr.GraphicsDevice, null);
+                m_aEffects[i] = new BasicEffect(m_GraphicsDeviceMgr.GraphicsDevice);
             }
         }
 
@@ -214,8 +217,8 @@ namespace SoulEngine.Graphic
             m_GraphicsDeviceMgr.GraphicsDevice.Clear(m_ColorClear);
 
             // BackToFront sorts sprites by layer depth at End, so sprite order comes from depth,
-            // not from priority order. SaveStateMode.None leaves device state changed after End.
-            m_SpriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.BackToFront, SaveStateMode.None);
+            // not from priority order. Device state stays changed after End.
+            m_SpriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.AlphaBlend);
         }
 
         /// <summary>

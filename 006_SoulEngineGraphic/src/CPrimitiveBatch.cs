@@ -112,10 +112,9 @@ namespace SoulEngine.Graphic
 
             device = graphicsDevice;
 
-            vertexDeclaration = new VertexDeclaration(graphicsDevice,
-                VertexPositionColor.VertexElements);
+            vertexDeclaration = VertexPositionColor.VertexDeclaration;
 
-            basicEffect = new BasicEffect(graphicsDevice, null);
+            basicEffect = new BasicEffect(graphicsDevice);
             basicEffect.VertexColorEnabled = true;
             // The projection maps the given extents to the screen. The one-argument constructor
             // passes 0..Width and 0..Height, so y grows upward from the bottom-left corner.
@@ -189,7 +188,6 @@ namespace SoulEngine.Graphic
             // Only list types are allowed, because Flush may split the queue between primitives.
             // Strip and fan primitives share vertices, so splitting them would break the shape.
             if (primitiveType == PrimitiveType.LineStrip
-                || primitiveType == PrimitiveType.TriangleFan
                 || primitiveType == PrimitiveType.TriangleStrip)
             {
                 throw new NotSupportedException
@@ -200,14 +198,6 @@ namespace SoulEngine.Graphic
             // This must be set before AddVertex, which uses it as a modulus.
             numVertsPerPrimitive = NumVertsPerPrimitive(primitiveType);
 
-            // The declaration is set again on every Begin, because other drawing code may change
-            // the device's declaration in between.
-            device.VertexDeclaration = vertexDeclaration;
-
-            //here is the call to tell our basicEffect that we are going to begin rendering with it. For
-            //Lighter sprites, this is where the device render states are set to blend the scene nicely.
-            basicEffect.Begin();
-
             //this loop will run once for each pass we have in our effect.
             //basic effect only has one pass, so this will only run once.
             //If we were doing something fancy with our effect,
@@ -215,8 +205,8 @@ namespace SoulEngine.Graphic
             foreach (EffectPass pass in basicEffect.CurrentTechnique.Passes)
             {
                 //basicEffect.CurrentTechnique.Passes returns a collection of all the passes in the technique.
-                //we call Begin() on the current pass to get it ready to render!
-                pass.Begin();
+                //we call Apply() on the current pass to get it ready to render!
+                pass.Apply();
             }
 
             hasBegun = true;
@@ -273,15 +263,6 @@ namespace SoulEngine.Graphic
             //Draw whatever the user wanted us to draw
 
             Flush();
-
-            foreach (EffectPass pass in basicEffect.CurrentTechnique.Passes)
-            {
-                pass.End();
-            }
-
-            //tell our basic effect that we're done rendering
-
-            basicEffect.End();
 
             // Cleared only after the passes and the effect have ended, so a new Begin is allowed
             // again.

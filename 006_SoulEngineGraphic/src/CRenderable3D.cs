@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework ;
 using SoulEngine.Core;
@@ -58,6 +59,8 @@ namespace SoulEngine.Graphic
         protected bool m_bLeftToRight = true;
         protected bool m_bIsVisible = true;
         protected TextureAddressMode m_TextureAdressMode = TextureAddressMode.Clamp;
+        // One sampler state a mode: a state bound to the device cannot be changed.
+        private static Dictionary<TextureAddressMode, SamplerState> s_aSamplerStates = new Dictionary<TextureAddressMode, SamplerState>();
 
         #endregion // PROTECTED_PROPERTIES
 
@@ -75,7 +78,7 @@ namespace SoulEngine.Graphic
             
             // The declaration is created once per instance with the current device and reused on
             // every Draw.
-            m_VertexDecl = new VertexDeclaration(lGameGraphics.GraphicsDevice, VertexPositionColorTexture.VertexElements);
+            m_VertexDecl = VertexPositionColorTexture.VertexDeclaration;
             m_bFogEnabled = false;
             m_v3FogColor = new Vector3(1.0f, 1.0f, 1.0f);
             m_fFogDistEnd = 25.0f;
@@ -342,7 +345,7 @@ namespace SoulEngine.Graphic
 
                 // Only the rectangle under the UVs is rewritten. The rest of
                 // m_RenderedBlendTexture keeps whatever it held before.
-                m_RenderedBlendTexture.SetData <Color>(0, lRect, lPixelsC, 0, lSize , SetDataOptions.None );
+                m_RenderedBlendTexture.SetData <Color>(0, lRect, lPixelsC, 0, lSize );
 
                 m_Effect.Texture = this.m_RenderedBlendTexture;
             }
@@ -376,34 +379,33 @@ namespace SoulEngine.Graphic
             }
             
 
-            lGameGraphics.GraphicsDevice.RenderState.AlphaBlendEnable = true;
-
-            lGameGraphics.GraphicsDevice.RenderState.AlphaBlendOperation = BlendFunction.Add;
-            lGameGraphics.GraphicsDevice.RenderState.SourceBlend = Blend.SourceAlpha;
-            lGameGraphics.GraphicsDevice.RenderState.DestinationBlend = Blend.InverseSourceAlpha;
-            lGameGraphics.GraphicsDevice.RenderState.DepthBufferEnable = true;
+            // Source alpha over inverse source alpha, added.
+            lGameGraphics.GraphicsDevice.BlendState = BlendState.NonPremultiplied;
             // Only the U axis follows the chosen mode. V keeps whatever sampler state is already
             // set, which lets scrolling U values wrap when the mode is Wrap.
-            lGameGraphics.GraphicsDevice.SamplerStates[0].AddressU = m_TextureAdressMode ;
+            SamplerState lSampler;
+            if (!s_aSamplerStates.TryGetValue(m_TextureAdressMode, out lSampler))
+            {
+                lSampler = new SamplerState { AddressU = m_TextureAdressMode };
+                s_aSamplerStates[m_TextureAdressMode] = lSampler;
+            }
+            lGameGraphics.GraphicsDevice.SamplerStates[0] = lSampler;
             
             // Particles test depth but do not write it, so overlapping translucent layers do not
             // hide each other.
             if (m_ePriority == EGraphicPriority.Particle)
             {
-                lGameGraphics.GraphicsDevice.RenderState.DepthBufferWriteEnable = false;
+                lGameGraphics.GraphicsDevice.DepthStencilState = DepthStencilState.DepthRead;
             }
             else
             {
-                lGameGraphics.GraphicsDevice.RenderState.DepthBufferWriteEnable = true; ;
+                lGameGraphics.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
             }
                         
             m_Effect.VertexColorEnabled = true;
 
             // Begin effect rendering
-            m_Effect.Begin();
-            m_Effect.CurrentTechnique.Passes[0].Begin();
-
-            lGameGraphics.GraphicsDevice.VertexDeclaration = m_VertexDecl ;
+            m_Effect.CurrentTechnique.Passes[0].Apply();
 
             
             // Draw rectangle
@@ -413,13 +415,9 @@ namespace SoulEngine.Graphic
                 0,
                 m_Vertices.Length / 3 );
 
-            // End effect rendering
-            m_Effect.CurrentTechnique.Passes[0].End();
-            m_Effect.End();
-
             // Alpha blending is switched back off after the draw. The other render states set
             // above stay as they are.
-            lGameGraphics.GraphicsDevice.RenderState.AlphaBlendEnable = false;
+            lGameGraphics.GraphicsDevice.BlendState = BlendState.Opaque;
         }
 
         public bool IsVisible()

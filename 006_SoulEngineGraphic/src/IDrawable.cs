@@ -21,7 +21,8 @@ namespace SoulEngine.Graphic
         Single = 0,
         Back_Forth = 1,
         Loop = 2,
-        Loop_Back_Forth =3 
+        Loop_Back_Forth =3,
+        MT_SINUS = 4
     }
 
 

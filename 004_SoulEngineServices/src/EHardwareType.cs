@@ -1,0 +1,8 @@
+namespace SoulEngine.Services
+{
+    public enum EHardwareType
+    {
+        KEYBOARD = 0,
+        PAD
+    }
+}

@@ -1,0 +1,10 @@
+namespace SoulEngine.Services
+{
+    public enum EInputState
+    {
+        NONE = 0,
+        PRESSED,
+        HOLD,
+        RELEASED
+    }
+}
