@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using SoulEngine;
 using SoulEngine.Core;
-using SoulEngine.Enum;
 using SoulEngine.Game;
 using SoulEngine.Services;
 

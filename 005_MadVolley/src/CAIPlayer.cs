@@ -1,7 +1,6 @@
 using System;
 using SoulEngine.Core;
 using SoulEngine.Graphic;
-using SoulEngine.Graphic.Effect;
 using SoulEngine.Tools;
 using Microsoft.Xna.Framework;
 using SoulEngine.Game;

@@ -1,7 +1,6 @@
 using SoulEngine.Core;
 using SoulEngine.Game;
 using SoulEngine.Graphic;
-using SoulEngine.Maths;
 using SoulEngine.Services;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
@@ -173,7 +172,7 @@ namespace MadVolley
                         }
                     }
 
-                    if (Hero.GetHeroController().GetControllerType() == CController.EControllerType.PlayerController)
+                    if (Hero.GetHeroController().GetControllerType() == EControllerType.CONTROLLER_TYPE_PLAYER)
                     {
                         if (CGame.m_GameMgr.GetGameConfig().GetGameModeIndex() == EGameModeIndex.GAME_MODE_TOURNAMENT)
                         {

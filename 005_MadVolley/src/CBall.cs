@@ -104,7 +104,7 @@ namespace MadVolley
                 BALL_REBOUND_COEF,
                 shadowSceneNode,
                 "Sprites/Ball/Shadow");
-            m_RenderableShadow.SetPriority(EGraphicPriority.GRAPHIC_PRIORITY_FLOOR);
+            m_RenderableShadow.SetPriority(EGraphicPriority.Shadow);
 
             CSceneNode pointSceneNode = new CSceneNode();
             pointSceneNode.SetPosition(new Vector3(0, 0, 0));
@@ -1051,7 +1051,7 @@ namespace MadVolley
 
             // Shadow opacity fades from full at Y=1 to 0.3 at Y=1.7.
             fShadowSZ = Math.Min(1, Math.Max(BALL_HERO_LAUNCH_COEF, 2 - shadowPosition.Y));
-            m_RenderableShadow.SetColor(new Color(0, 0, 0, (byte)(255.0f * fShadowSZ)));
+            m_RenderableShadow.SetColor(new Color((byte)0, (byte)0, (byte)0, (byte)(255.0f * fShadowSZ)));
 
             // The visible wall height grows on screens narrower than 16:9. At 16:9 the ratio is 1
             // and the height is 8.7. At 4:3 it is 1.1667, giving 10.15.

@@ -54,7 +54,7 @@ namespace MadVolley
         {
             // Hero selection values are read only while that menu is current; otherwise the last
             // values are kept.
-            if (CGame.m_StateMachine.GetStateCurrentIndex() == (int)CGame.EMenus.HERO_SELECTION)
+            if (CGame.m_StateMachine.GetStateCurrentIndex() == (int)EMenuIndex.MENU_HERO_SELECTION)
             {
                 CMenuStateHeroSelection menu = (CMenuStateHeroSelection)CGame.m_StateMachine.GetStateCurrent();
                 m_iHeroChosen = menu.GetHeroChosen(m_iPlayerIndex);

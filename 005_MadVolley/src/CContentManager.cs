@@ -5,11 +5,9 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using SoulEngine.Events;
 using SoulEngine.Graphic;
 using SoulEngine.Services;
 using SoulEngine.Tools;
-using SoulEngine.Audio;
 
 namespace MadVolley
 {
@@ -69,44 +67,44 @@ namespace MadVolley
 		public void LoadContent()
 		{
 			//--Menu
-			m_aMenuTexture = new Texture2D[(int)EMenuTexture.END];
+			m_aMenuTexture = new Texture2D[(int)EMenuTexture.Number];
 			
 			//--Hero
-			this.m_aHeroTexture = new Texture2D[(int)EHero.END];
+			this.m_aHeroTexture = new Texture2D[(int)EHero.NUMBER_OF_HERO];
 			
 			//--Specific animations
-			this.m_aScpecificAnimation = new CAnimationContent[(int)ESpecificAnimationId.END];
+			this.m_aScpecificAnimation = new CAnimationContent[(int)ESpecificAnimationId.Number];
 			
 			//--Generic animations
-			this.m_aGenericAnimation = new CAnimationContent[(int)EHero.END, (int)EHeroAnim.END];
+			this.m_aGenericAnimation = new CAnimationContent[(int)EHero.NUMBER_OF_HERO, (int)EHeroAnim.Number];
 			
 			//--Ball
-			this.m_aBallTexture = new Texture2D[(int)EBallType.END];
+			this.m_aBallTexture = new Texture2D[(int)EBallType.Number];
 			
 			//--Fields
-			this.m_aFieldTexture = new Texture2D[(int)EFieldTexture.END];
+			this.m_aFieldTexture = new Texture2D[(int)EFieldTexture.Number];
 			
 			// Every load below goes through this graphic manager's content manager, so its content
 			// manager must be ready before LoadContent is called.
 			CGraphicManager l_GraphMgr = CGraphicManager.GetInstance();
 			
 			//Menu
-			m_aMenuTexture[(int)EMenuTexture.BackGround] = l_GraphMgr.GetContentManager().Load<Texture2D>("Sprites/Menu/menu_background");
-			m_aMenuTexture[(int)EMenuTexture.ParamButton] = l_GraphMgr.GetContentManager().Load<Texture2D>("Sprites/Menu/menu_params_button_dynamic");
-			m_aMenuTexture[(int)EMenuTexture.ParamHoverButton] = l_GraphMgr.GetContentManager().Load<Texture2D>("Sprites/Menu/menu_params_button_dynamic_over");
-			m_aMenuTexture[(int)EMenuTexture.StartBackground] = l_GraphMgr.GetContentManager().Load<Texture2D>("Sprites/Menu/Start/menu_start_background");
+			m_aMenuTexture[(int)EMenuTexture.Background] = l_GraphMgr.GetContentManager().Load<Texture2D>("Sprites/Menu/menu_background");
+			m_aMenuTexture[(int)EMenuTexture.ButtonNormal] = l_GraphMgr.GetContentManager().Load<Texture2D>("Sprites/Menu/menu_params_button_dynamic");
+			m_aMenuTexture[(int)EMenuTexture.ButtonOver] = l_GraphMgr.GetContentManager().Load<Texture2D>("Sprites/Menu/menu_params_button_dynamic_over");
+			m_aMenuTexture[(int)EMenuTexture.StartBkg] = l_GraphMgr.GetContentManager().Load<Texture2D>("Sprites/Menu/Start/menu_start_background");
 			m_aMenuTexture[(int)EMenuTexture.StartDecors] = l_GraphMgr.GetContentManager().Load<Texture2D>("Sprites/Menu/Start/decors");
-			m_aMenuTexture[(int)EMenuTexture.StartGameName] = l_GraphMgr.GetContentManager().Load<Texture2D>("Sprites/Menu/Start/GameName");
+			m_aMenuTexture[(int)EMenuTexture.StartName] = l_GraphMgr.GetContentManager().Load<Texture2D>("Sprites/Menu/Start/GameName");
 			m_aMenuTexture[(int)EMenuTexture.StartSun] = l_GraphMgr.GetContentManager().Load<Texture2D>("Sprites/Menu/Start/Soleil");
 			m_aMenuTexture[(int)EMenuTexture.StartBird] = l_GraphMgr.GetContentManager().Load<Texture2D>("Sprites/Menu/Start/bird");
 			m_aMenuTexture[(int)EMenuTexture.StartCrab] = l_GraphMgr.GetContentManager().Load<Texture2D>("Sprites/Menu/Start/crabe");
-			m_aMenuTexture[(int)EMenuTexture.MenuFX] = l_GraphMgr.GetContentManager().Load<Texture2D>("Sprites/Fx/MenuStar");
+			m_aMenuTexture[(int)EMenuTexture.StartStar] = l_GraphMgr.GetContentManager().Load<Texture2D>("Sprites/FX/MenuStar");
 			
 			//Balle
-			m_aBallTexture[(int)EBallType.Classic] = l_GraphMgr.GetContentManager().Load<Texture2D>("Sprites/Ball/ball_normal");
+			m_aBallTexture[(int)EBallType.Normal] = l_GraphMgr.GetContentManager().Load<Texture2D>("Sprites/Ball/ball_normal");
 			
 			//Hero
-			for(int i = 0; i < (int)EHero.END; ++i)
+			for(int i = 0; i < (int)EHero.NUMBER_OF_HERO; ++i)
 			{
 				// Each hero's portrait loads before any of its animations, so portraits are ready
 				// as soon as the menu flag is set.
@@ -114,7 +112,7 @@ namespace MadVolley
 			}
 			// LoadHeroForMenuContent writes into m_aGenericAnimation, so the arrays allocated at
 			// the top of LoadContent must exist before this loop runs.
-			for(int i = 0; i < (int)EHero.END; ++i)
+			for(int i = 0; i < (int)EHero.NUMBER_OF_HERO; ++i)
 			{
 				LoadHeroForMenuContent(i);
 			}
@@ -130,7 +128,7 @@ namespace MadVolley
 			
 			// Runs after the menu flag is raised, so while it runs the generic animation table
 			// already holds each hero's menu pose but not yet the game animations.
-			for(int i = 0; i < (int)EHero.END; ++i)
+			for(int i = 0; i < (int)EHero.NUMBER_OF_HERO; ++i)
 			{
 				LoadHeroContent(i);
 			}
@@ -216,64 +214,64 @@ namespace MadVolley
 			CGraphicManager l_GraphMgr = CGraphicManager.GetInstance();
 			switch(a_iIndex)
 			{
-				case (int)EHero.Normal:
+				case (int)EHero.HERO_BLOBBY:
 				    
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static1] = new CAnimationContent("Sprites/Her_Normal/Her_Normal_Static_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Win] = new CAnimationContent("Sprites/Her_Normal/Her_Normal_Win_Match_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static] = new CAnimationContent("Sprites/Her_Normal/Her_Normal_Static_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Victory] = new CAnimationContent("Sprites/Her_Normal/Her_Normal_Win_Match_p", 0, 1);
 				   
     				break;
 				    
-				case (int)EHero.Batte:
+				case (int)EHero.HERO_BAR:
 				   
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static1] = new CAnimationContent("Sprites/Her_Batte/Her_Batte_Normal_Static_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Win] = new CAnimationContent("Sprites/Her_Batte/Her_Batte_Win_Match_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static] = new CAnimationContent("Sprites/Her_Batte/Her_Batte_Normal_Static_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Victory] = new CAnimationContent("Sprites/Her_Batte/Her_Batte_Win_Match_p", 0, 1);
 
 
 					break;
 
-				case (int)EHero.Camera:
+				case (int)EHero.HERO_CAMERA:
 				    
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static1] = new CAnimationContent("Sprites/Her_Camera/Her_Camera_Normal_Static_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Win] = new CAnimationContent("Sprites/Her_Camera/Her_Camera_Win_Match_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static] = new CAnimationContent("Sprites/Her_Camera/Her_Camera_Normal_Static_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Victory] = new CAnimationContent("Sprites/Her_Camera/Her_Camera_Win_Match_p", 0, 1);
 
 					break;
 				    
-				case (int)EHero.Canon:
+				case (int)EHero.HERO_CANON:
 				   
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static1] = new CAnimationContent("Sprites/Her_Canon/Her_Canon_Normal_Static_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static] = new CAnimationContent("Sprites/Her_Canon/Her_Canon_Normal_Static_p", 0, 1);
 				    // This hero loads WinPoint here instead of Win; its Win animation loads later,
 				    // in LoadHeroContent.
 				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.WinPoint] = new CAnimationContent("Sprites/Her_Canon/Her_Canon_Win_Point_p", 0, 1);
 
 					break;
 				    
-				case (int)EHero.Spy:
+				case (int)EHero.HERO_SPY:
 				   
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static1] = new CAnimationContent("Sprites/Her_Spy/Her_Spy_Static_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Win] = new CAnimationContent("Sprites/Her_Spy/Her_Spy_Win_Match_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static] = new CAnimationContent("Sprites/Her_Spy/Her_Spy_Static_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Victory] = new CAnimationContent("Sprites/Her_Spy/Her_Spy_Win_Match_p", 0, 1);
 
 					break;
 					
-				case (int)EHero.Poisse:
+				case (int)EHero.HERO_TARZAN:
 				   
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static1] = new CAnimationContent("Sprites/Her_glue/Her_Glue_Normal_Static_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static] = new CAnimationContent("Sprites/Her_glue/Her_Glue_Normal_Static_p", 0, 1);
 				    // As with Canon, WinPoint loads with the menu poses and Win only loads later
 				    // with the game content.
 				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.WinPoint] = new CAnimationContent("Sprites/Her_glue/Her_Glue_Win_Point_p", 0, 1);
 
 					break;
 				    
-				case (int)EHero.Time:
+				case (int)EHero.HERO_TIME:
 
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static1] = new CAnimationContent("Sprites/Her_Time/Her_Time_Normal_Static_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Win] = new CAnimationContent("Sprites/Her_Time/Her_Time_Win_Match_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static] = new CAnimationContent("Sprites/Her_Time/Her_Time_Normal_Static_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Victory] = new CAnimationContent("Sprites/Her_Time/Her_Time_Win_Match_p", 0, 1);
 
 					break;
 				    
-				case (int)EHero.Wind:
+				case (int)EHero.HERO_WIND:
 				   
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static1] = new CAnimationContent("Sprites/Her_Wind/Her_Wind_Normal_Static_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Win] = new CAnimationContent("Sprites/Her_Wind/Her_Wind_Win_Match_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static] = new CAnimationContent("Sprites/Her_Wind/Her_Wind_Normal_Static_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Victory] = new CAnimationContent("Sprites/Her_Wind/Her_Wind_Win_Match_p", 0, 1);
 
 					break;
 			}
@@ -289,132 +287,132 @@ namespace MadVolley
 			CGraphicManager l_GraphMgr = CGraphicManager.GetInstance();
 			switch(a_iIndex)
 			{
-				case (int)EHero.Normal:
+				case (int)EHero.HERO_BLOBBY:
 				    
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Impulsion] = new CAnimationContent("Sprites/Her_Normal/Her_Normal_Jump_Impulse_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.JumpingStatic] = new CAnimationContent("Sprites/Her_Normal/Her_Normal_Jump_Static_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Landing] = new CAnimationContent("Sprites/Her_Normal/Her_Normal_Jump_Land_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Walking] = new CAnimationContent("Sprites/Her_Normal/Her_Normal_Walk_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Pouvoir] = new CAnimationContent("Sprites/Her_Normal/Her_Normal_Power_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Jump] = new CAnimationContent("Sprites/Her_Normal/Her_Normal_Jump_Impulse_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Jump_Static] = new CAnimationContent("Sprites/Her_Normal/Her_Normal_Jump_Static_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Land] = new CAnimationContent("Sprites/Her_Normal/Her_Normal_Jump_Land_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Move] = new CAnimationContent("Sprites/Her_Normal/Her_Normal_Walk_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.UsePower] = new CAnimationContent("Sprites/Her_Normal/Her_Normal_Power_p", 0, 1);
 				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Stoned] = new CAnimationContent("Sprites/Her_Normal/Her_Normal_Stoned_p", 0, 1);
 				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.WinPoint] = new CAnimationContent("Sprites/Her_Normal/Her_Normal_Win_Point_p", 0, 1);
 				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.LosePoint] = new CAnimationContent("Sprites/Her_Normal/Her_Normal_Lose_Point_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Lose] = new CAnimationContent("Sprites/Her_Normal/Her_Normal_Lose_Match_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static2] = new CAnimationContent("Sprites/Her_Normal/Her_Normal_Static_Alter_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Defeat] = new CAnimationContent("Sprites/Her_Normal/Her_Normal_Lose_Match_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static_Alt] = new CAnimationContent("Sprites/Her_Normal/Her_Normal_Static_Alter_p", 0, 1);
 
     				break;
 				    
-				case (int)EHero.Batte:
+				case (int)EHero.HERO_BAR:
 				   
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Impulsion] = new CAnimationContent("Sprites/Her_Batte/Her_Batte_Normal_Jump_Impulse_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.JumpingStatic] = new CAnimationContent("Sprites/Her_Batte/Her_Batte_Normal_Jump_Static_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Landing] = new CAnimationContent("Sprites/Her_Batte/Her_Batte_Normal_Jump_Land_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Walking] = new CAnimationContent("Sprites/Her_Batte/Her_Batte_Normal_Walk_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Pouvoir] = new CAnimationContent("Sprites/Her_Batte/Her_Batte_Normal_Power_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Jump] = new CAnimationContent("Sprites/Her_Batte/Her_Batte_Normal_Jump_Impulse_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Jump_Static] = new CAnimationContent("Sprites/Her_Batte/Her_Batte_Normal_Jump_Static_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Land] = new CAnimationContent("Sprites/Her_Batte/Her_Batte_Normal_Jump_Land_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Move] = new CAnimationContent("Sprites/Her_Batte/Her_Batte_Normal_Walk_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.UsePower] = new CAnimationContent("Sprites/Her_Batte/Her_Batte_Normal_Power_p", 0, 1);
 				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Stoned] = new CAnimationContent("Sprites/Her_Batte/Her_Batte_Normal_Stoned_p", 0, 1);
 				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.WinPoint] = new CAnimationContent("Sprites/Her_Batte/Her_Batte_Win_Point_p", 0, 1);
 				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.LosePoint] = new CAnimationContent("Sprites/Her_Batte/Her_Batte_Lose_Point_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Lose] = new CAnimationContent("Sprites/Her_Batte/Her_Batte_Lose_Match_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static2] = new CAnimationContent("Sprites/Her_Batte/Her_Batte_Normal_Static_Alter_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Defeat] = new CAnimationContent("Sprites/Her_Batte/Her_Batte_Lose_Match_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static_Alt] = new CAnimationContent("Sprites/Her_Batte/Her_Batte_Normal_Static_Alter_p", 0, 1);
 
 					break;
 
-				case (int)EHero.Camera:
+				case (int)EHero.HERO_CAMERA:
 				    
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Impulsion] = new CAnimationContent("Sprites/Her_Camera/Her_Camera_Normal_Jump_Impulse_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.JumpingStatic] = new CAnimationContent("Sprites/Her_Camera/Her_Camera_Normal_Jump_Static_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Landing] = new CAnimationContent("Sprites/Her_Camera/Her_Camera_Normal_Jump_Land_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Walking] = new CAnimationContent("Sprites/Her_Camera/Her_Camera_Normal_Walk_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Pouvoir] = new CAnimationContent("Sprites/Her_Camera/Her_Camera_Normal_Power_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Jump] = new CAnimationContent("Sprites/Her_Camera/Her_Camera_Normal_Jump_Impulse_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Jump_Static] = new CAnimationContent("Sprites/Her_Camera/Her_Camera_Normal_Jump_Static_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Land] = new CAnimationContent("Sprites/Her_Camera/Her_Camera_Normal_Jump_Land_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Move] = new CAnimationContent("Sprites/Her_Camera/Her_Camera_Normal_Walk_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.UsePower] = new CAnimationContent("Sprites/Her_Camera/Her_Camera_Normal_Power_p", 0, 1);
 				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Stoned] = new CAnimationContent("Sprites/Her_Camera/Her_Camera_Normal_Stoned_p", 0, 1);
 				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.WinPoint] = new CAnimationContent("Sprites/Her_Camera/Her_Camera_Win_Point_p", 0, 1);
 				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.LosePoint] = new CAnimationContent("Sprites/Her_Camera/Her_Camera_Lose_Point_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Lose] = new CAnimationContent("Sprites/Her_Camera/Her_Camera_Lose_Match_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static2] = new CAnimationContent("Sprites/Her_Camera/Her_Camera_Normal_Static_Alter_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Defeat] = new CAnimationContent("Sprites/Her_Camera/Her_Camera_Lose_Match_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static_Alt] = new CAnimationContent("Sprites/Her_Camera/Her_Camera_Normal_Static_Alter_p", 0, 1);
 
 					break;
 				    
-				case (int)EHero.Canon:
+				case (int)EHero.HERO_CANON:
 				   
 				    // No JumpingStatic or Landing is loaded for this hero, so those cells stay
 				    // null.
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Walking] = new CAnimationContent("Sprites/Her_Canon/Her_Canon_Normal_Walk_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Move] = new CAnimationContent("Sprites/Her_Canon/Her_Canon_Normal_Walk_p", 0, 1);
 				    // The shoot animation fills the Impulsion cell, so code that plays Impulsion
 				    // for any hero gets the shot for this one.
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Impulsion] = new CAnimationContent("Sprites/Her_Canon/Her_Canon_Normal_Shoot_p", 0, 1);//Shoot
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Pouvoir] = new CAnimationContent("Sprites/Her_Canon/Her_Canon_Normal_Power_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Jump] = new CAnimationContent("Sprites/Her_Canon/Her_Canon_Normal_Shoot_p", 0, 1);//Shoot
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.UsePower] = new CAnimationContent("Sprites/Her_Canon/Her_Canon_Normal_Power_p", 0, 1);
 				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Stoned] = new CAnimationContent("Sprites/Her_Canon/Her_Canon_Normal_Stoned_p", 0, 1);
 				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.LosePoint] = new CAnimationContent("Sprites/Her_Canon/Her_Canon_Lose_Point_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Win] = new CAnimationContent("Sprites/Her_Canon/Her_Canon_Win_Match_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Lose] = new CAnimationContent("Sprites/Her_Canon/Her_Canon_Lose_Match_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static2] = new CAnimationContent("Sprites/Her_Canon/Her_Canon_Normal_Static_Alter_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Victory] = new CAnimationContent("Sprites/Her_Canon/Her_Canon_Win_Match_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Defeat] = new CAnimationContent("Sprites/Her_Canon/Her_Canon_Lose_Match_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static_Alt] = new CAnimationContent("Sprites/Her_Canon/Her_Canon_Normal_Static_Alter_p", 0, 1);
 
 					break;
 				    
-				case (int)EHero.Spy:
+				case (int)EHero.HERO_SPY:
 				   
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Impulsion] = new CAnimationContent("Sprites/Her_Spy/Her_Spy_Jump_Impulse_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.JumpingStatic] = new CAnimationContent("Sprites/Her_Spy/Her_Spy_Jump_Static_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Landing] = new CAnimationContent("Sprites/Her_Spy/Her_Spy_Jump_Land_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Walking] = new CAnimationContent("Sprites/Her_Spy/Her_Spy_Walk_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Pouvoir] = new CAnimationContent("Sprites/Her_Spy/Her_Spy_Power_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Jump] = new CAnimationContent("Sprites/Her_Spy/Her_Spy_Jump_Impulse_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Jump_Static] = new CAnimationContent("Sprites/Her_Spy/Her_Spy_Jump_Static_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Land] = new CAnimationContent("Sprites/Her_Spy/Her_Spy_Jump_Land_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Move] = new CAnimationContent("Sprites/Her_Spy/Her_Spy_Walk_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.UsePower] = new CAnimationContent("Sprites/Her_Spy/Her_Spy_Power_p", 0, 1);
 				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Stoned] = new CAnimationContent("Sprites/Her_Spy/Her_Spy_Stoned_p", 0, 1);
 				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.WinPoint] = new CAnimationContent("Sprites/Her_Spy/Her_Spy_Win_Point_p", 0, 1);
 				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.LosePoint] = new CAnimationContent("Sprites/Her_Spy/Her_Spy_Lose_Point_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Lose] = new CAnimationContent("Sprites/Her_Spy/Her_Spy_Lose_Match_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static2] = new CAnimationContent("Sprites/Her_Spy/Her_Spy_Static_Alter_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Defeat] = new CAnimationContent("Sprites/Her_Spy/Her_Spy_Lose_Match_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static_Alt] = new CAnimationContent("Sprites/Her_Spy/Her_Spy_Static_Alter_p", 0, 1);
 
 					break;
 					
-				case (int)EHero.Poisse:
+				case (int)EHero.HERO_TARZAN:
 				   
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Impulsion] = new CAnimationContent("Sprites/Her_glue/Her_Glue_Normal_Jump_Impulse_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.JumpingStatic] = new CAnimationContent("Sprites/Her_glue/Her_Glue_Normal_Jump_Static_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Landing] = new CAnimationContent("Sprites/Her_glue/Her_Glue_Normal_Jump_Land_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Walking] = new CAnimationContent("Sprites/Her_glue/Her_Glue_Normal_Walk_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Pouvoir] = new CAnimationContent("Sprites/Her_glue/Her_Glue_Normal_Catch_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Jump] = new CAnimationContent("Sprites/Her_glue/Her_Glue_Normal_Jump_Impulse_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Jump_Static] = new CAnimationContent("Sprites/Her_glue/Her_Glue_Normal_Jump_Static_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Land] = new CAnimationContent("Sprites/Her_glue/Her_Glue_Normal_Jump_Land_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Move] = new CAnimationContent("Sprites/Her_glue/Her_Glue_Normal_Walk_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.UsePower] = new CAnimationContent("Sprites/Her_glue/Her_Glue_Normal_Catch_p", 0, 1);
 				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Stoned] = new CAnimationContent("Sprites/Her_glue/Her_Glue_Normal_Stoned_p", 0, 1);
 				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.LosePoint] = new CAnimationContent("Sprites/Her_glue/Her_Glue_Lose_Point_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Win] = new CAnimationContent("Sprites/Her_glue/Her_Glue_Win_Match_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Lose] = new CAnimationContent("Sprites/Her_glue/Her_Glue_Lose_Match_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static2] = new CAnimationContent("Sprites/Her_glue/Her_Glue_Normal_Static_Alter_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Victory] = new CAnimationContent("Sprites/Her_glue/Her_Glue_Win_Match_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Defeat] = new CAnimationContent("Sprites/Her_glue/Her_Glue_Lose_Match_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static_Alt] = new CAnimationContent("Sprites/Her_glue/Her_Glue_Normal_Static_Alter_p", 0, 1);
 				   
 				   	// Only this hero fills the specific animation table, so every
 				   	// ESpecificAnimationId slot is null until the Poisse case runs.
-				   	m_aScpecificAnimation[(int)ESpecificAnimationId.OnWallStatic] = new CAnimationContent("Sprites/Her_glue/Her_Glue_OnWall_Static_p", 0, 1);
-			    	m_aScpecificAnimation[(int)ESpecificAnimationId.Releasing] = new CAnimationContent("Sprites/Her_glue/Her_Glue_Normal_Release_p", 0, 1);
-			    	m_aScpecificAnimation[(int)ESpecificAnimationId.Impulsion] = new CAnimationContent("Sprites/Her_glue/Her_Glue_OnWall_Impulse_p", 0, 1);
-			    	m_aScpecificAnimation[(int)ESpecificAnimationId.Landing] = new CAnimationContent("Sprites/Her_glue/Her_Glue_OnWall_Land_p", 0, 1);
+				   	m_aScpecificAnimation[(int)ESpecificAnimationId.Glue_OnWall] = new CAnimationContent("Sprites/Her_glue/Her_Glue_OnWall_Static_p", 0, 1);
+			    	m_aScpecificAnimation[(int)ESpecificAnimationId.Glue_Release] = new CAnimationContent("Sprites/Her_glue/Her_Glue_Normal_Release_p", 0, 1);
+			    	m_aScpecificAnimation[(int)ESpecificAnimationId.Glue_OnWallJump] = new CAnimationContent("Sprites/Her_glue/Her_Glue_OnWall_Impulse_p", 0, 1);
+			    	m_aScpecificAnimation[(int)ESpecificAnimationId.Glue_OnWallLand] = new CAnimationContent("Sprites/Her_glue/Her_Glue_OnWall_Land_p", 0, 1);
 			    	
 					break;
 					
-				case (int)EHero.Time:
+				case (int)EHero.HERO_TIME:
 				   
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Impulsion] = new CAnimationContent("Sprites/Her_Time/Her_Time_Normal_Jump_Impulse_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.JumpingStatic] = new CAnimationContent("Sprites/Her_Time/Her_Time_Normal_Jump_Static_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Landing] = new CAnimationContent("Sprites/Her_Time/Her_Time_Normal_Jump_Land_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Walking] = new CAnimationContent("Sprites/Her_Time/Her_Time_Normal_Walk_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Pouvoir] = new CAnimationContent("Sprites/Her_Time/Her_Time_Normal_Power_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Jump] = new CAnimationContent("Sprites/Her_Time/Her_Time_Normal_Jump_Impulse_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Jump_Static] = new CAnimationContent("Sprites/Her_Time/Her_Time_Normal_Jump_Static_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Land] = new CAnimationContent("Sprites/Her_Time/Her_Time_Normal_Jump_Land_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Move] = new CAnimationContent("Sprites/Her_Time/Her_Time_Normal_Walk_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.UsePower] = new CAnimationContent("Sprites/Her_Time/Her_Time_Normal_Power_p", 0, 1);
 				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Stoned] = new CAnimationContent("Sprites/Her_Time/Her_Time_Normal_Stoned_p", 0, 1);
 				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.WinPoint] = new CAnimationContent("Sprites/Her_Time/Her_Time_Win_Point_p", 0, 1);
 				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.LosePoint] = new CAnimationContent("Sprites/Her_Time/Her_Time_Lose_Point_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Lose] = new CAnimationContent("Sprites/Her_Time/Her_Time_Lose_Match_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static2] = new CAnimationContent("Sprites/Her_Time/Her_Time_Normal_Static_Alter_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Defeat] = new CAnimationContent("Sprites/Her_Time/Her_Time_Lose_Match_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static_Alt] = new CAnimationContent("Sprites/Her_Time/Her_Time_Normal_Static_Alter_p", 0, 1);
 
 					break;
 				    
-				case (int)EHero.Wind:
+				case (int)EHero.HERO_WIND:
 				   
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Impulsion] = new CAnimationContent("Sprites/Her_Wind/Her_Wind_Normal_Jump_Impulse_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.JumpingStatic] = new CAnimationContent("Sprites/Her_Wind/Her_Wind_Normal_Jump_Static_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Landing] = new CAnimationContent("Sprites/Her_Wind/Her_Wind_Normal_Jump_Land_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Walking] = new CAnimationContent("Sprites/Her_Wind/Her_Wind_Normal_Walk_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Pouvoir] = new CAnimationContent("Sprites/Her_Wind/Her_Wind_Normal_Power_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Jump] = new CAnimationContent("Sprites/Her_Wind/Her_Wind_Normal_Jump_Impulse_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Jump_Static] = new CAnimationContent("Sprites/Her_Wind/Her_Wind_Normal_Jump_Static_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Land] = new CAnimationContent("Sprites/Her_Wind/Her_Wind_Normal_Jump_Land_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Move] = new CAnimationContent("Sprites/Her_Wind/Her_Wind_Normal_Walk_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.UsePower] = new CAnimationContent("Sprites/Her_Wind/Her_Wind_Normal_Power_p", 0, 1);
 				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Stoned] = new CAnimationContent("Sprites/Her_Wind/Her_Wind_Normal_Stoned_p", 0, 1);
 				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.WinPoint] = new CAnimationContent("Sprites/Her_Wind/Her_Wind_Win_Point_p", 0, 1);
 				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.LosePoint] = new CAnimationContent("Sprites/Her_Wind/Her_Wind_Lose_Point_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Lose] = new CAnimationContent("Sprites/Her_Wind/Her_Wind_Lose_Match_p", 0, 1);
-				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static2] = new CAnimationContent("Sprites/Her_Wind/Her_Wind_Normal_Static_Alter_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Defeat] = new CAnimationContent("Sprites/Her_Wind/Her_Wind_Lose_Match_p", 0, 1);
+				    m_aGenericAnimation[a_iIndex, (int)EHeroAnim.Static_Alt] = new CAnimationContent("Sprites/Her_Wind/Her_Wind_Normal_Static_Alter_p", 0, 1);
 
 					break;
 			}
@@ -428,35 +426,35 @@ namespace MadVolley
 			CGraphicManager l_GraphMgr = CGraphicManager.GetInstance();
 			switch(a_iIndex)
 			{
-				case (int)EHero.Normal:
-					m_aHeroTexture[a_iIndex] = l_GraphMgr.GetContentManager().Load<Texture2D>("Sprites/Her_normal/jumper");
+				case (int)EHero.HERO_BLOBBY:
+					m_aHeroTexture[a_iIndex] = l_GraphMgr.GetContentManager().Load<Texture2D>("Sprites/Her_Normal/jumper");
 					break;
 				
-				case (int)EHero.Batte:
+				case (int)EHero.HERO_BAR:
 					m_aHeroTexture[a_iIndex] = l_GraphMgr.GetContentManager().Load<Texture2D>("Sprites/Her_Batte/batte");	
 					break;
 				
-				case (int)EHero.Camera:
+				case (int)EHero.HERO_CAMERA:
 					m_aHeroTexture[a_iIndex] = l_GraphMgr.GetContentManager().Load<Texture2D>("Sprites/Her_Camera/camera");
 					break;
 				
-				case (int)EHero.Canon:
-					m_aHeroTexture[a_iIndex] = l_GraphMgr.GetContentManager().Load<Texture2D>("Sprites/Her_canon/canon");	
+				case (int)EHero.HERO_CANON:
+					m_aHeroTexture[a_iIndex] = l_GraphMgr.GetContentManager().Load<Texture2D>("Sprites/Her_Canon/canon");	
 					break;
 				
-				case (int)EHero.Spy:
-					m_aHeroTexture[a_iIndex] = l_GraphMgr.GetContentManager().Load<Texture2D>("Sprites/Her_spy/spy");
+				case (int)EHero.HERO_SPY:
+					m_aHeroTexture[a_iIndex] = l_GraphMgr.GetContentManager().Load<Texture2D>("Sprites/Her_Spy/spy");
 					break;
 				
-				case (int)EHero.Poisse:
-					m_aHeroTexture[a_iIndex] = l_GraphMgr.GetContentManager().Load<Texture2D>("Sprites/Her_Glue/Her_Glue");
+				case (int)EHero.HERO_TARZAN:
+					m_aHeroTexture[a_iIndex] = l_GraphMgr.GetContentManager().Load<Texture2D>("Sprites/Her_glue/Her_Glue");
 					break;
 				
-				case (int)EHero.Time:
-					m_aHeroTexture[a_iIndex] = l_GraphMgr.GetContentManager().Load<Texture2D>("Sprites/Her_time/time");
+				case (int)EHero.HERO_TIME:
+					m_aHeroTexture[a_iIndex] = l_GraphMgr.GetContentManager().Load<Texture2D>("Sprites/Her_Time/time");
 					break;
 				
-				case (int)EHero.Wind:
+				case (int)EHero.HERO_WIND:
 					m_aHeroTexture[a_iIndex] = l_GraphMgr.GetContentManager().Load<Texture2D>("Sprites/Her_Wind/wind");
 					break;
 			}
@@ -476,18 +474,18 @@ namespace MadVolley
 		public void LoadMenuSounds()
 		{
 			//--Musiques
-			this.m_aSounds[(int)EContentSound.MenuMusic] = new CSound("Audio/sound_hitball1");
+			this.m_aSounds[(int)EContentSound.HitBall12D] = new CSound("Audio/sound_hitball1");
 			// LoadGameSounds later stores a new sound in this same slot without the true flag, so
 			// the sound in use changes once game loading finishes.
 			this.m_aSounds[(int)EContentSound.Wind] = new CSound("Audio/wind", true);
 			
-			this.m_aSounds[(int)EContentSound.MenuArrow] = new CSound("Audio/menu/select");
-			this.m_aSounds[(int)EContentSound.MenuOkButton] = new CSound("Audio/menu/click");
-			this.m_aSounds[(int)EContentSound.MenuWrong] = new CSound("Audio/menu/wrong");
-			this.m_aSounds[(int)EContentSound.MenuBack] = new CSound("Audio/menu/back");
-			this.m_aSounds[(int)EContentSound.MenuScoreUp] = new CSound("Audio/global/point");
-			this.m_aSounds[(int)EContentSound.MenuWinner] = new CSound("Audio/global/victory");
-			this.m_aSounds[(int)EContentSound.MenuLoser] = new CSound("Audio/global/defait");
+			this.m_aSounds[(int)EContentSound.Select] = new CSound("Audio/menu/select");
+			this.m_aSounds[(int)EContentSound.Click] = new CSound("Audio/menu/click");
+			this.m_aSounds[(int)EContentSound.Wrong] = new CSound("Audio/menu/wrong");
+			this.m_aSounds[(int)EContentSound.Back] = new CSound("Audio/menu/back");
+			this.m_aSounds[(int)EContentSound.Point] = new CSound("Audio/global/point");
+			this.m_aSounds[(int)EContentSound.Victory] = new CSound("Audio/global/victory");
+			this.m_aSounds[(int)EContentSound.Defait] = new CSound("Audio/global/defait");
 		}
 		
 		/// <summary>
@@ -497,80 +495,80 @@ namespace MadVolley
 		protected void LoadGameSounds()
 		{
 			//--game contacts
-			this.m_aSounds[(int)EContentSound.GameBallFoot] = new CSound("Audio/sound_hitball1");
-			this.m_aSounds[(int)EContentSound.GameBallHead] = new CSound("Audio/character/singe_hit");
-			this.m_aSounds[(int)EContentSound.GameHeadFoot] = new CSound("Audio/character/monkey");
+			this.m_aSounds[(int)EContentSound.HitBall1] = new CSound("Audio/sound_hitball1");
+			this.m_aSounds[(int)EContentSound.SingeHit] = new CSound("Audio/character/singe_hit");
+			this.m_aSounds[(int)EContentSound.Monkey] = new CSound("Audio/character/monkey");
 			
 			//--Selection
 			this.m_aSounds[(int)EContentSound.Wind] = new CSound("Audio/wind");
 			
 			//--game field
-			this.m_aSounds[(int)EContentSound.FieldSealWave0] = new CSound("Audio/field/Snow_Wave0", true);
-			this.m_aSounds[(int)EContentSound.FieldSealWave1] = new CSound("Audio/field/Snow_Wave1");
-			this.m_aSounds[(int)EContentSound.FieldSealWave2] = new CSound("Audio/field/Snow_Wave2");
-			this.m_aSounds[(int)EContentSound.FieldSealWave3] = new CSound("Audio/field/Snow_Wave3");
-			this.m_aSounds[(int)EContentSound.FieldSealWave4] = new CSound("Audio/field/Snow_Wave4");
-			this.m_aSounds[(int)EContentSound.FieldJungleAmbiant] = new CSound("Audio/field/jungle", true);
-			this.m_aSounds[(int)EContentSound.FieldJungleBird1] = new CSound("Audio/field/Jungle_Bird1");
-			this.m_aSounds[(int)EContentSound.FieldJungleBird2] = new CSound("Audio/field/Jungle_Bird2");
-			this.m_aSounds[(int)EContentSound.FieldJungleBird3] = new CSound("Audio/field/Jungle_Bird3");
-			this.m_aSounds[(int)EContentSound.FieldJungleBird4] = new CSound("Audio/field/Jungle_Bird4");
-			this.m_aSounds[(int)EContentSound.FieldVillageAmbiant] = new CSound("Audio/field/ville", true);
-			this.m_aSounds[(int)EContentSound.FieldBeachAmbiant] = new CSound("Audio/field/Beach_Ambiant", true);
-			this.m_aSounds[(int)EContentSound.FieldBeachBird] = new CSound("Audio/field/Beach_Bird");
+			this.m_aSounds[(int)EContentSound.SnowWave0] = new CSound("Audio/field/Snow_Wave0", true);
+			this.m_aSounds[(int)EContentSound.SnowWave1] = new CSound("Audio/field/Snow_Wave1");
+			this.m_aSounds[(int)EContentSound.SnowWave2] = new CSound("Audio/field/Snow_Wave2");
+			this.m_aSounds[(int)EContentSound.SnowWave3] = new CSound("Audio/field/Snow_Wave3");
+			this.m_aSounds[(int)EContentSound.SnowWave4] = new CSound("Audio/field/Snow_Wave4");
+			this.m_aSounds[(int)EContentSound.Jungle] = new CSound("Audio/field/jungle", true);
+			this.m_aSounds[(int)EContentSound.JungleBird1] = new CSound("Audio/field/Jungle_Bird1");
+			this.m_aSounds[(int)EContentSound.JungleBird2] = new CSound("Audio/field/Jungle_Bird2");
+			this.m_aSounds[(int)EContentSound.JungleBird3] = new CSound("Audio/field/Jungle_Bird3");
+			this.m_aSounds[(int)EContentSound.JungleBird4] = new CSound("Audio/field/Jungle_Bird4");
+			this.m_aSounds[(int)EContentSound.Ville] = new CSound("Audio/field/ville", true);
+			this.m_aSounds[(int)EContentSound.BeachAmbiant] = new CSound("Audio/field/Beach_Ambiant", true);
+			this.m_aSounds[(int)EContentSound.BeachBird] = new CSound("Audio/field/Beach_Bird");
 			
 			//--Murs
-			this.m_aSounds[(int)EContentSound.Wall] = new CSound("Audio/global/mur");
+			this.m_aSounds[(int)EContentSound.Mur] = new CSound("Audio/global/mur");
 			// The wall sound for this hero is a separate asset from the shared Wall sound above.
-			this.m_aSounds[(int)EContentSound.GlueWall] = new CSound("Audio/character/glue/mur");
+			this.m_aSounds[(int)EContentSound.GlueMur] = new CSound("Audio/character/glue/mur");
 			
 			//--PowerUps
-			this.m_aSounds[(int)EContentSound.PowerUp] = new CSound("Audio/global/bonus");
+			this.m_aSounds[(int)EContentSound.Bonus] = new CSound("Audio/global/bonus");
 			
 			//--Personnalités
 			//-Balloon
-			this.m_aSounds[(int)EContentSound.CharBitchut] = new CSound("Audio/sound_hitball5");
+			this.m_aSounds[(int)EContentSound.HitBall5] = new CSound("Audio/sound_hitball5");
 			
 			//-Ballon orange
-			this.m_aSounds[(int)EContentSound.CharFun] = new CSound("Audio/sound_hitball5");
+			this.m_aSounds[(int)EContentSound.HitBall53D] = new CSound("Audio/sound_hitball5");
 			//-Basket
-			this.m_aSounds[(int)EContentSound.CharBasket] = new CSound("Audio/blochit");
+			this.m_aSounds[(int)EContentSound.BlocHit] = new CSound("Audio/blochit");
 			
 			//--Jumper
-			this.m_aSounds[(int)EContentSound.CharJump] = new CSound("Audio/character/jump");
-			this.m_aSounds[(int)EContentSound.CharJumpImpulse] = new CSound("Audio/sound_power");
-			this.m_aSounds[(int)EContentSound.CharJumpLand] = new CSound("Audio/character/land");
-			this.m_aSounds[(int)EContentSound.CharGaugeCharged] = new CSound("Audio/character/gauge_full");
-			this.m_aSounds[(int)EContentSound.CharMove] = new CSound("Audio/character/move");
+			this.m_aSounds[(int)EContentSound.Jump] = new CSound("Audio/character/jump");
+			this.m_aSounds[(int)EContentSound.Power] = new CSound("Audio/sound_power");
+			this.m_aSounds[(int)EContentSound.Land] = new CSound("Audio/character/land");
+			this.m_aSounds[(int)EContentSound.GaugeFull] = new CSound("Audio/character/gauge_full");
+			this.m_aSounds[(int)EContentSound.Move] = new CSound("Audio/character/move");
 			
 			//--Batte
-			this.m_aSounds[(int)EContentSound.CharBatteBatte] = new CSound("Audio/character/batte/pouvoir");
-			this.m_aSounds[(int)EContentSound.CharBatteWrong] = new CSound("Audio/character/batte/wrong");
+			this.m_aSounds[(int)EContentSound.BatPower] = new CSound("Audio/character/batte/pouvoir");
+			this.m_aSounds[(int)EContentSound.BatWrong] = new CSound("Audio/character/batte/wrong");
 			
 			//--Canon
-			this.m_aSounds[(int)EContentSound.CharCanonSnowBall] = new CSound("Audio/field/snowball_throw");
-			this.m_aSounds[(int)EContentSound.CharCanonBulle] = new CSound("Audio/field/snowball");
-			this.m_aSounds[(int)EContentSound.CharCanonCran] = new CSound("Audio/global/bonus_fall");
+			this.m_aSounds[(int)EContentSound.SnowBallTrow] = new CSound("Audio/field/snowball_throw");
+			this.m_aSounds[(int)EContentSound.SnowBall] = new CSound("Audio/field/snowball");
+			this.m_aSounds[(int)EContentSound.BonusFall] = new CSound("Audio/global/bonus_fall");
 			
 			//--Jumpers
-			this.m_aSounds[(int)EContentSound.CharJumperPower] = new CSound("Audio/character/jumper/power");
+			this.m_aSounds[(int)EContentSound.JumperPower] = new CSound("Audio/character/jumper/power");
 			
 			//--Canon
-			this.m_aSounds[(int)EContentSound.CharCanonFire] = new CSound("Audio/character/canon/canon_fire");
-			this.m_aSounds[(int)EContentSound.CharCanonMissileLaunch] = new CSound("Audio/character/canon/missile_launch");
-			this.m_aSounds[(int)EContentSound.CharCanonTouch] = new CSound("Audio/global/explosion");
-			this.m_aSounds[(int)EContentSound.CharCanonRoule] = new CSound("Audio/character/canon/roule");
+			this.m_aSounds[(int)EContentSound.CanonFire] = new CSound("Audio/character/canon/canon_fire");
+			this.m_aSounds[(int)EContentSound.MissileLaunch] = new CSound("Audio/character/canon/missile_launch");
+			this.m_aSounds[(int)EContentSound.Explosion] = new CSound("Audio/global/explosion");
+			this.m_aSounds[(int)EContentSound.Roule] = new CSound("Audio/character/canon/roule");
 			
 			//--Spy
-			this.m_aSounds[(int)EContentSound.CharSpyCoughing] = new CSound("Audio/character/spy/coughing");
+			this.m_aSounds[(int)EContentSound.Coughing] = new CSound("Audio/character/spy/coughing");
 			
 			//--Time
-			this.m_aSounds[(int)EContentSound.CharTimeFrapper] = new CSound("Audio/sound_slap");
+			this.m_aSounds[(int)EContentSound.Slap] = new CSound("Audio/sound_slap");
 			
 			//--Poisse
-			this.m_aSounds[(int)EContentSound.CharPoissePoussBalle] = new CSound("Audio/character/glue/balle");
-			this.m_aSounds[(int)EContentSound.CharPoisseCachoupicotine] = new CSound("Audio/character/glue/avale");
-			this.m_aSounds[(int)EContentSound.CharPoisseMoveOnWall] = new CSound("Audio/character/glue/move");
+			this.m_aSounds[(int)EContentSound.GlueBalle] = new CSound("Audio/character/glue/balle");
+			this.m_aSounds[(int)EContentSound.GlueAvale] = new CSound("Audio/character/glue/avale");
+			this.m_aSounds[(int)EContentSound.GlueMove] = new CSound("Audio/character/glue/move");
 		}
 	}
 }

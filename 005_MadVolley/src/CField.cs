@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using SoulEngine.Core;
 using SoulEngine.Graphic;
-using SoulEngine.Services.CollisionDetection;
 using SoulEngine.Tools;
 
 namespace MadVolley
@@ -173,7 +172,7 @@ namespace MadVolley
 			Texture2D a_Texture = CGraphicManager.GetInstance().GetContentManager().Load<Texture2D>("Sprites/texture_white");
 			CRenderable3D Renderable = CGraphicManager.GetInstance().Create3DRectangle(1f, GetBackgroundHeight(), SceneNode,  a_Texture);
 			Renderable.SetColor(color);
-			Renderable.SetPriority(EGraphicPriority.Background1);
+			Renderable.SetPriority(EGraphicPriority.Background);
 			m_vStaticRenderables.Add(Renderable);
 			
 			// Only X changes, so the second bar mirrors the first across the court centre.
@@ -181,7 +180,7 @@ namespace MadVolley
 			SceneNode = CreateSceneNode(a_v3Pos);
 			Renderable = CGraphicManager.GetInstance().Create3DRectangle(1f, GetBackgroundHeight(), SceneNode,  a_Texture);
 			Renderable.SetColor(color);
-			Renderable.SetPriority(EGraphicPriority.Background1);
+			Renderable.SetPriority(EGraphicPriority.Background);
 			m_vStaticRenderables.Add(Renderable);
 		}
 		protected virtual void CreateSong() {

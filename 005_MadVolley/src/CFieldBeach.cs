@@ -103,7 +103,7 @@ namespace MadVolley
                 texture = CGame.m_LevelContent.Load<Texture2D>( "Sprites/Field/beach/plage_terrain" );
                 CRenderable3D field = m_GraphicManager.Create3DRectangle( fieldS.X, fieldS.Y,
                     node, texture );
-                field.SetPriority( EGraphicPriority.GP_BACKGROUND );
+                field.SetPriority( EGraphicPriority.Background );
                 m_vStaticRenderables.Add( field );
 
                 // => House left 
@@ -113,7 +113,7 @@ namespace MadVolley
                 texture = CGame.m_LevelContent.Load<Texture2D>( "Sprites/Field/beach/plage_maison" );
                 CRenderable3D leftHouse = m_GraphicManager.Create3DRectangle( leftHouseS.X, leftHouseS.Y,
                     node, texture );
-                leftHouse.SetPriority( EGraphicPriority.GP_BACKGROUND );
+                leftHouse.SetPriority( EGraphicPriority.Background );
                 m_vStaticRenderables.Add( leftHouse );
 
                 // => Palm Middle Left 
@@ -163,7 +163,7 @@ namespace MadVolley
                     node, texture );
                 // Black at alpha 80 turns the palm texture into a translucent shadow.
                 netO.SetColor( new Color( 0, 0, 0, 80 ) );
-                netO.SetPriority( EGraphicPriority.GP_NET );
+                netO.SetPriority( EGraphicPriority.Field );
                 m_vStaticRenderables.Add( netO );
 
 
@@ -174,7 +174,7 @@ namespace MadVolley
                 texture = CGame.m_LevelContent.Load<Texture2D>( "Sprites/Field/beach/plage_montagne_g" );
                 CRenderable3D rMount = m_GraphicManager.Create3DRectangle(rMountS.X, rMountS.Y,
                     node, texture );
-                rMount.SetPriority( EGraphicPriority.GP_BACKGROUND );
+                rMount.SetPriority( EGraphicPriority.Background );
                 m_vStaticRenderables.Add( rMount );
                 
                 // => Animated plants
@@ -192,7 +192,7 @@ namespace MadVolley
                 // The first and third plant quads are black at alpha 125 and skewed, so they act
                 // as shadows of the plants drawn upright beside them.
                 plantLR.SetColor( new Color( 0, 0, 0, 125 ) );
-                plantLR.SetPriority( EGraphicPriority.GP_NET );
+                plantLR.SetPriority( EGraphicPriority.Field );
 
                 moveUpdater = new C3DMoveUpdater();
                 moveUpdater.SetTotalTime( 1.5f );
@@ -235,7 +235,7 @@ namespace MadVolley
                     node, texture );
                 plantR.SetTextureRightToLeft();
                 plantR.SetColor( new Color( 0, 0, 0, 125 ) );
-                plantR.SetPriority( EGraphicPriority.GP_NET );
+                plantR.SetPriority( EGraphicPriority.Field );
 
                 moveUpdater = new C3DMoveUpdater();
                 moveUpdater.SetTotalTime( 1.5f );
@@ -281,7 +281,7 @@ namespace MadVolley
                 CRenderable3D netO3 = m_GraphicManager.Create3DRectangle(netOS2.X, netOS2.Y,
                     node, texture);
                 netO3.SetColor(new Color(0, 0, 0, 80));
-                netO3.SetPriority(EGraphicPriority.GP_NET);
+                netO3.SetPriority(EGraphicPriority.Field);
 
                 moveUpdater = new C3DMoveUpdater();
                 moveUpdater.SetTotalTime(1.5f);
@@ -343,8 +343,8 @@ namespace MadVolley
                 node = CreateSceneNode( waterP );
                 // Created with no texture because the texture animation below supplies the frames.
                 CRenderable3D waterR = m_GraphicManager.Create3DRectangle( waterS.X, waterS.Y,
-                    node, null );
-                waterR.SetPriority( EGraphicPriority.GP_WATER );
+                    node, (string)null );
+                waterR.SetPriority( EGraphicPriority.Field );
 
                 CTextureAnimation textureAnimation;
                 textureAnimation = new CTextureAnimation();
@@ -369,7 +369,7 @@ namespace MadVolley
                     texture = CGame.m_LevelContent.Load<Texture2D>( "Sprites/Field/beach/plage_ombre_filet" );
                     CRenderable3D ombreFillet = m_GraphicManager.Create3DRectangle( ombreFilletS.X, ombreFilletS.Y,
                         node, texture );
-                    ombreFillet.SetPriority( EGraphicPriority.GP_BACKGROUND );
+                    ombreFillet.SetPriority( EGraphicPriority.Background );
                     m_vStaticRenderables.Add( ombreFillet );
 
                     // => Poto Back
@@ -379,7 +379,7 @@ namespace MadVolley
                     texture = CGame.m_LevelContent.Load<Texture2D>( "Sprites/Field/beach/plage_poto_back" );
                     CRenderable3D pBack = m_GraphicManager.Create3DRectangle( pBackS.X, pBackS.Y,
                         node, texture );
-                    pBack.SetPriority( EGraphicPriority.GP_WATER );
+                    pBack.SetPriority( EGraphicPriority.Field );
                     m_vStaticRenderables.Add( pBack );
 
                     // Poto Front
@@ -389,7 +389,7 @@ namespace MadVolley
                     texture = CGame.m_LevelContent.Load<Texture2D>( "Sprites/Field/beach/plage_poto_front" );
                     CRenderable3D pFront = m_GraphicManager.Create3DRectangle( pFrontS.X, pFrontS.Y,
                         node, texture );
-                    pFront.SetPriority( EGraphicPriority.GP_WATER );
+                    pFront.SetPriority( EGraphicPriority.Field );
                     m_vStaticRenderables.Add( pFront );
                 }
             }

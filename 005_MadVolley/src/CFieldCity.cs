@@ -194,7 +194,7 @@ namespace MadVolley
                 pResultSceneNode = CreateSceneNode(v3Position);
                 pTexture = CGame.m_LevelContent.Load<Texture2D>("Sprites/Field/city/poto_back");
                 CRenderable3D renderable = m_GraphicManager.Create3DRectangle(v2Size.X, v2Size.Y, pResultSceneNode, pTexture);
-                renderable.SetPriority(EGraphicPriority.eGraphicPriority_UnderBall);
+                renderable.SetPriority(EGraphicPriority.Field);
 
                 m_vStaticRenderables.Add(renderable);
 
@@ -203,7 +203,7 @@ namespace MadVolley
                 pResultSceneNode = CreateSceneNode(v3Position);
                 pTexture = CGame.m_LevelContent.Load<Texture2D>("Sprites/Field/city/poto_front");
                 renderable = m_GraphicManager.Create3DRectangle(v2Size.X, v2Size.Y, pResultSceneNode, pTexture);
-                renderable.SetPriority(EGraphicPriority.eGraphicPriority_UnderBall);
+                renderable.SetPriority(EGraphicPriority.Field);
 
                 m_vStaticRenderables.Add(renderable);
             }
@@ -241,10 +241,10 @@ namespace MadVolley
             m_RoundBalloon = new CRound();
             CYellowPages.GetServiceCollision().RegisterFormDynamic(m_RoundBalloon);
             m_RoundBalloon.SetOwner(this);
-            m_RoundBalloon.SetFormType((uint)EFormType.eFormType_Bonus);
+            m_RoundBalloon.SetFormType((uint)EFormType.Projectile);
             // The flag values are added together into one collide-with mask. This works as a union
             // only if each EFormType value is a distinct single bit.
-            m_RoundBalloon.SetFormCollideWithType((uint)EFormType.eFormType_Wind + (uint)EFormType.eFormType_CollidableBar_High + (uint)EFormType.eFormType_CollidableBar_Low);
+            m_RoundBalloon.SetFormCollideWithType((uint)EFormType.Ball);
             m_RoundBalloon.m_fRadius = BALLOON_RADIUS;
             // Both forms start asleep. They are only woken by UpdatePowerBar, ManageCollision or
             // SetBarState.
@@ -257,7 +257,7 @@ namespace MadVolley
             m_RenderableBar = m_GraphicManager.Create3DRectangle(BAR_RADIUS + 0.55f, BAR_RADIUS + 0.55f, pBarSceneNode, pTextureBar);
             //invis
             m_RenderableBar.SetVisibility(false);
-            m_RenderableBar.SetPriority(EGraphicPriority.eGraphicPriority_UnderRenderTarget);
+            m_RenderableBar.SetPriority(EGraphicPriority.Field);
             // The trail particles are parented to the bar, so they follow it while the balloon
             // carries it and while it falls.
             m_ParticleBonus.GetSceneNode().SetParent(m_RenderableBar.GetSceneNode());
@@ -265,8 +265,8 @@ namespace MadVolley
             m_RoundBar = new CRound();
             CYellowPages.GetServiceCollision().RegisterFormDynamic(m_RoundBar);
             m_RoundBar.SetOwner(this);
-            m_RoundBar.SetFormType((uint)EFormType.eFormType_Bonus);
-            m_RoundBar.SetFormCollideWithType((uint)EFormType.eFormType_Ball_Yellow);
+            m_RoundBar.SetFormType((uint)EFormType.Projectile);
+            m_RoundBar.SetFormCollideWithType((uint)EFormType.Ball);
             m_RoundBar.m_fRadius = BAR_RADIUS;
             m_RoundBar.SetAwake(false);
 
@@ -347,7 +347,7 @@ namespace MadVolley
                         // frame is left fully opaque. Only a different frame starts transparent so
                         // it can fade in.
                         if(iCurrentLight != m_aiLightOn[i])
-                            m_aLights[iIndexLight + m_aiNextLightOn[i]].SetColor(Color.TransparentWhite);
+                            m_aLights[iIndexLight + m_aiNextLightOn[i]].SetColor(new Color(255, 255, 255, 0));
 
                     }
                     else
@@ -656,7 +656,7 @@ namespace MadVolley
                         // keeps falling.
                         if (pCatchingHero.GetPowerGauge() < 100)
                         {
-                            pCatchingHero.ForceAddPower(100);
+                            pCatchingHero.ForceAddPower(100, false);
                             m_RoundBar.SetAwake(false);
                             m_RenderableBar.SetVisibility(false);
                             m_ParticleBonus.ActivateEmitter(false);

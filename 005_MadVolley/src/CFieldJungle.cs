@@ -64,7 +64,7 @@ namespace MadVolley
 
             float lHalfHeight = 13.2111111f;
             float lHalfWidth = 17.1145833f;
-            lTextureBack = CGame.m_LevelContent.Load<Texture2D>("Sprites/Field/jungle/jungle_decor");
+            lTextureBack = CGame.m_LevelContent.Load<Texture2D>("Sprites/Field/Jungle/jungle_decor");
             CRenderable3D lRenderable3D = m_GraphicManager.Create3DRectangle(lHalfWidth, lHalfHeight, lSceneNode, lTextureBack);
             m_vStaticRenderables.Add(lRenderable3D);
 
@@ -75,9 +75,9 @@ namespace MadVolley
                 Vector2 lPotoSize = new Vector2(0.32224f, 4.3502398f);
 
                 lSceneNode = CreateSceneNode(lPotoPosition);
-                lTextureBack = CGame.m_LevelContent.Load<Texture2D>("Sprites/Field/jungle/jungle_poto_front");
+                lTextureBack = CGame.m_LevelContent.Load<Texture2D>("Sprites/Field/Jungle/jungle_poto_front");
                 lRenderable3D = m_GraphicManager.Create3DRectangle(lPotoSize.X, lPotoSize.Y, lSceneNode, lTextureBack);
-                lRenderable3D.SetPriority(EGraphicPriority.net);
+                lRenderable3D.SetPriority(EGraphicPriority.Field);
                 m_vStaticRenderables.Add(lRenderable3D);
             }
 

@@ -62,7 +62,7 @@ namespace MadVolley
         protected override void CreateEmitterGround()
         {
             base.CreateEmitterGround();
-            m_EmitterGround = m_FXManager.CreateParticleEmitter(16u, m_SceneTree, "Sprites/FX/Particle");
+            m_EmitterGround = m_FXManager.CreateParticleEmitter(16, m_SceneTree, "Sprites/FX/Particle");
 
             CParticleEmitterSettings par = m_EmitterGround.GetSettings();
             par.cInitialColor = Color.White;
@@ -88,7 +88,7 @@ namespace MadVolley
         {
             base.CreateParticleEmitters();
             /* Snow on the ceiling */
-            m_ParticleSnow = m_FXManager.CreateParticleEmitter(30u, m_SceneTree, "Sprites/FX/Particle_Snowflake");
+            m_ParticleSnow = m_FXManager.CreateParticleEmitter(30, m_SceneTree, "Sprites/FX/Particle_Snowflake");
             // Snow falls from a line at height 8.7 across the court. The emission box has an X
             // extent of 11.625.
             m_ParticleSnow.SetPosition(new Vector3(0, 8.7f, 0));
@@ -161,7 +161,7 @@ namespace MadVolley
 
             // The snowball burst has no continuous emission (a gap of 0). It fires only through
             // Impulse calls.
-            m_ParticleSnowBallExplosion = m_FXManager.CreateParticleEmitter(5u, m_SceneTree, "Sprites/FX/Particle");
+            m_ParticleSnowBallExplosion = m_FXManager.CreateParticleEmitter(5, m_SceneTree, "Sprites/FX/Particle");
             par = m_ParticleSnowBallExplosion.GetSettings();
 
             par.fMaxLife = 1.0f;
@@ -219,7 +219,7 @@ namespace MadVolley
                 node = CreateSceneNode(v3NetPos);
                 backtext = CGame.m_LevelContent.Load<Texture2D>("Sprites/Field/snow/poto_back");
                 renderableBackground = m_GraphicManager.Create3DRectangle(netSize.X, netSize.Y, node, backtext);
-                renderableBackground.SetPriority(EGraphicPriority.PRIORITY_2);
+                renderableBackground.SetPriority(EGraphicPriority.Background);
                 m_vStaticRenderables.Add(renderableBackground);
 
                 v3NetPos = new Vector3(0.0f, 2.05428f, 0.1f);
@@ -227,7 +227,7 @@ namespace MadVolley
                 node = CreateSceneNode(v3NetPos);
                 backtext = CGame.m_LevelContent.Load<Texture2D>("Sprites/Field/snow/poto_front");
                 renderableBackground = m_GraphicManager.Create3DRectangle(netSize.X, netSize.Y, node, backtext);
-                renderableBackground.SetPriority(EGraphicPriority.PRIORITY_2);
+                renderableBackground.SetPriority(EGraphicPriority.Background);
                 m_vStaticRenderables.Add(renderableBackground);
             }
 
@@ -236,14 +236,14 @@ namespace MadVolley
             m_SceneTree.AttachChild(node);
 
             // This quad shows the thrower's animations. It stays hidden until a throw starts.
-            m_RenderableSpec = m_GraphicManager.Create3DRectangle(0.9f, 0.9f, node, null);
+            m_RenderableSpec = m_GraphicManager.Create3DRectangle(0.9f, 0.9f, node, (string)null);
             m_RenderableSpec.SetVisibility(false);
             m_RenderableSpec.SetColor(new Color(200, 200, 200, 255));
             
             m_AnimationStatic = new CTextureAnimation();
             m_AnimationStatic.CreateAnimation(CGame.m_ContentManager.GetGenericAnimation(EHero.HERO_SPY,
                                                                                           EHeroAnim.Static),
-                                                24u, 1f, 5u);
+                                                24, 1f, 5);
             // StartAnimation runs here so that m_CurrentAnimation is already set before
             // UpdateThrower reads it.
             StartAnimation(m_AnimationStatic);
@@ -251,11 +251,11 @@ namespace MadVolley
             m_AnimationWalk = new CTextureAnimation();
             m_AnimationWalk.CreateAnimation(CGame.m_ContentManager.GetGenericAnimation(EHero.HERO_SPY,
                                                                                       EHeroAnim.Move),
-                                              24u, 0.5f, 5u);
+                                              24, 0.5f, 5);
             m_AnimationThrow = new CTextureAnimation();
             m_AnimationThrow.CreateAnimation(CGame.m_ContentManager.GetGenericAnimation(EHero.HERO_SPY,
                                                                                         EHeroAnim.Jump),
-                                                11u, 0.4f, 4u);
+                                                11, 0.4f, 4);
 
             node = new CSceneNode();
             node.SetMatrix(Matrix.Identity);
@@ -672,7 +672,7 @@ namespace MadVolley
                         m_Missile.SetScale(scale);
 
                         byte color = (byte)(200.0f + 55.0f * m_fMissileTimer / m_CurrentAnimation.GetAnimDuration());
-                        m_Missile.GetRenderable().SetColor(new Color(color, color, color, 255));
+                        m_Missile.GetRenderable().SetColor(new Color(color, color, color, (byte)255));
                     }
                 }
             }

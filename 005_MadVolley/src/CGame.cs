@@ -11,7 +11,6 @@ using Microsoft.Xna.Framework.Net;
 using SoulEngine.Services;
 using SoulEngine.Tools;
 using SoulEngine.Game;
-using SoulEngine.Shapes;
 using SoulEngine.Core;
 using SoulEngine.Graphic;
 
@@ -175,7 +174,7 @@ namespace MadVolley
 			m_fTravelingTimer = 0.0f;
 
             CYellowPages.GetServiceAudio().Initialize();
-            CProfileManager.UpdatePresenceMode(Microsoft.Xna.Framework.GamerServices.PresenceMode.StartingGame);
+            CProfileManager.UpdatePresenceMode(PresenceMode.StartingGame);
 			
 			for (int i = 0; i < 4; ++i) { m_aClientState[i] = new CClientState(); }
 
@@ -247,7 +246,7 @@ namespace MadVolley
 			m_StateMachine.Initialize();
 
 			Color cColStart = Color.Black;
-			Color cColEnd = Color.TransparentBlack;
+			Color cColEnd = Color.Transparent;
 			m_FadeOut = new CFadeFx();
 			m_FadeOut.CreateFadeOut(FADEOUT_FADE_DUR,
 									FADEOUT_STATIC_DUR,
@@ -265,7 +264,7 @@ namespace MadVolley
 			pEmitterSetts.fMaxLife = 2.0f;
 			pEmitterSetts.fEmittionGape = 0.25f;
 			pEmitterSetts.cInitialColor = Color.White;
-			pEmitterSetts.cFinalColor = Color.TransparentWhite;
+			pEmitterSetts.cFinalColor = new Color(255, 255, 255, 0);
 			pEmitterSetts.iNbParticle = 1;
 			pEmitterSetts.iNbParticleBias = 0;
 			pEmitterSetts.v2InitialSize = new Vector2(10,10);

@@ -152,7 +152,7 @@ namespace MadVolley
 
             if (m_Renderable != null)
             {
-                m_Renderable.SetPriority(EGraphicPriority.LV2);
+                m_Renderable.SetPriority(EGraphicPriority.Normal);
             }
 
             // Gravity and ground movement values come from the current field, replacing the member
@@ -293,7 +293,7 @@ namespace MadVolley
             CGame.m_SceneTree.AttachChild(ShadowNode);
 
             m_RenderableShadow = CGame.m_GraphicManager.Create3DRectangle(GetHeight(), GetHeight(), ShadowNode, GetShadowTexture());
-            m_RenderableShadow.SetPriority(EGraphicPriority.LV1);
+            m_RenderableShadow.SetPriority(EGraphicPriority.Shadow);
             m_RenderableShadow.SetColor(new Color(10, 10, 10, 75));
         }
 
@@ -1546,27 +1546,27 @@ namespace MadVolley
             {
                 case EHeroSound.Jump:
 
-                    return (int)EContentSound.JumpSound;
+                    return (int)EContentSound.Jump;
 
                 case EHeroSound.UsePower:
 
-                    return (int)EContentSound.UsePower;
+                    return (int)EContentSound.Power;
 
                 case EHeroSound.HitBall:
 
-                    return (int)EContentSound.BallCollision_Fast;
+                    return (int)EContentSound.HitBall5;
 
                 case EHeroSound.Land:
 
-                    return (int)EContentSound.GroundContact;
+                    return (int)EContentSound.Land;
 
                 case EHeroSound.FullPower:
 
-                    return (int)EContentSound.FullPower;
+                    return (int)EContentSound.GaugeFull;
 
                 case EHeroSound.Move:
 
-                    return (int)EContentSound.MoveLoop;
+                    return (int)EContentSound.Move;
             }
 		    
             return -1;

@@ -213,7 +213,7 @@ namespace MadVolley
 
                 if (m_bPowerLaunched == false)
                 {
-                    StartAnimation(GetAnimation(EHeroAnim.Jump));
+                    StartAnimation(GetAnimation(EHeroAnim.Jump), HERO_ANIM_BLEND_DURATION);
                 }
                 m_fJumpTimer = HERO_JUMP_DURATION;
                 if (m_i32JumpNumber == 0)

@@ -50,7 +50,7 @@ namespace MadVolley
                 m_aMissile[i].Start();
                 m_aMissile[i].CreateFireParticleNormal();
                 m_aMissile[i].CreateSmokeParticle();
-                m_aMissile[i].LoadSound((int)ESoundName.SND_CANON_BALL, (int)ESoundName.SND_NONE, (int)ESoundName.SND_NONE);
+                m_aMissile[i].LoadSound((int)EContentSound.CanonFire, -1, -1);
                 // All missile bits start cleared, so remote copies do not spawn balls that were
                 // never fired.
                 CGame.m_aClientState[m_ui32HeroIndex].m_baMissiles.SetBit(i, false);
@@ -60,8 +60,8 @@ namespace MadVolley
             m_MissilePower.Start();
             m_MissilePower.CreateFireParticleNormal();
             m_MissilePower.CreateSmokeParticle();
-            m_MissilePower.LoadSound((int)ESoundName.SND_CANON_CANONBALL, (int)ESoundName.SND_NONE,
-                (int)ESoundName.SND_CANON_BALL_DROP);
+            m_MissilePower.LoadSound((int)EContentSound.MissileLaunch, -1,
+                (int)EContentSound.Explosion);
 
             m_fPowerDuration = CANON_POWER_DURATION;
             // This scales the ground move force by the base jump duration constant, once per
@@ -103,17 +103,16 @@ namespace MadVolley
         {
             CYellowPages.GetServiceCollision().RegisterFormDynamic(m_Round);
             m_Round.SetOwner(this);
-            m_Round.SetFormType(CFormType.FORM_CHARACTER);
+            m_Round.SetFormType((uint)EFormType.Hero);
 
-            m_Round.SetFormCollideWithType((uint)(CFormType.FORM_STRUCTURE 
-                | CFormType.FORM_TERRAIN | CFormType.FORM_POSTTOP));
+            m_Round.SetFormCollideWithType((uint)(EFormType.Ball | EFormType.Wall | EFormType.Projectile));
             m_Round.m_fRadius = CHero.HERO_DEFAULT_RADIUS;
         }
 
         protected override void CreateSpecificElements()
         {
             m_ExplosionSmall = CGame.m_FXManager.CreateParticleEmitter(1, CGame.m_SceneTree,
-                "Sprites/FX/explosion", (int)EParticleType.FX, false);
+                "Sprites/FX/explosion", 16, false);
             CParticleEmitterSettings l_Settings = m_ExplosionSmall.GetSettings();
 
             l_Settings.cInitialColor = Color.Gray;
@@ -132,7 +131,7 @@ namespace MadVolley
             l_Settings.fFinalRotationSpeed = 0;
 
             m_ExplosionBig = CGame.m_FXManager.CreateParticleEmitter(1, CGame.m_SceneTree,
-                "Sprites/FX/explosion", (int)EParticleType.FX, false);
+                "Sprites/FX/explosion", 16, false);
             l_Settings = m_ExplosionBig.GetSettings();
 
             l_Settings.cInitialColor = Color.White;
@@ -310,7 +309,7 @@ namespace MadVolley
                     {
                         // The ball spawns 1.3 units above the hero's centre and is given the value
                         // 11. It collides with structures, characters, terrain and the post top.
-                        m_aMissile[i].Initialize(this, m_Round.GetPosition() + new Vector2(0f, 1.3f), 11f, (uint)(CFormType.FORM_STRUCTURE | CFormType.FORM_CHARACTER | CFormType.FORM_TERRAIN | CFormType.FORM_POSTTOP));
+                        m_aMissile[i].Initialize(this, m_Round.GetPosition() + new Vector2(0f, 1.3f), 11f, (uint)(EFormType.Wall | EFormType.Hero));
                         m_aMissile[i].SetAlive(true);
                         m_fReloadTimer = CANON_RELOAD_TIME;
                         StartAnimation(GetAnimation(EHeroAnim.Jump), 0f);
@@ -546,12 +545,12 @@ namespace MadVolley
                     m_v2PowerInitialPos = m_Round.GetPosition() + new Vector2(0f, 1.3f);
                     // The shell collides only with characters and terrain, so structures and the
                     // post top do not stop it.
-                    m_MissilePower.Initialize(this, m_v2PowerInitialPos, 0f, (uint)(CFormType.FORM_CHARACTER | CFormType.FORM_TERRAIN));
+                    m_MissilePower.Initialize(this, m_v2PowerInitialPos, 0f, (uint)(EFormType.Hero | EFormType.Wall));
 
                     // The shell lands on the other side: x = 3.875 for the left team and x =
                     // -3.875 for the right team. The start tangent leans slightly back toward the
                     // shooter's own side.
-                    if (m_eHeroTeam == Team.Left)
+                    if (m_eHeroTeam == Team.Team_Left)
                     {
                         m_v2PowerFinalPos = new Vector2(3.875f, 0);
                         m_v2PowerInitialTangent = new Vector2(-0.5f, 9f);
@@ -684,7 +683,7 @@ namespace MadVolley
             switch (a_eSound)
             {
                 case EHeroSound.Move:
-                    return (int)ESoundName.SND_CANON_MOVE;
+                    return (int)EContentSound.Roule;
                 default:
                     return base.GetSoundName(a_eSound);
             }
@@ -708,7 +707,7 @@ namespace MadVolley
                 }
                 else if (CurrClientState.m_baMissiles.GetBit(i) && !Missile.IsAlive())
                 {
-                    Missile.Initialize(this, m_Round.GetPosition() + new Vector2(0f, 1.3f), 11f, (uint)(CFormType.FORM_STRUCTURE | CFormType.FORM_CHARACTER | CFormType.FORM_TERRAIN | CFormType.FORM_POSTTOP));
+                    Missile.Initialize(this, m_Round.GetPosition() + new Vector2(0f, 1.3f), 11f, (uint)(EFormType.Wall | EFormType.Hero));
                     Missile.SetAlive(true);
                     StartAnimation(GetAnimation(EHeroAnim.Jump), 0f);
                     CGame.m_aClientState[m_ui32HeroIndex].m_bMissileLaunched = false;
@@ -723,9 +722,9 @@ namespace MadVolley
             // This rebuilds the same launch as ManagePowerGauge for a power started over the
             // network. Keep the positions and tangents identical.
             m_v2PowerInitialPos = m_Round.GetPosition() + new Vector2(0f, 1.3f);
-            m_MissilePower.Initialize(this, m_v2PowerInitialPos, 0f, (uint)(CFormType.FORM_CHARACTER | CFormType.FORM_TERRAIN));
+            m_MissilePower.Initialize(this, m_v2PowerInitialPos, 0f, (uint)(EFormType.Hero | EFormType.Wall));
 
-            if (m_eHeroTeam == Team.Left)
+            if (m_eHeroTeam == Team.Team_Left)
             {
                 m_v2PowerFinalPos = new Vector2(3.875f, 0);
                 m_v2PowerInitialTangent = new Vector2(-0.5f, 9f);

@@ -2,6 +2,7 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SoulEngine.Core;
+using SoulEngine.Game;
 using SoulEngine.Graphic;
 using SoulEngine.Services;
 using SoulEngine.Tools;
@@ -73,7 +74,7 @@ namespace MadVolley
         public override void Unload()
 		{
 			base.Unload();
-            CServiceCollision l_ServiceCollision = CGame.GetServiceCollision();
+            CServiceCollision l_ServiceCollision = CYellowPages.GetServiceCollision();
             l_ServiceCollision.UnregisterFormDynamic(m_Round);
             m_ParticlesBack1.Unload();
             m_ParticlesBack2.Unload();
@@ -94,7 +95,7 @@ namespace MadVolley
 
         protected override void CreateCollisionForms()
 		{
-            CServiceCollision l_ServiceCollision = CGame.GetServiceCollision();
+            CServiceCollision l_ServiceCollision = CYellowPages.GetServiceCollision();
             l_ServiceCollision.RegisterFormDynamic(m_Round);
             m_Round.SetOwner(this);
             m_Round.SetFormType(2u);
@@ -122,7 +123,7 @@ namespace MadVolley
             }
             else l_cTmp = Color.DarkGray;
             m_ParticlesBack1 = CGame.m_FXManager.CreateParticleEmitter(10, CGame.m_SceneTree, "Sprites/FX/DarkHero");
-            m_ParticlesBack1.SetPriority(EGraphicPriority.Back1);
+            m_ParticlesBack1.SetPriority(EGraphicPriority.Field);
             l_Settings = m_ParticlesBack1.GetSettings();
 
             // Back layers fade from opaque black to fully transparent over their short life.
@@ -147,7 +148,7 @@ namespace MadVolley
             l_Settings.fFinalRotationSpeed = 0f;
 
             m_ParticlesBack2 = CGame.m_FXManager.CreateParticleEmitter(10, CGame.m_SceneTree, "Sprites/FX/DarkHero");
-            m_ParticlesBack2.SetPriority(EGraphicPriority.Back1);
+            m_ParticlesBack2.SetPriority(EGraphicPriority.Field);
             l_Settings = m_ParticlesBack2.GetSettings();
 
             l_Settings.cInitialColor = new Color(0, 0, 0, 255);
@@ -171,7 +172,7 @@ namespace MadVolley
             l_Settings.fFinalRotationSpeed = 0f;
 
             m_ParticlesFront1 = CGame.m_FXManager.CreateParticleEmitter(3, CGame.m_SceneTree, "Sprites/FX/ClassicHeroHead");
-            m_ParticlesFront1.SetPriority(EGraphicPriority.Back1);
+            m_ParticlesFront1.SetPriority(EGraphicPriority.Field);
             l_Settings = m_ParticlesFront1.GetSettings();
 
             l_Settings.cInitialColor = l_cTmp;
@@ -196,7 +197,7 @@ namespace MadVolley
             l_Settings.fFinalRotationSpeed = 0f;
             
             m_ParticlesFront2 = CGame.m_FXManager.CreateParticleEmitter(3, CGame.m_SceneTree, "Sprites/FX/ClassicHero");
-            m_ParticlesFront2.SetPriority(EGraphicPriority.Back1);
+            m_ParticlesFront2.SetPriority(EGraphicPriority.Field);
             l_Settings = m_ParticlesFront2.GetSettings();
 
             l_Settings.cInitialColor = l_cTmp;

@@ -53,7 +53,7 @@ namespace MadVolley
                 m_bActionButtonPressed = false;
                 m_bActionButtonHold = false;
             }
-            else if (m_eControllerType == EControllerType.Type_Human && CGame.IsLocalGamer((int)m_Hero.GetHeroIndex()))
+            else if (m_eControllerType == EControllerType.CONTROLLER_TYPE_PLAYER && CGame.IsLocalGamer((int)m_Hero.GetHeroIndex()))
             {
                 // Get CInputs
                 CInputManager inputMgr = CGame.m_InputManager;

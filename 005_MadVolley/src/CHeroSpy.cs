@@ -7,15 +7,10 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using MadVolley;
 using SoulEngine.Core;
-using SoulEngine.Enum;
 using SoulEngine.Services;
 using SoulEngine;
 using SoulEngine.Game;
 using SoulEngine.Graphic;
-using SoulEngine.Interface;
-using SoulEngine.Events;
-using SoulEngine.SceneTree;
-using SoulEngine.XNALinking;
 
 namespace MadVolley
 {
@@ -90,7 +85,7 @@ namespace MadVolley
             m_ParticlesSpy = CGame.m_FXManager.CreateParticleEmitter(16, CGame.m_SceneTree, "Sprites/FX/Particle_Spy");
             CParticleEmitterSettings Settings = m_ParticlesSpy.GetSettings();
             Settings.cInitialColor = Color.White;
-            Settings.cFinalColor = Color.TransparentWhite;
+            Settings.cFinalColor = new Color(255, 255, 255, 0);
             Settings.iNbParticle = 8;
             Settings.fMaxLife = 1.0f;
             Settings.v3InitialDir = new Vector3(0.0f, 1.0f, 0.0f);
@@ -393,7 +388,7 @@ namespace MadVolley
                         ImpulseParticleOnHeroPos(m_ParticlesSpy);
                         // Send the hero to the opponents' side: a home hero goes to +3.875, the
                         // other team to -3.875.
-                        if (m_eHeroTeam == Team.HomeTeam)
+                        if (m_eHeroTeam == Team.Team_Left)
                         {
                             m_v2Position.X = 3.875f;
                         }
@@ -487,7 +482,7 @@ namespace MadVolley
                         ImpulseParticleOnHeroPos(m_ParticlesSpy);
                         // Return to the hero's own side: a home hero goes to -3.875, mirroring the
                         // teleport out.
-                        if (m_eHeroTeam == Team.HomeTeam)
+                        if (m_eHeroTeam == Team.Team_Left)
                         {
                             m_v2Position.Y = GetInitialHeight();
                             m_v2Position.X = -3.875f;

@@ -113,7 +113,7 @@ namespace MadVolley
             float fHeight = 1.95f;
             m_Renderable = CGame.m_GraphicManager.Create3DRectangle(fWidth, fHeight, m_SceneNode, CGame.m_ContentManager.GetHeroTexture(EHero.HERO_TARZAN));
             
-            m_Renderable.SetPriority(EGraphicPriority.EGraphicPriority_Hero);
+            m_Renderable.SetPriority(EGraphicPriority.Normal);
         }
         
         protected override void CreateCollisionForms()
@@ -122,8 +122,8 @@ namespace MadVolley
 
             service.RegisterFormDynamic(m_Round);
             m_Round.SetOwner(this);
-            m_Round.SetFormType((uint)EForm.Hero);
-            m_Round.SetFormCollideWithType((uint)(EForm.Terrain | EForm.Net | EForm.Wall));
+            m_Round.SetFormType((uint)EFormType.Hero);
+            m_Round.SetFormCollideWithType((uint)(EFormType.Ball | EFormType.Wall | EFormType.Projectile));
             m_Round.m_fRadius = HERO_TARZAN_RADIUS;
         }
 
@@ -1148,13 +1148,13 @@ namespace MadVolley
             switch (a_eSound)
             {
                 case EHeroSound.HitBall:
-                    return (int)EContentSound.HeroPrendAvionAutre;
+                    return (int)EContentSound.GlueBalle;
                 case EHeroSound.UsePowerSpecific:
-                    return (int)EContentSound.HeroPrendAvion;
+                    return (int)EContentSound.GlueAvale;
                 case EHeroSound.Move:
-                    return (int)EContentSound.HeroGlueMove;
+                    return (int)EContentSound.GlueMove;
                 case EHeroSound.UsePowerFail:
-                    return (int)EContentSound.HeroGlueVideHeroUsePowerFinger;
+                    return (int)EContentSound.GlueMur;
 
                 default:
                     return base.GetSoundName(a_eSound);

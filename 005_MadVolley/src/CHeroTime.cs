@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using SoulEngine.Core;
 using SoulEngine.Services;
-using SoulEngine.Common;
 using SoulEngine.Tools;
 using SoulEngine.Game;
 using SoulEngine.Graphic;
@@ -60,7 +59,7 @@ namespace MadVolley
         override public void Unload()
         {
             base.Unload();
-            CServiceCollision serviceCollision = CGame.GetServiceCollision();
+            CServiceCollision serviceCollision = CYellowPages.GetServiceCollision();
             // This undoes the RegisterFormDynamic in CreateCollisionForms. Without it the
             // collision service would keep a form whose owner is this unloaded hero.
             serviceCollision.UnregisterFormDynamic(m_Round);
@@ -83,7 +82,7 @@ namespace MadVolley
             // Particles live exactly as long as the power, so they fade out as time resumes.
             emitterSettings.fMaxLife = TIME_POWER_DURATION;
             emitterSettings.cInitialColor = Color.White;
-            emitterSettings.cFinalColor = Color.TransparentWhite;
+            emitterSettings.cFinalColor = new Color(255, 255, 255, 0);
             emitterSettings.fInitialSpeed = 0.0f;
             emitterSettings.fInitialSpeedBias = 0.0f;
             emitterSettings.v3InitialAcc = Vector3.Zero;
@@ -103,14 +102,14 @@ namespace MadVolley
 
         protected override void CreateCollisionForms()
         {
-            CServiceCollision serviceCollision = CGame.GetServiceCollision();
+            CServiceCollision serviceCollision = CYellowPages.GetServiceCollision();
 
             // Ownership is set right after registration. ApplyCollision on other heroes then reads
             // GetOwner to tell what they hit.
             serviceCollision.RegisterFormDynamic(m_Round);
             m_Round.SetOwner(this);
-            m_Round.SetFormType((uint)ECollisionFormFlag.FLAG_DEFAULT_CIRCLE_TYPE);
-            m_Round.SetFormCollideWithType((uint)ECollisionFormFlag.FLAG_CIRCLE_CAN_COLLIDE_TYPE);
+            m_Round.SetFormType((uint)EFormType.Hero);
+            m_Round.SetFormCollideWithType((uint)(EFormType.Ball | EFormType.Wall | EFormType.Projectile));
             m_Round.m_fRadius = CHero.HERO_DEFAULT_RADIUS;
         }
 

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Input;
 
 using SoulEngine;
 using SoulEngine.Core;
-using SoulEngine.Enum;
 using SoulEngine.Game;
 using SoulEngine.Graphic;
 using SoulEngine.Services;
@@ -327,7 +326,7 @@ namespace MadVolley
 			float fDeltaTime = a_Time.m_fDeltaTime;
 			
 			bool bTimeStopped = CGame.GetTimeStopped();
-			CPower power = CGame.GetTimeStopper();
+			CHero power = CGame.GetTimeStopper();
 			// With a CHeroTime stopper the timer uses real delta time, so the wind still runs out
 			// while time is stopped.
 			if (power is CHeroTime)

@@ -35,167 +35,167 @@ namespace MadVolley
             //---------------
 
             // Player 0
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_UP, (int)PlayerIndex.One] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_UP, PlayerIndex.One);
+            m_aInputs[(int)EInputVolley.UP, (int)PlayerIndex.One] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_UP, PlayerIndex.One);
             // The second index is the player, taken from (int)PlayerIndex. One maps to column 0,
             // so each player block must use its own PlayerIndex both in the index and in the
             // CInput.
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_DOWN, (int)PlayerIndex.One] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_DOWN, PlayerIndex.One);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_LEFT, (int)PlayerIndex.One] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_LEFT, PlayerIndex.One);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_RIGHT, (int)PlayerIndex.One] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_RIGHT, PlayerIndex.One);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_ALT_UP, (int)PlayerIndex.One] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_W, PlayerIndex.One);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_ALT_DOWN, (int)PlayerIndex.One] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_S, PlayerIndex.One);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_ALT_LEFT, (int)PlayerIndex.One] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_A, PlayerIndex.One);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_ALT_RIGHT, (int)PlayerIndex.One] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_D, PlayerIndex.One);
+            m_aInputs[(int)EInputVolley.DOWN, (int)PlayerIndex.One] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_DOWN, PlayerIndex.One);
+            m_aInputs[(int)EInputVolley.LEFT, (int)PlayerIndex.One] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_LEFT, PlayerIndex.One);
+            m_aInputs[(int)EInputVolley.RIGHT, (int)PlayerIndex.One] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_RIGHT, PlayerIndex.One);
+            m_aInputs[(int)EInputVolley.PAD_UP, (int)PlayerIndex.One] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_W, PlayerIndex.One);
+            m_aInputs[(int)EInputVolley.PAD_DOWN, (int)PlayerIndex.One] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_S, PlayerIndex.One);
+            m_aInputs[(int)EInputVolley.PAD_LEFT, (int)PlayerIndex.One] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_A, PlayerIndex.One);
+            m_aInputs[(int)EInputVolley.PAD_RIGHT, (int)PlayerIndex.One] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_D, PlayerIndex.One);
             // VALIDATE and START are both bound to Enter, so one press satisfies both actions.
             // They are still two distinct CInput objects, each registered on its own.
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_VALIDATE, (int)PlayerIndex.One] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_ENTER, PlayerIndex.One);
+            m_aInputs[(int)EInputVolley.ACCEPT, (int)PlayerIndex.One] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_RETURN, PlayerIndex.One);
             // CANCEL and BACK share Escape in the same way as VALIDATE and START share Enter.
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_CANCEL, (int)PlayerIndex.One] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_ESCAPE, PlayerIndex.One);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_HOME, (int)PlayerIndex.One] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_P, PlayerIndex.One);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_START, (int)PlayerIndex.One] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_ENTER, PlayerIndex.One);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_BACK, (int)PlayerIndex.One] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_ESCAPE, PlayerIndex.One);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_ONE_PLAYER_SELECTED, (int)PlayerIndex.One] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_H, PlayerIndex.One);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_ALT_MODELVIEW, (int)PlayerIndex.One] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_L, PlayerIndex.One);
+            m_aInputs[(int)EInputVolley.BACK, (int)PlayerIndex.One] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_ESCAPE, PlayerIndex.One);
+            m_aInputs[(int)EInputVolley.PAUSE, (int)PlayerIndex.One] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_P, PlayerIndex.One);
+            m_aInputs[(int)EInputVolley.JUMP, (int)PlayerIndex.One] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_RETURN, PlayerIndex.One);
+            m_aInputs[(int)EInputVolley.POWER, (int)PlayerIndex.One] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_ESCAPE, PlayerIndex.One);
+            m_aInputs[(int)EInputVolley.CHANGE_TEAM, (int)PlayerIndex.One] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_H, PlayerIndex.One);
+            m_aInputs[(int)EInputVolley.INVITATION, (int)PlayerIndex.One] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_L, PlayerIndex.One);
 
             // Player 0
-            m_aCommands[(int)ECommandVolley.ECOMMANDVOLLEY_UP, (int)PlayerIndex.One] =
-                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_UP, PlayerIndex.One)),
-                               new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_W, PlayerIndex.One)));
+            m_aCommands[(int)ECommandVolley.UP, (int)PlayerIndex.One] =
+                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_UP, PlayerIndex.One)),
+                               new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_W, PlayerIndex.One)));
 
             // Each movement command is an OR of two pressed tests, so the arrow key and its letter
             // key both trigger it. The letter layout mirrors the ALT_ inputs: W up, S down, A
             // left, D right.
-            m_aCommands[(int)ECommandVolley.ECOMMANDVOLLEY_DOWN, (int)PlayerIndex.One] =
-                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_DOWN, PlayerIndex.One)),
-                               new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_S, PlayerIndex.One)));
+            m_aCommands[(int)ECommandVolley.DOWN, (int)PlayerIndex.One] =
+                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_DOWN, PlayerIndex.One)),
+                               new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_S, PlayerIndex.One)));
 
             // The CInput objects built here are new instances on the same keys as
             // EINPUTVOLLEY_LEFT and EINPUTVOLLEY_ALT_LEFT. Changing a key in m_aInputs does not
             // change this command.
-            m_aCommands[(int)ECommandVolley.ECOMMANDVOLLEY_LEFT, (int)PlayerIndex.One] =
-                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_LEFT, PlayerIndex.One)),
-                               new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_A, PlayerIndex.One)));
+            m_aCommands[(int)ECommandVolley.LEFT, (int)PlayerIndex.One] =
+                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_LEFT, PlayerIndex.One)),
+                               new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_A, PlayerIndex.One)));
 
             // Keep the key pair here in step with EINPUTVOLLEY_RIGHT and EINPUTVOLLEY_ALT_RIGHT if
             // either is rebound.
-            m_aCommands[(int)ECommandVolley.ECOMMANDVOLLEY_RIGHT, (int)PlayerIndex.One] =
-                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_RIGHT, PlayerIndex.One)),
-                               new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_D, PlayerIndex.One)));
+            m_aCommands[(int)ECommandVolley.RIGHT, (int)PlayerIndex.One] =
+                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_RIGHT, PlayerIndex.One)),
+                               new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_D, PlayerIndex.One)));
 
 
             // Player 1
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_UP, (int)PlayerIndex.Two] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_UP, PlayerIndex.Two);
+            m_aInputs[(int)EInputVolley.UP, (int)PlayerIndex.Two] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_UP, PlayerIndex.Two);
             // Player Two gets exactly the same keys as player One. Only the PlayerIndex passed to
             // CInput tells the players apart.
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_DOWN, (int)PlayerIndex.Two] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_DOWN, PlayerIndex.Two);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_LEFT, (int)PlayerIndex.Two] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_LEFT, PlayerIndex.Two);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_RIGHT, (int)PlayerIndex.Two] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_RIGHT, PlayerIndex.Two);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_ALT_UP, (int)PlayerIndex.Two] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_W, PlayerIndex.Two);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_ALT_DOWN, (int)PlayerIndex.Two] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_S, PlayerIndex.Two);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_ALT_LEFT, (int)PlayerIndex.Two] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_A, PlayerIndex.Two);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_ALT_RIGHT, (int)PlayerIndex.Two] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_D, PlayerIndex.Two);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_VALIDATE, (int)PlayerIndex.Two] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_ENTER, PlayerIndex.Two);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_CANCEL, (int)PlayerIndex.Two] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_ESCAPE, PlayerIndex.Two);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_HOME, (int)PlayerIndex.Two] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_P, PlayerIndex.Two);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_START, (int)PlayerIndex.Two] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_ENTER, PlayerIndex.Two);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_BACK, (int)PlayerIndex.Two] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_ESCAPE, PlayerIndex.Two);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_ONE_PLAYER_SELECTED, (int)PlayerIndex.Two] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_H, PlayerIndex.Two);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_ALT_MODELVIEW, (int)PlayerIndex.Two] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_L, PlayerIndex.Two);
+            m_aInputs[(int)EInputVolley.DOWN, (int)PlayerIndex.Two] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_DOWN, PlayerIndex.Two);
+            m_aInputs[(int)EInputVolley.LEFT, (int)PlayerIndex.Two] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_LEFT, PlayerIndex.Two);
+            m_aInputs[(int)EInputVolley.RIGHT, (int)PlayerIndex.Two] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_RIGHT, PlayerIndex.Two);
+            m_aInputs[(int)EInputVolley.PAD_UP, (int)PlayerIndex.Two] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_W, PlayerIndex.Two);
+            m_aInputs[(int)EInputVolley.PAD_DOWN, (int)PlayerIndex.Two] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_S, PlayerIndex.Two);
+            m_aInputs[(int)EInputVolley.PAD_LEFT, (int)PlayerIndex.Two] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_A, PlayerIndex.Two);
+            m_aInputs[(int)EInputVolley.PAD_RIGHT, (int)PlayerIndex.Two] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_D, PlayerIndex.Two);
+            m_aInputs[(int)EInputVolley.ACCEPT, (int)PlayerIndex.Two] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_RETURN, PlayerIndex.Two);
+            m_aInputs[(int)EInputVolley.BACK, (int)PlayerIndex.Two] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_ESCAPE, PlayerIndex.Two);
+            m_aInputs[(int)EInputVolley.PAUSE, (int)PlayerIndex.Two] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_P, PlayerIndex.Two);
+            m_aInputs[(int)EInputVolley.JUMP, (int)PlayerIndex.Two] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_RETURN, PlayerIndex.Two);
+            m_aInputs[(int)EInputVolley.POWER, (int)PlayerIndex.Two] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_ESCAPE, PlayerIndex.Two);
+            m_aInputs[(int)EInputVolley.CHANGE_TEAM, (int)PlayerIndex.Two] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_H, PlayerIndex.Two);
+            m_aInputs[(int)EInputVolley.INVITATION, (int)PlayerIndex.Two] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_L, PlayerIndex.Two);
             
             // Player 1
-            m_aCommands[(int)ECommandVolley.ECOMMANDVOLLEY_UP, (int)PlayerIndex.Two] =
-                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_UP, PlayerIndex.Two)),
-                               new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_W, PlayerIndex.Two)));
+            m_aCommands[(int)ECommandVolley.UP, (int)PlayerIndex.Two] =
+                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_UP, PlayerIndex.Two)),
+                               new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_W, PlayerIndex.Two)));
 
             // The command blocks repeat the player One layout per player. Any new movement command
             // has to be added in all four blocks.
-            m_aCommands[(int)ECommandVolley.ECOMMANDVOLLEY_DOWN, (int)PlayerIndex.Two] =
-                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_DOWN, PlayerIndex.Two)),
-                               new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_S, PlayerIndex.Two)));
+            m_aCommands[(int)ECommandVolley.DOWN, (int)PlayerIndex.Two] =
+                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_DOWN, PlayerIndex.Two)),
+                               new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_S, PlayerIndex.Two)));
 
-            m_aCommands[(int)ECommandVolley.ECOMMANDVOLLEY_LEFT, (int)PlayerIndex.Two] =
-                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_LEFT, PlayerIndex.Two)),
-                               new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_A, PlayerIndex.Two)));
+            m_aCommands[(int)ECommandVolley.LEFT, (int)PlayerIndex.Two] =
+                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_LEFT, PlayerIndex.Two)),
+                               new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_A, PlayerIndex.Two)));
 
-            m_aCommands[(int)ECommandVolley.ECOMMANDVOLLEY_RIGHT, (int)PlayerIndex.Two] =
-                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_RIGHT, PlayerIndex.Two)),
-                               new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_D, PlayerIndex.Two)));
+            m_aCommands[(int)ECommandVolley.RIGHT, (int)PlayerIndex.Two] =
+                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_RIGHT, PlayerIndex.Two)),
+                               new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_D, PlayerIndex.Two)));
 
             // Player 2
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_UP, (int)PlayerIndex.Three] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_UP, PlayerIndex.Three);
+            m_aInputs[(int)EInputVolley.UP, (int)PlayerIndex.Three] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_UP, PlayerIndex.Three);
             // Player Three: the same 15 actions and keys as the other players, in the same order
             // as the enum rows.
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_DOWN, (int)PlayerIndex.Three] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_DOWN, PlayerIndex.Three);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_LEFT, (int)PlayerIndex.Three] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_LEFT, PlayerIndex.Three);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_RIGHT, (int)PlayerIndex.Three] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_RIGHT, PlayerIndex.Three);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_ALT_UP, (int)PlayerIndex.Three] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_W, PlayerIndex.Three);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_ALT_DOWN, (int)PlayerIndex.Three] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_S, PlayerIndex.Three);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_ALT_LEFT, (int)PlayerIndex.Three] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_A, PlayerIndex.Three);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_ALT_RIGHT, (int)PlayerIndex.Three] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_D, PlayerIndex.Three);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_VALIDATE, (int)PlayerIndex.Three] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_ENTER, PlayerIndex.Three);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_CANCEL, (int)PlayerIndex.Three] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_ESCAPE, PlayerIndex.Three);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_HOME, (int)PlayerIndex.Three] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_P, PlayerIndex.Three);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_START, (int)PlayerIndex.Three] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_ENTER, PlayerIndex.Three);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_BACK, (int)PlayerIndex.Three] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_ESCAPE, PlayerIndex.Three);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_ONE_PLAYER_SELECTED, (int)PlayerIndex.Three] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_H, PlayerIndex.Three);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_ALT_MODELVIEW, (int)PlayerIndex.Three] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_L, PlayerIndex.Three);
+            m_aInputs[(int)EInputVolley.DOWN, (int)PlayerIndex.Three] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_DOWN, PlayerIndex.Three);
+            m_aInputs[(int)EInputVolley.LEFT, (int)PlayerIndex.Three] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_LEFT, PlayerIndex.Three);
+            m_aInputs[(int)EInputVolley.RIGHT, (int)PlayerIndex.Three] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_RIGHT, PlayerIndex.Three);
+            m_aInputs[(int)EInputVolley.PAD_UP, (int)PlayerIndex.Three] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_W, PlayerIndex.Three);
+            m_aInputs[(int)EInputVolley.PAD_DOWN, (int)PlayerIndex.Three] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_S, PlayerIndex.Three);
+            m_aInputs[(int)EInputVolley.PAD_LEFT, (int)PlayerIndex.Three] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_A, PlayerIndex.Three);
+            m_aInputs[(int)EInputVolley.PAD_RIGHT, (int)PlayerIndex.Three] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_D, PlayerIndex.Three);
+            m_aInputs[(int)EInputVolley.ACCEPT, (int)PlayerIndex.Three] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_RETURN, PlayerIndex.Three);
+            m_aInputs[(int)EInputVolley.BACK, (int)PlayerIndex.Three] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_ESCAPE, PlayerIndex.Three);
+            m_aInputs[(int)EInputVolley.PAUSE, (int)PlayerIndex.Three] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_P, PlayerIndex.Three);
+            m_aInputs[(int)EInputVolley.JUMP, (int)PlayerIndex.Three] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_RETURN, PlayerIndex.Three);
+            m_aInputs[(int)EInputVolley.POWER, (int)PlayerIndex.Three] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_ESCAPE, PlayerIndex.Three);
+            m_aInputs[(int)EInputVolley.CHANGE_TEAM, (int)PlayerIndex.Three] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_H, PlayerIndex.Three);
+            m_aInputs[(int)EInputVolley.INVITATION, (int)PlayerIndex.Three] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_L, PlayerIndex.Three);
             
             // Player 2
-            m_aCommands[(int)ECommandVolley.ECOMMANDVOLLEY_UP, (int)PlayerIndex.Three] =
-                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_UP, PlayerIndex.Three)),
-                               new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_W, PlayerIndex.Three)));
+            m_aCommands[(int)ECommandVolley.UP, (int)PlayerIndex.Three] =
+                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_UP, PlayerIndex.Three)),
+                               new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_W, PlayerIndex.Three)));
 
             // Player Three movement commands: the arrow key OR the letter key, with inputs built
             // separately from m_aInputs.
-            m_aCommands[(int)ECommandVolley.ECOMMANDVOLLEY_DOWN, (int)PlayerIndex.Three] =
-                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_DOWN, PlayerIndex.Three)),
-                               new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_S, PlayerIndex.Three)));
+            m_aCommands[(int)ECommandVolley.DOWN, (int)PlayerIndex.Three] =
+                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_DOWN, PlayerIndex.Three)),
+                               new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_S, PlayerIndex.Three)));
 
-            m_aCommands[(int)ECommandVolley.ECOMMANDVOLLEY_LEFT, (int)PlayerIndex.Three] =
-                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_LEFT, PlayerIndex.Three)),
-                               new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_A, PlayerIndex.Three)));
+            m_aCommands[(int)ECommandVolley.LEFT, (int)PlayerIndex.Three] =
+                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_LEFT, PlayerIndex.Three)),
+                               new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_A, PlayerIndex.Three)));
 
-            m_aCommands[(int)ECommandVolley.ECOMMANDVOLLEY_RIGHT, (int)PlayerIndex.Three] =
-                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_RIGHT, PlayerIndex.Three)),
-                               new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_D, PlayerIndex.Three)));
+            m_aCommands[(int)ECommandVolley.RIGHT, (int)PlayerIndex.Three] =
+                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_RIGHT, PlayerIndex.Three)),
+                               new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_D, PlayerIndex.Three)));
 
             // Player 3
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_UP, (int)PlayerIndex.Four] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_UP, PlayerIndex.Four);
+            m_aInputs[(int)EInputVolley.UP, (int)PlayerIndex.Four] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_UP, PlayerIndex.Four);
             // Player Four fills the last column (index 3). The 4 in the array sizes is tied to
             // PlayerIndex having four values.
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_DOWN, (int)PlayerIndex.Four] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_DOWN, PlayerIndex.Four);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_LEFT, (int)PlayerIndex.Four] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_LEFT, PlayerIndex.Four);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_RIGHT, (int)PlayerIndex.Four] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_RIGHT, PlayerIndex.Four);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_ALT_UP, (int)PlayerIndex.Four] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_W, PlayerIndex.Four);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_ALT_DOWN, (int)PlayerIndex.Four] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_S, PlayerIndex.Four);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_ALT_LEFT, (int)PlayerIndex.Four] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_A, PlayerIndex.Four);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_ALT_RIGHT, (int)PlayerIndex.Four] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_D, PlayerIndex.Four);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_VALIDATE, (int)PlayerIndex.Four] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_ENTER, PlayerIndex.Four);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_CANCEL, (int)PlayerIndex.Four] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_ESCAPE, PlayerIndex.Four);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_HOME, (int)PlayerIndex.Four] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_P, PlayerIndex.Four);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_START, (int)PlayerIndex.Four] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_ENTER, PlayerIndex.Four);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_BACK, (int)PlayerIndex.Four] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_ESCAPE, PlayerIndex.Four);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_ONE_PLAYER_SELECTED, (int)PlayerIndex.Four] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_H, PlayerIndex.Four);
-            m_aInputs[(int)EInputVolley.EINPUTVOLLEY_ALT_MODELVIEW, (int)PlayerIndex.Four] = new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_L, PlayerIndex.Four);
+            m_aInputs[(int)EInputVolley.DOWN, (int)PlayerIndex.Four] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_DOWN, PlayerIndex.Four);
+            m_aInputs[(int)EInputVolley.LEFT, (int)PlayerIndex.Four] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_LEFT, PlayerIndex.Four);
+            m_aInputs[(int)EInputVolley.RIGHT, (int)PlayerIndex.Four] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_RIGHT, PlayerIndex.Four);
+            m_aInputs[(int)EInputVolley.PAD_UP, (int)PlayerIndex.Four] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_W, PlayerIndex.Four);
+            m_aInputs[(int)EInputVolley.PAD_DOWN, (int)PlayerIndex.Four] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_S, PlayerIndex.Four);
+            m_aInputs[(int)EInputVolley.PAD_LEFT, (int)PlayerIndex.Four] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_A, PlayerIndex.Four);
+            m_aInputs[(int)EInputVolley.PAD_RIGHT, (int)PlayerIndex.Four] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_D, PlayerIndex.Four);
+            m_aInputs[(int)EInputVolley.ACCEPT, (int)PlayerIndex.Four] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_RETURN, PlayerIndex.Four);
+            m_aInputs[(int)EInputVolley.BACK, (int)PlayerIndex.Four] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_ESCAPE, PlayerIndex.Four);
+            m_aInputs[(int)EInputVolley.PAUSE, (int)PlayerIndex.Four] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_P, PlayerIndex.Four);
+            m_aInputs[(int)EInputVolley.JUMP, (int)PlayerIndex.Four] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_RETURN, PlayerIndex.Four);
+            m_aInputs[(int)EInputVolley.POWER, (int)PlayerIndex.Four] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_ESCAPE, PlayerIndex.Four);
+            m_aInputs[(int)EInputVolley.CHANGE_TEAM, (int)PlayerIndex.Four] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_H, PlayerIndex.Four);
+            m_aInputs[(int)EInputVolley.INVITATION, (int)PlayerIndex.Four] = new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_L, PlayerIndex.Four);
             
             // Player 3
-            m_aCommands[(int)ECommandVolley.ECOMMANDVOLLEY_UP, (int)PlayerIndex.Four] =
-                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_UP, PlayerIndex.Four)),
-                               new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_W, PlayerIndex.Four)));
+            m_aCommands[(int)ECommandVolley.UP, (int)PlayerIndex.Four] =
+                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_UP, PlayerIndex.Four)),
+                               new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_W, PlayerIndex.Four)));
 
             // Player Four movement commands complete the 4 × 4 grid that RegisterCommand walks
             // below.
-            m_aCommands[(int)ECommandVolley.ECOMMANDVOLLEY_DOWN, (int)PlayerIndex.Four] =
-                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_DOWN, PlayerIndex.Four)),
-                               new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_S, PlayerIndex.Four)));
+            m_aCommands[(int)ECommandVolley.DOWN, (int)PlayerIndex.Four] =
+                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_DOWN, PlayerIndex.Four)),
+                               new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_S, PlayerIndex.Four)));
 
-            m_aCommands[(int)ECommandVolley.ECOMMANDVOLLEY_LEFT, (int)PlayerIndex.Four] =
-                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_LEFT, PlayerIndex.Four)),
-                               new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_A, PlayerIndex.Four)));
+            m_aCommands[(int)ECommandVolley.LEFT, (int)PlayerIndex.Four] =
+                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_LEFT, PlayerIndex.Four)),
+                               new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_A, PlayerIndex.Four)));
 
-            m_aCommands[(int)ECommandVolley.ECOMMANDVOLLEY_RIGHT, (int)PlayerIndex.Four] =
-                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_RIGHT, PlayerIndex.Four)),
-                               new CCommandPressed(new CInput(EHardwareType.EHARDWARETYPE_KEYBOARD, EInputId.EINPUTID_KEYBOARD_D, PlayerIndex.Four)));
+            m_aCommands[(int)ECommandVolley.RIGHT, (int)PlayerIndex.Four] =
+                new CCommandOR(new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_RIGHT, PlayerIndex.Four)),
+                               new CCommandPressed(new CInput(EHardwareType.KEYBOARD, EInputId.KEYBOARD_D, PlayerIndex.Four)));
 
             //---------------------
             // Register Controller

@@ -33,7 +33,7 @@ namespace MadVolley
 		}
 
 		//! French vs. English
-		private static string[,] s_aastrLocText = new string[(int)ELocText.NONE, 2]
+		private static string[,] s_aastrLocText = new string[(int)ELocText.Number, 2]
 		{
 			{"Sets", "Sets"},
 			{"Points", "Points"},
@@ -203,9 +203,11 @@ namespace MadVolley
 		};
 
 		//! French vs. English
-		private static string[,] s_aastrLocTexture = new string[1, 2]
+		private static string[,] s_aastrLocTexture = new string[(int)ELocTexure.Number, 2]
 		{
 			{"howtoplay_fr", "howtoplay_en"},
+			{"quit1_fr", "quit1_en"},
+			{"quit2_fr", "quit2_en"},
 		};
 	}
 }

@@ -113,7 +113,7 @@ namespace MadVolley
                     m_aButton[i].SetColor(Color.Black);
                     m_aButton[i].SetVisible(true);
 
-                    m_aButton[i].SetState(EButtonState.BUTTON_NORMAL);
+                    m_aButton[i].SetState(EButtonState.BUTTON_STATE_NORMAL);
 
                     string szText = "";
 
@@ -140,7 +140,7 @@ namespace MadVolley
                 }
                 // Restart starts highlighted, matching the first enum entry.
                 m_eButton = EGameOverButtonIndex.RESTART;
-                m_aButton[(int)m_eButton].SetState(EButtonState.BUTTON_OVER);
+                m_aButton[(int)m_eButton].SetState(EButtonState.BUTTON_STATE_OVER);
             }
             else
             {
@@ -188,26 +188,26 @@ namespace MadVolley
                                 if (m_eButton == EGameOverButtonIndex.RESTART)
                                 {
                                     CMenuSoundManager.GetInstance().PlayMusic();
-                                    // Restarting a quick match goes through its init state rather
-                                    // than straight back to a match.
-                                    return CMenuStateMachine.m_aStates[(int)CMenuStateMachine.EMenuStateEnum.MENU_INIT_GAME_QUICK];
+                                    // Restarting a quick match goes through the VS screen, which
+                                    // makes the new match, rather than straight back to a match.
+                                    return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_VERSUS];
                                 }
                                 else
                                 {
                                     CMenuSoundManager.GetInstance().PlayMusic();
-                                    return CMenuStateMachine.m_aStates[(int)CMenuStateMachine.EMenuStateEnum.MENU_HOME];
+                                    return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_START];
                                 }
                             }
                         case EGameModeIndex.GAME_MODE_CLASSIC:
                             {
                                 if (m_eButton == EGameOverButtonIndex.RESTART)
                                 {
-                                    return CMenuStateMachine.m_aStates[(int)CMenuStateMachine.EMenuStateEnum.MENU_CLASSIC];
+                                    return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_VERSUS];
                                 }
                                 else
                                 {
                                     CMenuSoundManager.GetInstance().PlayMusic();
-                                    return CMenuStateMachine.m_aStates[(int)CMenuStateMachine.EMenuStateEnum.MENU_HOME];
+                                    return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_START];
                                 }
                             }
                         case EGameModeIndex.GAME_MODE_STORY:
@@ -217,13 +217,13 @@ namespace MadVolley
                                 bool bWinner = ((CNormalMode)CGame.m_CurrentGameMode).GetNbSets(Team.Team_Left) >= CGame.m_GameMgr.GetGameConfig().GetSetNb();
 
                                 // Only a win after the last story match leads to the win screen; a
-                                // win before that goes on to the next match through the classic
-                                // menu state.
+                                // win before that goes on to the next match through the VS
+                                // screen.
                                 if (CGame.m_GameMgr.GetStoryManager().IsStoryEnded())
                                 {
                                     if (bWinner)
                                     {
-                                        return CMenuStateMachine.m_aStates[(int)CMenuStateMachine.EMenuStateEnum.MENU_STORY_WIN];
+                                        return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_STORY_ENDED];
                                     }
                                 }
 
@@ -231,19 +231,19 @@ namespace MadVolley
                                 // always moves on.
                                 if (bWinner)
                                 {
-                                    return CMenuStateMachine.m_aStates[(int)CMenuStateMachine.EMenuStateEnum.MENU_CLASSIC];
+                                    return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_VERSUS];
                                 }
                                 else if (m_eButton == EGameOverButtonIndex.RESTART)
                                 {
                                     // A loss with restart chosen re-arms the story retry before
                                     // starting the match again.
                                     CGame.m_GameMgr.GetStoryManager().InitializeRetry();
-                                    return CMenuStateMachine.m_aStates[(int)CMenuStateMachine.EMenuStateEnum.MENU_CLASSIC];
+                                    return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_VERSUS];
                                 }
                                 else
                                 {
                                     CMenuSoundManager.GetInstance().PlayMusic();
-                                    return CMenuStateMachine.m_aStates[(int)CMenuStateMachine.EMenuStateEnum.MENU_HOME];
+                                    return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_START];
                                 }
                             }
                         case (EGameModeIndex.GAME_MODE_TOURNAMENT):
@@ -285,11 +285,11 @@ namespace MadVolley
 
                                 if (CGame.m_GameMgr.GetTournamentManager().IsTournamentEnded())
                                 {
-                                    return CMenuStateMachine.m_aStates[(int)CMenuStateMachine.EMenuStateEnum.MENU_TOURNAMENT_WIN];
+                                    return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_TOURNAMENT_ENDED];
                                 }
                                 else
                                 {
-                                    return CMenuStateMachine.m_aStates[(int)CMenuStateMachine.EMenuStateEnum.MENU_GAME_OVER_CONTINUE];
+                                    return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_TOURNAMENT_TREE];
                                 }
                             }
                         default:
@@ -303,7 +303,7 @@ namespace MadVolley
                     {
                         CMenuSoundManager.GetInstance().Play(EMenuSound.MENU_SOUND_BACK);
                         CMenuSoundManager.GetInstance().PlayMusic();
-                        return CMenuStateMachine.m_aStates[(int)CMenuStateMachine.EMenuStateEnum.MENU_HOME];
+                        return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_START];
                     }
                 }
             }
@@ -315,12 +315,12 @@ namespace MadVolley
 
         public void ManageDeselection()
         {
-            m_aButton[(int)m_eButton].SetState(EButtonState.BUTTON_NORMAL);
+            m_aButton[(int)m_eButton].SetState(EButtonState.BUTTON_STATE_NORMAL);
         }
 
         public void ManageSelection()
         {
-            m_aButton[(int)m_eButton].SetState(EButtonState.BUTTON_OVER);
+            m_aButton[(int)m_eButton].SetState(EButtonState.BUTTON_STATE_OVER);
         }
 
         public bool UpdateSelection()

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using SoulEngine.Core;
-using SoulEngine.Debug;
 using SoulEngine.Game;
 using SoulEngine.Graphic;
 using SoulEngine.Services;
@@ -76,7 +75,7 @@ namespace MadVolley
             m_ButtonOptions.SetColor(Color.Black);
             m_ButtonOptions.SetVisible(true);
             m_ButtonOptions.SetText(CLocalization.GetLocText(ELocText.PauseOptions));
-            m_ButtonOptions.SetState(EButtonState.NORMAL);
+            m_ButtonOptions.SetState(EButtonState.BUTTON_STATE_NORMAL);
             m_Panel.AddObject(m_ButtonOptions);
 
 			buttonPos -= new Vector2(0.0f, 0.3f);
@@ -88,7 +87,7 @@ namespace MadVolley
             m_ButtonTuto.SetColor(Color.Black);
             m_ButtonTuto.SetVisible(true);
             m_ButtonTuto.SetText(CLocalization.GetLocText(ELocText.PauseTuto));
-            m_ButtonTuto.SetState(EButtonState.NORMAL);
+            m_ButtonTuto.SetState(EButtonState.BUTTON_STATE_NORMAL);
             m_Panel.AddObject(m_ButtonTuto);
 
 			buttonPos -= new Vector2(0.0f, 0.3f);
@@ -100,7 +99,7 @@ namespace MadVolley
             m_ButtonCredits.SetColor(Color.Black);
             m_ButtonCredits.SetVisible(true);
             m_ButtonCredits.SetText(CLocalization.GetLocText(ELocText.StartCredits));
-            m_ButtonCredits.SetState(EButtonState.NORMAL);
+            m_ButtonCredits.SetState(EButtonState.BUTTON_STATE_NORMAL);
             m_Panel.AddObject(m_ButtonCredits);
 
 			buttonPos -= new Vector2(0.0f, 0.3f);
@@ -112,7 +111,7 @@ namespace MadVolley
             m_ButtonQuit.SetColor(Color.Black);
             m_ButtonQuit.SetVisible(true);
             m_ButtonQuit.SetText(CLocalization.GetLocText(ELocText.StartQuitToDashboard));
-            m_ButtonQuit.SetState(EButtonState.NORMAL);
+            m_ButtonQuit.SetState(EButtonState.BUTTON_STATE_NORMAL);
             m_Panel.AddObject(m_ButtonQuit);
 
             CGame.m_GraphicManager.SetColorClear(Color.Black);
@@ -132,16 +131,16 @@ namespace MadVolley
             switch (m_eCurrentSelection)
             {
                 case ESelectionIndex.SELECTION_OPTIONS:
-                    m_ButtonOptions.SetState(EButtonState.NORMAL);
+                    m_ButtonOptions.SetState(EButtonState.BUTTON_STATE_NORMAL);
                     break;
                 case ESelectionIndex.SELECTION_TUTO:
-                    m_ButtonTuto.SetState(EButtonState.NORMAL);
+                    m_ButtonTuto.SetState(EButtonState.BUTTON_STATE_NORMAL);
                     break;
                 case ESelectionIndex.SELECTION_CREDITS:
-                    m_ButtonCredits.SetState(EButtonState.NORMAL);
+                    m_ButtonCredits.SetState(EButtonState.BUTTON_STATE_NORMAL);
                     break;
                 case ESelectionIndex.SELECTION_QUIT:
-                    m_ButtonQuit.SetState(EButtonState.NORMAL);
+                    m_ButtonQuit.SetState(EButtonState.BUTTON_STATE_NORMAL);
                     break;
                 default:
                     break;
@@ -173,16 +172,16 @@ namespace MadVolley
             switch (m_eCurrentSelection)
             {
                 case ESelectionIndex.SELECTION_OPTIONS:
-                    m_ButtonOptions.SetState(EButtonState.SELECTED);
+                    m_ButtonOptions.SetState(EButtonState.BUTTON_STATE_OVER);
                     break;
                 case ESelectionIndex.SELECTION_TUTO:
-                    m_ButtonTuto.SetState(EButtonState.SELECTED);
+                    m_ButtonTuto.SetState(EButtonState.BUTTON_STATE_OVER);
                     break;
                 case ESelectionIndex.SELECTION_CREDITS:
-                    m_ButtonCredits.SetState(EButtonState.SELECTED);
+                    m_ButtonCredits.SetState(EButtonState.BUTTON_STATE_OVER);
                     break;
                 case ESelectionIndex.SELECTION_QUIT:
-                    m_ButtonQuit.SetState(EButtonState.SELECTED);
+                    m_ButtonQuit.SetState(EButtonState.BUTTON_STATE_OVER);
                     break;
                 default:
                     break;
@@ -192,7 +191,7 @@ namespace MadVolley
             if (inputMgr.GetInput(EInputVolley.BACK, CProfileManager.GetPlayerIndex(0)).IsPressed())
             {
                 CMenuSoundManager.GetInstance().Play(EMenuSound.MENU_SOUND_BACK);
-                return CMenuStateMachine.m_aStates[(int)EStateMenuType.MENU_STATE_START];
+                return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_START];
             }
 
             // Validate selection
@@ -204,15 +203,15 @@ namespace MadVolley
                     case ESelectionIndex.SELECTION_OPTIONS:
                         // Options and tutorial are told to return here; credits gets no return
                         // state and is not told where to go back to.
-                        CMenuStateOptions optionMenu = (CMenuStateOptions)CMenuStateMachine.m_aStates[(int)EStateMenuType.MENU_STATE_OPTIONS];
+                        CMenuStateOptions optionMenu = (CMenuStateOptions)CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_OPTIONS];
                         optionMenu.SetStatePrecedent(this);
                         return optionMenu;
                     case ESelectionIndex.SELECTION_TUTO:
-                        CMenuStateTuto tutoMenu = (CMenuStateTuto)CMenuStateMachine.m_aStates[(int)EStateMenuType.MENU_STATE_TUTO];
+                        CMenuStateTuto tutoMenu = (CMenuStateTuto)CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_TUTO];
                         tutoMenu.SetStatePrecedent(this);
                         return tutoMenu;
                     case ESelectionIndex.SELECTION_CREDITS:
-                        return CMenuStateMachine.m_aStates[(int)EStateMenuType.MENU_STATE_CREDITS];
+                        return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_CREDITS];
                     case ESelectionIndex.SELECTION_QUIT:
                         // Asks the game to exit; returning this keeps the state machine on this
                         // menu for the current frame.

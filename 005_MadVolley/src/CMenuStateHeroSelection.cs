@@ -76,7 +76,7 @@ namespace MadVolley
 
             Vector2 v2Position = new Vector2(-0.6f, 0.0f);
             Vector2 v2Size = new Vector2(0.4f, 0.4f * CGame.GetScreenRatio());
-            uint ui32NbPlayer = (uint)EHero.HERO_MAX;
+            uint ui32NbPlayer = (uint)EHero.NUMBER_OF_HERO;
 
             // When networking, the slot count is reset to zero. Update then adds players one per
             // frame as the network manager reports them.
@@ -332,7 +332,7 @@ namespace MadVolley
             /*init animations*/
             float fAnimationSpeed = 1.0f;
 
-            for (int i = 0; i < (int)EHero.HERO_MAX; ++i)
+            for (int i = 0; i < (int)EHero.NUMBER_OF_HERO; ++i)
             {
                 m_aHeroAnimation[i] = new CTextureAnimation();
                 for (int j = 0; j < 4; ++j)
@@ -616,9 +616,9 @@ namespace MadVolley
 
                         if (C.GetCommand(ECommandVolley.RIGHT, ePlayerIndex).IsActivated())
                         {
-                            uint ui32Add = (uint)EHero.HERO_MAX / 2;
+                            uint ui32Add = (uint)EHero.NUMBER_OF_HERO / 2;
                             // Moves right within the current row of four and wraps inside that
-                            // row: with HERO_MAX = 8, index 3 goes to (4 % 4) + 0 = 0 and index 7
+                            // row: with NUMBER_OF_HERO = 8, index 3 goes to (4 % 4) + 0 = 0 and index 7
                             // goes to (8 % 4) + 4 = 4. The row base (index / 4 * 4) is added back
                             // after the modulo so the cursor never jumps rows.
                             CGame.m_aeHeroIndex[iHero] = (EHero)(((uint)CGame.m_aeHeroIndex[iHero] + 1) % ui32Add + ((uint)CGame.m_aeHeroIndex[iHero] / ui32Add * ui32Add));
@@ -641,7 +641,7 @@ namespace MadVolley
                             }
                             else
                             {
-                                uint ui32Add = (uint)EHero.HERO_MAX / 2;
+                                uint ui32Add = (uint)EHero.NUMBER_OF_HERO / 2;
                                 // For the remaining indices, index - 1 stays in the same row, so
                                 // the modulo and row base leave it there: 6 becomes (5 % 4) + 4 =
                                 // 5.
@@ -655,18 +655,18 @@ namespace MadVolley
                             // heroes, 2 becomes 6 and 6 becomes (10 % 8) = 2. DOWN below does the
                             // same swap with an explicit branch, so UP and DOWN have the same
                             // effect on a two-row grid.
-                            CGame.m_aeHeroIndex[iHero] = (EHero)(((uint)CGame.m_aeHeroIndex[iHero] + ((uint)EHero.HERO_MAX / 2)) % (uint)EHero.HERO_MAX);
+                            CGame.m_aeHeroIndex[iHero] = (EHero)(((uint)CGame.m_aeHeroIndex[iHero] + ((uint)EHero.NUMBER_OF_HERO / 2)) % (uint)EHero.NUMBER_OF_HERO);
                             CMenuSoundManager.GetInstance().Play(EMenuSound.MENU_SOUND_CHANGE);
                         }
                         else if (C.GetCommand(ECommandVolley.DOWN, ePlayerIndex).IsActivated())
                         {
-                            if ((uint)CGame.m_aeHeroIndex[iHero] < (int)EHero.HERO_MAX / 2)
+                            if ((uint)CGame.m_aeHeroIndex[iHero] < (int)EHero.NUMBER_OF_HERO / 2)
                             {
-                                CGame.m_aeHeroIndex[iHero] += (int)EHero.HERO_MAX / 2;
+                                CGame.m_aeHeroIndex[iHero] += (int)EHero.NUMBER_OF_HERO / 2;
                             }
                             else
                             {
-                                CGame.m_aeHeroIndex[iHero] -= (int)EHero.HERO_MAX / 2;
+                                CGame.m_aeHeroIndex[iHero] -= (int)EHero.NUMBER_OF_HERO / 2;
                             }
                             CMenuSoundManager.GetInstance().Play(EMenuSound.MENU_SOUND_CHANGE);
                         }
@@ -722,7 +722,7 @@ namespace MadVolley
 
                             // Both swapped slots have every hero quad re-mirrored, not just the
                             // visible one, so later browsing shows the right facing.
-                            for (int j = 0; j < (int)EHero.HERO_MAX; ++j)
+                            for (int j = 0; j < (int)EHero.NUMBER_OF_HERO; ++j)
                             {
                                 if (CGame.m_aeTeam[ui32] == Team.Team_Right)
                                 {
@@ -744,7 +744,7 @@ namespace MadVolley
                             }
                         }
 
-                        uint uiNumberOfHeroes = (uint)EHero.HERO_MAX;
+                        uint uiNumberOfHeroes = (uint)EHero.NUMBER_OF_HERO;
                         // The outer hero loop repeats the same per-player work for each hero; only
                         // the m_aQuadHero line depends on ui.
                         for (uint ui = 0; ui < uiNumberOfHeroes; ++ui)
@@ -889,16 +889,16 @@ namespace MadVolley
                         {
                             if (CGame.IsServer())
                             {
-                                return CMenuStateMachine.m_aStates[(int)CMenuStateMachine.EMenuStates.ConnectionMenu];
+                                return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_ONLINE_GAME];
                             }
                             else
                             {
-                                return CMenuStateMachine.m_aStates[(int)CMenuStateMachine.EMenuStates.StoryMemory];
+                                return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_LOCAL_GAME];
                             }
                         }
                         else
                         {
-                            return CMenuStateMachine.m_aStates[(int)CMenuStateMachine.EMenuStates.OptionsGameMode];
+                            return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_PARAMS];
                         }
                     }
                 }
@@ -942,20 +942,20 @@ namespace MadVolley
                 {
                     if (CGame.m_GameMgr.GetTournamentManager().IsModeSimple())
                     {
-                        return CMenuStateMachine.m_aStates[(int)CMenuStateMachine.EMenuStates.TournamentSimpleMenu];
+                        return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_TOURNAMENT_PARAMS];
                     }
                     else
                     {
-                        return CMenuStateMachine.m_aStates[(int)CMenuStateMachine.EMenuStates.TournamentBracketMenu];
+                        return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_TOURNAMENT_TEAM];
                     }
                 }
                 else
                 {
-                    return CMenuStateMachine.m_aStates[(int)CMenuStateMachine.EMenuStates.StageSelection];
+                    return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_VERSUS];
                 }
             }
 
-            if (CProfileManager.IsPadConnected(EIndexController.ONE) == false
+            if (CProfileManager.IsPadConnected(0) == false
                 || CGame.m_GameMgr.GetGameConfig().GetGameModeIndex() == EGameModeIndex.GAME_MODE_TOURNAMENT)
             {
                 m_LabelChangeTeam.SetVisible(false);
@@ -1079,7 +1079,7 @@ namespace MadVolley
 
             m_Panel.Unload();
 
-            int iMaxHero = (int)EHero.HERO_MAX;
+            int iMaxHero = (int)EHero.NUMBER_OF_HERO;
             int iMaxPlayer = 4;
 
             for (int j = 0; j < iMaxPlayer; ++j)
@@ -1163,7 +1163,7 @@ namespace MadVolley
             bool bTrialMode;
             bTrialMode = CGame.GetIsTrialMode();
 
-            int iHeroMax = (int)EHero.HERO_MAX;
+            int iHeroMax = (int)EHero.NUMBER_OF_HERO;
 
             for (int i = 0; i < iHeroMax; ++i)
             {

@@ -1,11 +1,7 @@
 using SoulEngine.Core;
 using SoulEngine.Services;
 using SoulEngine.Game;
-using SoulEngine.Maths;
 using SoulEngine.Graphic;
-using SoulEngine.Sound;
-using SoulEngine.Controller;
-using SoulEngine.Resource;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;

@@ -10,7 +10,6 @@ using SoulEngine.Core;
 using SoulEngine.Game;
 using SoulEngine.Graphic;
 using SoulEngine.Tools;
-using SoulEngine.Localization;
 
 
 namespace MadVolley
@@ -44,7 +43,7 @@ namespace MadVolley
 
             LoadMenu();
             m_eLocalGameIndex = ELocalGameIndex.LOCAL_GAME_QUICK;
-            m_aButtonLocalGames[(int)m_eLocalGameIndex].SetState(EButtonState.FOCUS);
+            m_aButtonLocalGames[(int)m_eLocalGameIndex].SetState(EButtonState.BUTTON_STATE_OVER);
             CMenuStateMachine.DisplayAcceptAndBack();
         }
 
@@ -60,13 +59,13 @@ namespace MadVolley
 
             CInputManager inputMgr = CGame.m_InputManager;
 
-            if (inputMgr.GetInput(EInputVolley.BACK, CProfileManager.GetPlayerIndex()).IsPressed())
+            if (inputMgr.GetInput(EInputVolley.BACK, CProfileManager.GetPlayerIndex(0)).IsPressed())
             {
                 CMenuSoundManager.GetInstance().Play(EMenuSound.MENU_SOUND_BACK);
-                return CMenuStateMachine.m_aStates[(int)EMenuStateIndex.MENU_MAIN];
+                return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_START];
             }
 
-            if (inputMgr.GetInput(EInputVolley.ACCEPT, CProfileManager.GetPlayerIndex()).IsPressed())
+            if (inputMgr.GetInput(EInputVolley.ACCEPT, CProfileManager.GetPlayerIndex(0)).IsPressed())
             {
                 // A locked entry can still be focused; accepting it only plays the error sound.
                 if (!m_aButtonLocalGames[(int)m_eLocalGameIndex].GetDisabled())
@@ -77,11 +76,11 @@ namespace MadVolley
                         case ELocalGameIndex.LOCAL_GAME_QUICK:
                             CProfileManager.UpdatePresenceMode(PresenceMode.ArcadeMode);
                             CGame.m_GameMgr.GetGameConfig().SetGameModeIndex(EGameModeIndex.GAME_MODE_QUICK);
-                            return CMenuStateMachine.m_aStates[(int)EMenuStateIndex.MENU_GAME];
+                            return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_PARAMS];
                         case ELocalGameIndex.LOCAL_GAME_CLASSIC:
                             CProfileManager.UpdatePresenceMode(PresenceMode.ArcadeMode);
                             CGame.m_GameMgr.GetGameConfig().SetGameModeIndex(EGameModeIndex.GAME_MODE_CLASSIC);
-                            return CMenuStateMachine.m_aStates[(int)EMenuStateIndex.MENU_GAME];
+                            return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_PARAMS];
                         case ELocalGameIndex.LOCAL_GAME_STORY:
                             CProfileManager.UpdatePresenceMode(PresenceMode.StoryMode);
                             CGame.m_GameMgr.GetGameConfig().SetGameModeIndex(EGameModeIndex.GAME_MODE_STORY);
@@ -89,7 +88,7 @@ namespace MadVolley
 
                             // Story needs exactly one player, unlike the other local modes.
                             CGame.m_ui32NbPlayers = 1; // This is the only mode with 1 player in local
-                            return CMenuStateMachine.m_aStates[(int)EMenuStateIndex.MENU_STORY];
+                            return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_HERO_SELECTION];
                         case ELocalGameIndex.LOCAL_GAME_TOURNAMENT:
                             CProfileManager.UpdatePresenceMode(PresenceMode.SurvivalMode);
                             CGame.m_GameMgr.GetGameConfig().SetGameModeIndex(EGameModeIndex.GAME_MODE_TOURNAMENT);
@@ -106,7 +105,7 @@ namespace MadVolley
                                 CGame.m_ai32TournamentTeam[i] = -1;
                             }
 
-                            return CMenuStateMachine.m_aStates[(int)EMenuStateIndex.MENU_LOCAL_GAME_PLAYER_REG_SCREEN];
+                            return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_TOURNAMENT_PARAMS];
                     }
                 }
                 else
@@ -127,23 +126,23 @@ namespace MadVolley
         }
         public void ManageDeselection()
         {
-            m_aButtonLocalGames[(int)m_eLocalGameIndex].SetState(EButtonState.NORMAL);
+            m_aButtonLocalGames[(int)m_eLocalGameIndex].SetState(EButtonState.BUTTON_STATE_NORMAL);
         }
         public void ManageSelection()
         {
-            m_aButtonLocalGames[(int)m_eLocalGameIndex].SetState(EButtonState.FOCUS);
+            m_aButtonLocalGames[(int)m_eLocalGameIndex].SetState(EButtonState.BUTTON_STATE_OVER);
         }
         public bool UpdateSelection()
         {
 
             CInputManager inputMgr = CGame.m_InputManager;
-            if (inputMgr.GetCommand(ECommandVolley.DOWN, CProfileManager.GetPlayerIndex()).IsActivated())
+            if (inputMgr.GetCommand(ECommandVolley.DOWN, CProfileManager.GetPlayerIndex(0)).IsActivated())
             {
                 // Moving down past the last entry wraps to the first.
                 m_eLocalGameIndex = (ELocalGameIndex)(((int)m_eLocalGameIndex + 1) % (int)ELocalGameIndex.LOCAL_GAME_NUMBER);
                 CMenuSoundManager.GetInstance().Play(EMenuSound.MENU_SOUND_CHANGE);
             }
-            else if (inputMgr.GetCommand(ECommandVolley.UP, CProfileManager.GetPlayerIndex()).IsActivated())
+            else if (inputMgr.GetCommand(ECommandVolley.UP, CProfileManager.GetPlayerIndex(0)).IsActivated())
             {
                 // Moving up from the first entry wraps to tournament, which must stay the last
                 // entry before LOCAL_GAME_NUMBER.
@@ -175,7 +174,7 @@ namespace MadVolley
             m_LabelTitle.SetPosition(new Vector2(0.0f, 0.8f));
             m_LabelTitle.SetSize(new Vector2(0.2f, 0.2f));
             m_LabelTitle.SetText(CLocalization.GetLocText(ELocText.TitleLocalGame));
-            m_LabelTitle.SetFontIndex((int)EFont.FONT_EURO_BOLD);
+            m_LabelTitle.SetFontIndex((int)Font.Title);
             m_LabelTitle.SetVisible(true);
             m_PanelLocalGame.AddObject(m_LabelTitle);
 
@@ -191,7 +190,7 @@ namespace MadVolley
                 m_aButtonLocalGames[i].SetSize(new Vector2(0.8f, 0.15f));
                 m_aButtonLocalGames[i].SetColor(Color.Black);
                 m_aButtonLocalGames[i].SetVisible(true);
-                m_aButtonLocalGames[i].SetState(EButtonState.NORMAL);
+                m_aButtonLocalGames[i].SetState(EButtonState.BUTTON_STATE_NORMAL);
                 // Entries after classic, namely story and tournament, are locked in trial mode.
                 // The same rule is set again in UpdateTrialMode each frame.
                 m_aButtonLocalGames[i].SetDisabled(i > (int)ELocalGameIndex.LOCAL_GAME_CLASSIC && CGame.GetIsTrialMode());

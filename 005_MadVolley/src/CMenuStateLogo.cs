@@ -46,7 +46,7 @@ namespace MadVolley
             m_TextPresent.SetText(CLocalization.GetLocText(ELocText.Presents));
             m_TextPresent.SetVisible(false);
             m_TextPresent.SetFontIndex(0);
-            m_TextPresent.SetAlign(CText2D.ETextAlign.AlignCenter);
+            m_TextPresent.SetAlign(CText2D.ETextAlign.Center);
             CGame.m_Text2DManager.RegisterText2D(m_TextPresent);
 
             CGame.m_GraphicManager.SetColorClear(Color.Black);

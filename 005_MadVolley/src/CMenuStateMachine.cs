@@ -9,9 +9,7 @@ using Microsoft.Xna.Framework.Media;
 using SoulEngine;
 using SoulEngine.Core;
 using SoulEngine.Game;
-using SoulEngine.Geometry;
 using SoulEngine.Graphic;
-using SoulEngine.Physic;
 
 namespace MadVolley
 {
@@ -42,7 +40,7 @@ namespace MadVolley
         public static CText2D m_TextRestart = null;
         public static CText2D m_TextQuit = null;
         
-        public static CMenuState[] m_aStates = new CMenuState[CConstant.MAX_MENU_STATE];
+        public static CMenuState[] m_aStates = new CMenuState[(int)EMenuIndex.NUMBER_OF_MENU];
 
         protected Song m_Song = null;
         
@@ -54,7 +52,7 @@ namespace MadVolley
         protected static CText2D m_Text2DPlayerNumber = null;
         
         protected static float m_fPadDisconnectedTimer = 0f;
-        protected static int m_eButtonDisplayed = CConstant.MENU_BUTTON_DISPLAYED_NONE;
+        protected static int m_eButtonDisplayed = (int)EButtonDisplayed.None;
         public static CText2D m_TextPadDisconnected = null;
         
         /// <summary>
@@ -65,31 +63,31 @@ namespace MadVolley
         {            
             CInputManager p_InputManager = CGame.m_InputManager;
             
-            m_aStates[CConstant.MENU_STATE_LOGO] = new CMenuStateLogo();
-            m_aStates[CConstant.MENU_STATE_START] = new CMenuStateStart();
-            m_aStates[CConstant.MENU_STATE_OPTIONS] = new CMenuStateOptions();
-            m_aStates[CConstant.MENU_STATE_CREDITS] = new CMenuStateCredits();
-            m_aStates[CConstant.MENU_STATE_PARAMS] = new CMenuStateParams();
-            m_aStates[CConstant.MENU_STATE_HERO_SELECTION] = new CMenuStateHeroSelection();
-            m_aStates[CConstant.MENU_STATE_GAME] = new CMenuStateGame();
-            m_aStates[CConstant.MENU_STATE_PAUSE] = new CMenuStatePause();
-            m_aStates[CConstant.MENU_STATE_GAME_OVER] = new CMenuStateGameOver();
-            m_aStates[CConstant.MENU_STATE_STORY_ENDED] = new CMenuStateStoryEnded();
-            m_aStates[CConstant.MENU_STATE_TOURNAMENT_TREE] = new CMenuStateTournamentTree();
-            m_aStates[CConstant.MENU_STATE_TOURNAMENT_ENDED] = new CMenuStateTournamentEnded();
-            m_aStates[CConstant.MENU_STATE_XBOX_LIVE] = new CMenuStateXBoxLive();
-            m_aStates[CConstant.MENU_STATE_STATS] = new CMenuStateStats();
-            m_aStates[CConstant.MENU_STATE_VS] = new CMenuStateVS();
-            m_aStates[CConstant.MENU_STATE_MINI_GAMES] = new CMenuStateMiniGames();
-            m_aStates[CConstant.MENU_STATE_MINI_GAMES_LOADING] = new CMenuStateMiniGamesLoading();
-            m_aStates[CConstant.MENU_STATE_MINI_GAMES_SCORE] = new CMenuStateMiniGameScore();
-            m_aStates[CConstant.MENU_STATE_LOCAL_GAME] = new CMenuStateLocalGame();
-            m_aStates[CConstant.MENU_STATE_TUTO] = new CMenuStateTuto();
-            m_aStates[CConstant.MENU_STATE_HELP_OPTIONS] = new CMenuStateHelpOptions();
-            m_aStates[CConstant.MENU_STATE_ONLINE_GAME] = new CMenuStateOnlineGame();
-            m_aStates[CConstant.MENU_STATE_SERVER_LIST] = new CMenuStateServerList();
-            m_aStates[CConstant.MENU_STATE_TOURNAMENT_PARAMS] = new CMenuStateTournamentParams();
-            m_aStates[CConstant.MENU_STATE_TOURNAMENT_TEAM] = new CMenuStateTournamentTeam();
+            m_aStates[(int)EMenuIndex.MENU_LOGO] = new CMenuStateLogo();
+            m_aStates[(int)EMenuIndex.MENU_START] = new CMenuStateStart();
+            m_aStates[(int)EMenuIndex.MENU_OPTIONS] = new CMenuStateOptions();
+            m_aStates[(int)EMenuIndex.MENU_CREDITS] = new CMenuStateCredits();
+            m_aStates[(int)EMenuIndex.MENU_PARAMS] = new CMenuStateParams();
+            m_aStates[(int)EMenuIndex.MENU_HERO_SELECTION] = new CMenuStateHeroSelection();
+            m_aStates[(int)EMenuIndex.MENU_GAME] = new CMenuStateGame();
+            m_aStates[(int)EMenuIndex.MENU_PAUSE] = new CMenuStatePause();
+            m_aStates[(int)EMenuIndex.MENU_GAME_OVER] = new CMenuStateGameOver();
+            m_aStates[(int)EMenuIndex.MENU_STORY_ENDED] = new CMenuStateStoryEnded();
+            m_aStates[(int)EMenuIndex.MENU_TOURNAMENT_TREE] = new CMenuStateTournamentTree();
+            m_aStates[(int)EMenuIndex.MENU_TOURNAMENT_ENDED] = new CMenuStateTournamentEnded();
+            m_aStates[(int)EMenuIndex.MENU_XBOX_LIVE] = new CMenuStateXBoxLive();
+            m_aStates[(int)EMenuIndex.MENU_STATS] = new CMenuStateStats();
+            m_aStates[(int)EMenuIndex.MENU_VERSUS] = new CMenuStateVS();
+            m_aStates[(int)EMenuIndex.MENU_MINI_GAMES] = new CMenuStateMiniGames();
+            m_aStates[(int)EMenuIndex.MENU_MINI_GAMES_LOADING] = new CMenuStateMiniGamesLoading();
+            m_aStates[(int)EMenuIndex.MENU_MINI_GAMES_SCORES] = new CMenuStateMiniGameScore();
+            m_aStates[(int)EMenuIndex.MENU_LOCAL_GAME] = new CMenuStateLocalGame();
+            m_aStates[(int)EMenuIndex.MENU_TUTO] = new CMenuStateTuto();
+            m_aStates[(int)EMenuIndex.MENU_HELP_OPTIONS] = new CMenuStateHelpOptions();
+            m_aStates[(int)EMenuIndex.MENU_ONLINE_GAME] = new CMenuStateOnlineGame();
+            m_aStates[(int)EMenuIndex.MENU_SERVER_LIST] = new CMenuStateServerList();
+            m_aStates[(int)EMenuIndex.MENU_TOURNAMENT_PARAMS] = new CMenuStateTournamentParams();
+            m_aStates[(int)EMenuIndex.MENU_TOURNAMENT_TEAM] = new CMenuStateTournamentTeam();
 
             // This timed transition is initialized here but never added to any state.
             CTransitionTime p_TransitionTime3s = new CTransitionTime(3.0f);
@@ -100,13 +98,13 @@ namespace MadVolley
 
             CTransitionButton p_TransitionButtonBack = new CTransitionButton(EInputVolley.BACK, 0);
 
-            m_aStates[CConstant.MENU_STATE_STORY_ENDED].AddTransition(m_aStates[CConstant.MENU_STATE_CREDITS], p_TransitionButtonAccept);
-            m_aStates[CConstant.MENU_STATE_TOURNAMENT_TREE].AddTransition(m_aStates[CConstant.MENU_STATE_VS], p_TransitionButtonAccept);
-            m_aStates[CConstant.MENU_STATE_TOURNAMENT_ENDED].AddTransition(m_aStates[CConstant.MENU_STATE_START], p_TransitionButtonAccept);
+            m_aStates[(int)EMenuIndex.MENU_STORY_ENDED].AddTransition(m_aStates[(int)EMenuIndex.MENU_CREDITS], p_TransitionButtonAccept);
+            m_aStates[(int)EMenuIndex.MENU_TOURNAMENT_TREE].AddTransition(m_aStates[(int)EMenuIndex.MENU_VERSUS], p_TransitionButtonAccept);
+            m_aStates[(int)EMenuIndex.MENU_TOURNAMENT_ENDED].AddTransition(m_aStates[(int)EMenuIndex.MENU_START], p_TransitionButtonAccept);
 
-            m_aStates[CConstant.MENU_STATE_CREDITS].AddTransition(m_aStates[CConstant.MENU_STATE_START], p_TransitionButtonBack);
+            m_aStates[(int)EMenuIndex.MENU_CREDITS].AddTransition(m_aStates[(int)EMenuIndex.MENU_START], p_TransitionButtonBack);
             
-            m_aStates[CConstant.MENU_STATE_STATS].AddTransition(m_aStates[CConstant.MENU_STATE_START], p_TransitionButtonBack);
+            m_aStates[(int)EMenuIndex.MENU_STATS].AddTransition(m_aStates[(int)EMenuIndex.MENU_START], p_TransitionButtonBack);
         }
         
         /// <summary>
@@ -121,8 +119,8 @@ namespace MadVolley
             m_QuadBack = CGame.m_GraphicManager.Create2DQuad(new Vector2(BUTTON_BACK_X, BUTTON_BACK_Y), v2Size, "Sprites/Menu/menu_back");
             m_QuadAccept.SetVisibility(false);
             m_QuadBack.SetVisibility(false);
-            m_QuadAccept.SetPriority(EGraphicPriority.TO_BACK);
-            m_QuadBack.SetPriority(EGraphicPriority.TO_BACK);
+            m_QuadAccept.SetPriority(EGraphicPriority.Front);
+            m_QuadBack.SetPriority(EGraphicPriority.Front);
             
             v2Size = new Vector2(0.3f, 0.16f);
             m_TextAccept = new CText2D();
@@ -165,12 +163,12 @@ namespace MadVolley
             m_TextPadDisconnected.SetVisible(false);
             CGame.m_Text2DManager.RegisterText2D(m_TextPadDisconnected);
 
-            base.Initialize(m_aStates[CConstant.MENU_STATE_LOGO]);
+            base.Initialize(m_aStates[(int)EMenuIndex.MENU_LOGO]);
 
             m_bIsFading = false;
             m_Fade = new CFadeFx();
             Color color = Color.Black;
-            Color color2 = Color.TransparentBlack;
+            Color color2 = Color.Transparent;
             // Fades between transparent and black, taking 0.2 s each way.
             m_Fade.CreateFadeOut(0.2f, 0.0f, 0.2f, "Sprites/texture_white", color2, color);
 
@@ -182,7 +180,7 @@ namespace MadVolley
             m_Text2DPlayerNumber.SetText("");
             m_Text2DPlayerNumber.SetVisible(false);
             m_Text2DPlayerNumber.SetFontIndex(2);
-            m_Text2DPlayerNumber.SetAlign(CText2D.ETextAlign.ALIGN_RIGHT);
+            m_Text2DPlayerNumber.SetAlign(CText2D.ETextAlign.Right);
             CGame.m_Text2DManager.RegisterText2D(m_Text2DPlayerNumber);
         }
         
@@ -215,8 +213,8 @@ namespace MadVolley
 
             // The pad-disconnected warning is only handled outside these states; in them the
             // warning is always hidden and the saved prompt state is left untouched.
-            if (m_StateCurrent != m_aStates[CConstant.MENU_STATE_START] && m_StateCurrent != m_aStates[CConstant.MENU_STATE_GAME] && m_StateCurrent != m_aStates[CConstant.MENU_STATE_VS] &&
-                m_StateCurrent != m_aStates[CConstant.MENU_STATE_MINI_GAMES_LOADING] && m_StateCurrent != m_aStates[CConstant.MENU_STATE_LOGO])
+            if (m_StateCurrent != m_aStates[(int)EMenuIndex.MENU_START] && m_StateCurrent != m_aStates[(int)EMenuIndex.MENU_GAME] && m_StateCurrent != m_aStates[(int)EMenuIndex.MENU_VERSUS] &&
+                m_StateCurrent != m_aStates[(int)EMenuIndex.MENU_MINI_GAMES_LOADING] && m_StateCurrent != m_aStates[(int)EMenuIndex.MENU_LOGO])
             {
                 bool bPad0Connected = CProfileManager.IsPadConnected(0);
 
@@ -233,19 +231,19 @@ namespace MadVolley
                         {
                             case EButtonDisplayed.Accept:
                                 HideAccept();
-                                m_eButtonDisplayed = CConstant.MENU_BUTTON_DISPLAYED_ACCEPT;
+                                m_eButtonDisplayed = (int)EButtonDisplayed.Accept;
                                 break;
                             case EButtonDisplayed.Back:
                                 HideBack();
-                                m_eButtonDisplayed = CConstant.MENU_BUTTON_DISPLAYED_BACK;
+                                m_eButtonDisplayed = (int)EButtonDisplayed.Back;
                                 break;
                             case EButtonDisplayed.AcceptAndBack:
                                 HideAcceptAndBack();
-                                m_eButtonDisplayed = CConstant.MENU_BUTTON_DISPLAYED_ACCEPT_AND_BACK;
+                                m_eButtonDisplayed = (int)EButtonDisplayed.AcceptAndBack;
                                 break;
                             case EButtonDisplayed.RestartAndQuit:
                                 HideRestartAndQuit();
-                                m_eButtonDisplayed = CConstant.MENU_BUTTON_DISPLAYED_RESTART_AND_QUIT;
+                                m_eButtonDisplayed = (int)EButtonDisplayed.RestartAndQuit;
                                 break;
                             default:
                                 break;
@@ -349,7 +347,7 @@ namespace MadVolley
                 m_TextAccept.SetVisible(true);
                 m_TextBack.SetVisible(true);
             }
-            m_eButtonDisplayed = CConstant.MENU_BUTTON_DISPLAYED_ACCEPT_AND_BACK;
+            m_eButtonDisplayed = (int)EButtonDisplayed.AcceptAndBack;
 		}
         
         /// <summary>
@@ -362,7 +360,7 @@ namespace MadVolley
             m_QuadBack.SetVisibility(false);
             m_TextAccept.SetVisible(false);
             m_TextBack.SetVisible(false);
-            m_eButtonDisplayed = CConstant.MENU_BUTTON_DISPLAYED_NONE;
+            m_eButtonDisplayed = (int)EButtonDisplayed.None;
         }      
         
         /// <summary>
@@ -382,7 +380,7 @@ namespace MadVolley
                 m_TextRestart.SetVisible(true);
                 m_TextQuit.SetVisible(true);
             }
-            m_eButtonDisplayed = CConstant.MENU_BUTTON_DISPLAYED_RESTART_AND_QUIT;
+            m_eButtonDisplayed = (int)EButtonDisplayed.RestartAndQuit;
         }
         
         public static void HideRestartAndQuit()
@@ -391,7 +389,7 @@ namespace MadVolley
             m_QuadBack.SetVisibility(false);
             m_TextRestart.SetVisible(false);
             m_TextQuit.SetVisible(false);
-            m_eButtonDisplayed = CConstant.MENU_BUTTON_DISPLAYED_NONE;
+            m_eButtonDisplayed = (int)EButtonDisplayed.None;
         }
 
         /// <summary>
@@ -408,7 +406,7 @@ namespace MadVolley
                 m_QuadAccept.SetVisibility(true);
                 m_TextAccept.SetVisible(true);
             }
-            m_eButtonDisplayed = CConstant.MENU_BUTTON_DISPLAYED_ACCEPT;
+            m_eButtonDisplayed = (int)EButtonDisplayed.Accept;
         }
 
         /// <summary>
@@ -425,14 +423,14 @@ namespace MadVolley
                 m_QuadAccept.SetVisibility(true);
                 m_TextAccept.SetVisible(true);
             }
-            m_eButtonDisplayed = CConstant.MENU_BUTTON_DISPLAYED_ACCEPT;
+            m_eButtonDisplayed = (int)EButtonDisplayed.Accept;
         }
 
         public static void HideAccept()
         {
             m_QuadAccept.SetVisibility(false);
             m_TextAccept.SetVisible(false);
-            m_eButtonDisplayed = CConstant.MENU_BUTTON_DISPLAYED_NONE;
+            m_eButtonDisplayed = (int)EButtonDisplayed.None;
         }
 
         /// <summary>
@@ -448,14 +446,14 @@ namespace MadVolley
                 m_QuadBack.SetVisibility(true);
                 m_TextBack.SetVisible(true);
             }
-            m_eButtonDisplayed = CConstant.MENU_BUTTON_DISPLAYED_BACK;
+            m_eButtonDisplayed = (int)EButtonDisplayed.Back;
         }
 
         public static void HideBack()
         {
             m_QuadBack.SetVisibility(false);
             m_TextBack.SetVisible(false);
-            m_eButtonDisplayed = CConstant.MENU_BUTTON_DISPLAYED_NONE;
+            m_eButtonDisplayed = (int)EButtonDisplayed.None;
         }
         
         public static void DisplayPlayerNumber()
@@ -478,7 +476,7 @@ namespace MadVolley
         /// </summary>
         public int GetStateCurrentIndex()
         {
-            for (int s = 0; s < CConstant.MAX_MENU_STATE; ++s)
+            for (int s = 0; s < (int)EMenuIndex.NUMBER_OF_MENU; ++s)
             {
                 if (m_StateCurrent == m_aStates[s])
                 {

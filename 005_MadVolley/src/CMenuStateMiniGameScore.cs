@@ -13,7 +13,6 @@ using SoulEngine.Core;
 using SoulEngine.Game;
 using SoulEngine.Graphic;
 using SoulEngine.Tools;
-using SoulEngine.Localization;
 
 
 namespace MadVolley
@@ -87,7 +86,7 @@ namespace MadVolley
                 m_aButton[i].SetSize(new Vector2(0.8f, 0.15f));
                 m_aButton[i].SetColor(Color.Black);
                 m_aButton[i].SetVisible(true);
-                m_aButton[i].SetState(EButtonState.NORMAL);
+                m_aButton[i].SetState(EButtonState.BUTTON_STATE_NORMAL);
 
                 string buttonText = "";
 
@@ -109,7 +108,7 @@ namespace MadVolley
 
             // 2. Update menu selection
             m_eButton = EMiniGamesScoreButtonIndex.RESTART;
-            m_aButton[(int)m_eButton].SetState(EButtonState.FOCUS);
+            m_aButton[(int)m_eButton].SetState(EButtonState.BUTTON_STATE_OVER);
 
             foreach (CHero hero in CGame.m_lHero)
             {
@@ -166,7 +165,7 @@ namespace MadVolley
 
             CInputManager inputMgr = CGame.m_InputManager;
             
-            if (inputMgr.GetInput(EInputVolley.ACCEPT, CProfileManager.GetPlayerIndex()).IsPressed())
+            if (inputMgr.GetInput(EInputVolley.ACCEPT, CProfileManager.GetPlayerIndex(0)).IsPressed())
             {
                 if(m_eButton == EMiniGamesScoreButtonIndex.RESTART)
                 {
@@ -174,23 +173,23 @@ namespace MadVolley
                     // reset, then reopens the game screen.
                     CGame.ResetGame();
                     InitGame();
-                    return CMenuStateMachine.m_aStates[(int)EMenuStateIndex.MENU_GAME];
+                    return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_GAME];
                 }
                 else
                 {
                     CMenuSoundManager.GetInstance().Play(EMenuSound.MENU_SOUND_BACK);
                     CGame.ResetGame();
                     CMenuSoundManager.GetInstance().PlayMusic();
-                    return CMenuStateMachine.m_aStates[(int)EMenuStateIndex.MENU_MAIN];
+                    return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_START];
                 }
             }
 
-            else if (inputMgr.GetInput(EInputVolley.BACK, CProfileManager.GetPlayerIndex()).IsPressed())
+            else if (inputMgr.GetInput(EInputVolley.BACK, CProfileManager.GetPlayerIndex(0)).IsPressed())
             {
                 CGame.ResetGame();
                 CMenuSoundManager.GetInstance().PlayMusic();
                 CMenuSoundManager.GetInstance().Play(EMenuSound.MENU_SOUND_BACK);
-                return CMenuStateMachine.m_aStates[(int)EMenuStateIndex.MENU_MAIN];
+                return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_START];
             }
 
             return base.Update(a_Time);
@@ -203,24 +202,24 @@ namespace MadVolley
         }
         public void ManageDeselection()
         {
-            m_aButton[(int)m_eButton].SetState(EButtonState.NORMAL);
+            m_aButton[(int)m_eButton].SetState(EButtonState.BUTTON_STATE_NORMAL);
         }
         public void ManageSelection()
         {
-            m_aButton[(int)m_eButton].SetState(EButtonState.FOCUS);
+            m_aButton[(int)m_eButton].SetState(EButtonState.BUTTON_STATE_OVER);
         }
         public bool UpdateSelection()
         {
             
             CInputManager inputMgr = CGame.m_InputManager;
             
-            if (inputMgr.GetCommand(ECommandVolley.RIGHT, CProfileManager.GetPlayerIndex()).IsActivated())
+            if (inputMgr.GetCommand(ECommandVolley.RIGHT, CProfileManager.GetPlayerIndex(0)).IsActivated())
             {
                 // Only two buttons, so wrapping is modulo 2 rather than the enum count.
                 m_eButton = ((EMiniGamesScoreButtonIndex)(((int)m_eButton + 1) % 2));
                 CMenuSoundManager.GetInstance().Play(EMenuSound.MENU_SOUND_CHANGE);
             }
-            else if (inputMgr.GetCommand(ECommandVolley.LEFT, CProfileManager.GetPlayerIndex()).IsActivated())
+            else if (inputMgr.GetCommand(ECommandVolley.LEFT, CProfileManager.GetPlayerIndex(0)).IsActivated())
             {
                 if (m_eButton == 0)
                 {
@@ -249,7 +248,7 @@ namespace MadVolley
             m_LabelTitle.SetVisible(true);
             m_LabelTitle.SetColor(Color.White);            
             m_LabelTitle.SetText("Scores");
-            m_LabelTitle.SetFontIndex((int)EFont.FONT_EURO_BOLD);
+            m_LabelTitle.SetFontIndex((int)Font.Title);
             m_PanelScore.AddObject(m_LabelTitle);
 
 
@@ -310,7 +309,7 @@ namespace MadVolley
                 uint score = (uint)game.GetScore();
 
                 string playerName = "";
-                playerName += String.Format("{0}", CProfileManager.GetPlayerName());
+                playerName += String.Format("{0}", CProfileManager.GetPlayerName(0));
 
                 // --- Name ---
                 CUILabel labelName = new CUILabel();
@@ -376,7 +375,7 @@ namespace MadVolley
                 manager.m_aaui32MiniGameScore[(int)a_ui32MiniGameIndex, (int)ui32Replace] = a_ui32Score;
 
                 string playerName = "";
-                playerName += String.Format("{0}", CProfileManager.GetPlayerName());
+                playerName += String.Format("{0}", CProfileManager.GetPlayerName(0));
                 manager.m_aaui32MiniGameName[a_ui32MiniGameIndex, ui32Replace] = playerName;
             }
 

@@ -3,9 +3,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SoulEngine;
 using SoulEngine.Core;
-using SoulEngine.Enums;
 using SoulEngine.Game;
-using SoulEngine.Graphic.D3D;
 using SoulEngine.Services;
 
 namespace MadVolley
@@ -52,7 +50,7 @@ namespace MadVolley
       base.Enter();
       LoadMenu();
       m_eMiniGameIndex = EMiniGamesIndex.MINI_GAME_BONUS;
-      m_aButtonMiniGames[(int)m_eMiniGameIndex].SetState(EButtonState.Over);
+      m_aButtonMiniGames[(int)m_eMiniGameIndex].SetState(EButtonState.BUTTON_STATE_OVER);
       CMenuStateMachine.DisplayAcceptAndBack();
     }
 
@@ -72,12 +70,12 @@ namespace MadVolley
       ManageSelection();
 
       CInputManager inputMgr = CGame.m_InputManager;
-      byte playerIndex = CProfileManager.GetPlayerIndex(0);
+      PlayerIndex playerIndex = CProfileManager.GetPlayerIndex(0);
 
       if (inputMgr.GetInput(EInputVolley.BACK, playerIndex).IsPressed())
       {
         CMenuSoundManager.GetInstance().Play(EMenuSound.MENU_SOUND_BACK);
-        return CMenuStateMachine.m_aStates[(int)EMenuStates.Menu];
+        return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_START];
       }
       else if (inputMgr.GetInput(EInputVolley.ACCEPT, playerIndex).IsPressed())
       {
@@ -86,11 +84,11 @@ namespace MadVolley
         if (m_aButtonMiniGames[(int)m_eMiniGameIndex].GetDisabled() == false)
         {
           CMenuSoundManager.GetInstance().Play(EMenuSound.MENU_SOUND_ACCEPT);
-          // InitGame must run before the state change, so the game mode is set before StartGame
-          // runs.
+          // InitGame must run before the state change, so the game mode is set before the loading
+          // screen runs.
           InitGame();
           CProfileManager.UpdatePresenceMode(PresenceMode.PlayingMinigame);
-          return CMenuStateMachine.m_aStates[(int)EMenuStates.StartGame];
+          return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_MINI_GAMES_LOADING];
         }
         else
         {
@@ -121,7 +119,7 @@ namespace MadVolley
     // -------------------------------------------------------------------------
     public void ManageDeselection()
     {
-      m_aButtonMiniGames[(int)m_eMiniGameIndex].SetState(EButtonState.Normal);
+      m_aButtonMiniGames[(int)m_eMiniGameIndex].SetState(EButtonState.BUTTON_STATE_NORMAL);
     }
 
     // -------------------------------------------------------------------------
@@ -130,7 +128,7 @@ namespace MadVolley
     // -------------------------------------------------------------------------
     public void ManageSelection()
     {
-      m_aButtonMiniGames[(int)m_eMiniGameIndex].SetState(EButtonState.Over);
+      m_aButtonMiniGames[(int)m_eMiniGameIndex].SetState(EButtonState.BUTTON_STATE_OVER);
       // The description text ids must sit in the same order as EMiniGamesIndex, since the id is
       // found by adding the index to MiniGameBonusDesc; for example, ARKANOID (3) reads
       // MiniGameBonusDesc + 3.
@@ -144,7 +142,7 @@ namespace MadVolley
     public bool UpdateSelection()
     {
       CInputManager inputMgr = CGame.m_InputManager;
-      byte playerIndex = CProfileManager.GetPlayerIndex(0);
+      PlayerIndex playerIndex = CProfileManager.GetPlayerIndex(0);
 
       if (inputMgr.GetCommand(ECommandVolley.DOWN, playerIndex).IsActivated())
       {
@@ -220,7 +218,7 @@ namespace MadVolley
         m_aButtonMiniGames[uiCpt].SetSize(new Vector2(0.8f, 0.15f));
         m_aButtonMiniGames[uiCpt].SetColor(Color.Black);
         m_aButtonMiniGames[uiCpt].SetVisible(true);
-        m_aButtonMiniGames[uiCpt].SetState(EButtonState.Normal);
+        m_aButtonMiniGames[uiCpt].SetState(EButtonState.BUTTON_STATE_NORMAL);
         // Only the first mini-game stays playable in trial mode; UpdateTrialMode applies the same
         // rule each frame.
         m_aButtonMiniGames[uiCpt].SetDisabled(uiCpt != 0 && CGame.GetIsTrialMode());
@@ -262,7 +260,7 @@ namespace MadVolley
     private void InitGame()
     {
       // A game mode is only created when no ball exists in slot 0; otherwise the current mode is
-      // kept, and the state still moves to StartGame.
+      // kept, and the state still moves to the loading screen.
       if (CGame.m_aBall[0] == null)
       {
         IGameMode gameMode;

@@ -105,7 +105,7 @@ namespace MadVolley
             m_Labels.SetSize(new Vector2(1.0f, 0.3f));
             m_Labels.SetPosition(new Vector2(0.4f, 0.72f));
             m_Labels.SetText(gameStringPath);
-            m_Labels.SetAlign(SoulEngine.Game.CText2D.ETextAlign.TEXT_ALIGN_CENTER_MIDDLE_H);
+            m_Labels.SetAlign(SoulEngine.Game.CText2D.ETextAlign.Center);
 
             m_LabelLoading = new CUILabel();
             v2Pos.X = 0.0f;
@@ -115,7 +115,7 @@ namespace MadVolley
             m_LabelLoading.SetColor(Color.White);
             m_LabelLoading.SetPosition(v2Pos);
             m_LabelLoading.SetSize(v2Size);
-            m_LabelLoading.SetAlign(CText2D.ETextAlign.TEXT_ALIGN_CENTER_MIDDLE_H);
+            m_LabelLoading.SetAlign(CText2D.ETextAlign.Center);
             m_LabelLoading.SetText(CLocalization.GetLocText(ELocText.Loading));
             m_LabelLoading.SetVisible(true);
             m_PanelVS.AddObject(m_LabelLoading);
@@ -147,7 +147,7 @@ namespace MadVolley
             // ACCEPT moves on to the VS screen.
             if( m_bLoadingOver && ((m_fTimer <= 0.0f) || input.GetInput(EInputVolley.ACCEPT, CProfileManager.GetPlayerIndex(0)).IsPressed()) )
             {
-                return CMenuStateMachine.m_aStates[(int)EMenu.MENU_VS];
+                return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_VERSUS];
             }
 
             // Once loading is done the pulsing label is hidden and the accept prompt is shown, so

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using SoulEngine.Core;
-using SoulEngine.Debug;
 using SoulEngine.Game;
 using SoulEngine.Graphic;
 using SoulEngine.Services;
@@ -58,7 +57,7 @@ namespace MadVolley
             LoadMenu();
             // Selection always restarts on QUICK on entry, whatever was chosen last time.
             m_eOnlineGameIndex = EOnlineGameIndex.ONLINE_GAME_QUICK;
-            m_aButtons[(int)m_eOnlineGameIndex].SetState(EButtonState.SELECTED);
+            m_aButtons[(int)m_eOnlineGameIndex].SetState(EButtonState.BUTTON_STATE_OVER);
 
             CMenuStateMachine.DisplayAcceptAndBack();
 
@@ -87,7 +86,7 @@ namespace MadVolley
             {
                 // Checked every frame, so losing the sign-in or the online privilege mid-menu
                 // drops straight back to the start menu.
-                return CMenuStateMachine.m_aStates[(int)EStateMenuType.MENU_STATE_START];
+                return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_START];
             }
 
             UpdateTrialMode();
@@ -116,7 +115,7 @@ namespace MadVolley
                     // Leaving this menu tears down the online session, not just the screen.
                     CNetworkManager.GetInstance().KillSession();
 
-                    return CMenuStateMachine.m_aStates[(int)EStateMenuType.MENU_STATE_START];
+                    return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_START];
                 }
 
                 // Play
@@ -146,11 +145,11 @@ namespace MadVolley
                                 case EOnlineGameIndex.ONLINE_GAME_QUICK:
                                     CProfileManager.UpdatePresenceMode(PresenceMode.ArcadeMode);
                                     CGame.m_GameMgr.GetGameConfig().SetGameModeIndex(EGameModeIndex.GAME_MODE_QUICK);
-                                    return CMenuStateMachine.m_aStates[(int)EStateMenuType.MENU_STATE_PICK_PLAYER];
+                                    return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_PARAMS];
                                 case EOnlineGameIndex.ONLINE_GAME_CLASSIC:
                                     CProfileManager.UpdatePresenceMode(PresenceMode.ArcadeMode);
                                     CGame.m_GameMgr.GetGameConfig().SetGameModeIndex(EGameModeIndex.GAME_MODE_CLASSIC);
-                                    return CMenuStateMachine.m_aStates[(int)EStateMenuType.MENU_STATE_PICK_PLAYER];
+                                    return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_PARAMS];
                             }
 
                         }
@@ -196,14 +195,14 @@ namespace MadVolley
         // Mange the bouton deselection
         public void ManageDeselection()
         {
-            m_aButtons[(int)m_eOnlineGameIndex].SetState(EButtonState.NORMAL);
+            m_aButtons[(int)m_eOnlineGameIndex].SetState(EButtonState.BUTTON_STATE_NORMAL);
         }
 
         // Mange the bouton selection
         public void ManageSelection()
         {
             // Picking hilighted
-            m_aButtons[(int)m_eOnlineGameIndex].SetState(EButtonState.SELECTED);
+            m_aButtons[(int)m_eOnlineGameIndex].SetState(EButtonState.BUTTON_STATE_OVER);
         }
 
         // Update the bouton selection
@@ -268,7 +267,7 @@ namespace MadVolley
                 m_aButtons[i].SetColor(Color.Black);
                 m_aButtons[i].SetVisible(true);
 
-                m_aButtons[i].SetState(EButtonState.NORMAL);
+                m_aButtons[i].SetState(EButtonState.BUTTON_STATE_NORMAL);
 
                 // disable the buttons after classic when in trial mode
                 m_aButtons[i].SetDisabled(i > (int)EOnlineGameIndex.ONLINE_GAME_CLASSIC && CGame.GetIsTrialMode());
@@ -301,7 +300,7 @@ namespace MadVolley
                 Vector2 invitation_size = new Vector2(0.1f, 0.1f * CGame.GetScreenRatio());
                 m_QuadInvitation = CGame.m_GraphicManager.Create2DQuad(new Vector2(-0.075f, -0.9f), invitation_size, "Sprites/Menu/menu_invitation");
                 m_QuadInvitation.SetVisibility(true);
-                m_QuadInvitation.SetPriority(EGraphicPriority.PRIORITY_HUD);
+                m_QuadInvitation.SetPriority(EGraphicPriority.Front);
 
                 invitation_size = new Vector2(0.3f, 0.16f);
                 m_TextInvitation = new CText2D();

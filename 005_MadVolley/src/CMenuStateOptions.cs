@@ -5,7 +5,6 @@ using SoulEngine.Core;
 using SoulEngine.Game;
 using Microsoft.Xna.Framework;
 using SoulEngine.Graphic;
-using SoulEngine.Model;
 using SoulEngine;
 
 namespace MadVolley
@@ -72,7 +71,7 @@ namespace MadVolley
             m_eOptionIndex = EOptionIndex.OPTION_LANGUAGE;
             // The first button starts highlighted. Update clears and sets this highlight again on
             // every frame.
-            m_aButtonOption[(int)m_eOptionIndex].SetState(EButtonState.OVER);
+            m_aButtonOption[(int)m_eOptionIndex].SetState(EButtonState.BUTTON_STATE_OVER);
             CGameOptions l_Options = CGame.m_GameMgr.GetGameOptions();
             m_bVibration = l_Options.IsVibration();
             m_fVolumeEffect = l_Options.GetVolumeEffect();
@@ -169,12 +168,12 @@ namespace MadVolley
 
         public void ManageDeselection()
         {
-            m_aButtonOption[(int)m_eOptionIndex].SetState(EButtonState.BASIC);
+            m_aButtonOption[(int)m_eOptionIndex].SetState(EButtonState.BUTTON_STATE_NORMAL);
         }
 
         public void ManageSelection()
         {
-            m_aButtonOption[(int)m_eOptionIndex].SetState(EButtonState.OVER);
+            m_aButtonOption[(int)m_eOptionIndex].SetState(EButtonState.BUTTON_STATE_OVER);
         }
 
         /// <summary>
@@ -209,7 +208,7 @@ namespace MadVolley
                 case EOptionIndex.OPTION_VIBRATION:
                     if (l_InputMgr.GetInput(EInputVolley.ACCEPT, CProfileManager.GetPlayerIndex(0)).IsPressed())
                     {
-                        m_aButtonOption[(int)m_eOptionIndex].SetState(EButtonState.PRESSED);
+                        m_aButtonOption[(int)m_eOptionIndex].SetState(EButtonState.BUTTON_STATE_PRESSED);
                         CMenuSoundManager.GetInstance().Play(EMenuSound.MENU_SOUND_ACCEPT);
                     }
                     else
@@ -220,7 +219,7 @@ namespace MadVolley
                             // Raising the index is left to the button through its PRESSED state,
                             // as happens on the language and volume rows. This method only lowers
                             // it.
-                            l_Button.SetState(EButtonState.PRESSED);
+                            l_Button.SetState(EButtonState.BUTTON_STATE_PRESSED);
                             CMenuSoundManager.GetInstance().Play(EMenuSound.MENU_SOUND_ACCEPT);
                         }
                         else if (l_InputMgr.GetCommand(ECommandVolley.LEFT, CProfileManager.GetPlayerIndex(0)).IsActivated())
@@ -246,7 +245,7 @@ namespace MadVolley
                 case EOptionIndex.OPTION_LANGUAGE:
                     if (l_InputMgr.GetInput(EInputVolley.ACCEPT, CProfileManager.GetPlayerIndex(0)).IsPressed())
                     {
-                        m_aButtonOption[(int)m_eOptionIndex].SetState(EButtonState.PRESSED);
+                        m_aButtonOption[(int)m_eOptionIndex].SetState(EButtonState.BUTTON_STATE_PRESSED);
                         CMenuSoundManager.GetInstance().Play(EMenuSound.MENU_SOUND_ACCEPT);
                     }
                     else
@@ -256,7 +255,7 @@ namespace MadVolley
                         // language button holds exactly two texts, indices 0 and 1.
                         if (l_InputMgr.GetCommand(ECommandVolley.RIGHT, CProfileManager.GetPlayerIndex(0)).IsActivated() && l_Button.GetCurrentTextIndex() < 2)
                         {
-                            l_Button.SetState(EButtonState.PRESSED);
+                            l_Button.SetState(EButtonState.BUTTON_STATE_PRESSED);
                             CMenuSoundManager.GetInstance().Play(EMenuSound.MENU_SOUND_ACCEPT);
                             
                         }
@@ -281,7 +280,7 @@ namespace MadVolley
                 case EOptionIndex.OPTION_APPLY:
                     if (l_InputMgr.GetInput(EInputVolley.ACCEPT, CProfileManager.GetPlayerIndex(0)).IsPressed())
                     {
-                        m_aButtonOption[(int)m_eOptionIndex].SetState(EButtonState.PRESSED);
+                        m_aButtonOption[(int)m_eOptionIndex].SetState(EButtonState.BUTTON_STATE_PRESSED);
                         m_bApply = true;
                         // Snapshot of the confirmed values. Update writes these fields back to the
                         // options and saves them later in this same frame.
@@ -307,13 +306,13 @@ namespace MadVolley
                             CUIButtonDynamic l_Button = (CUIButtonDynamic)m_aButtonOption[(int)m_eOptionIndex];
                             if (l_InputMgr.GetInput(EInputVolley.ACCEPT, CProfileManager.GetPlayerIndex(0)).IsPressed())
                             {
-                                l_Button.SetState(EButtonState.PRESSED);
+                                l_Button.SetState(EButtonState.BUTTON_STATE_PRESSED);
                                 CMenuSoundManager.GetInstance().Play(EMenuSound.MENU_SOUND_ACCEPT);
                             }
                             else if (l_InputMgr.GetCommand(ECommandVolley.RIGHT, CProfileManager.GetPlayerIndex(0)).IsActivated()
                                 && l_Button.GetCurrentTextIndex() < 10)
                             {
-                                l_Button.SetState(EButtonState.PRESSED);
+                                l_Button.SetState(EButtonState.BUTTON_STATE_PRESSED);
                                 CMenuSoundManager.GetInstance().Play(EMenuSound.MENU_SOUND_ACCEPT);
                             }
                             else if (l_InputMgr.GetCommand(ECommandVolley.LEFT, CProfileManager.GetPlayerIndex(0)).IsActivated())
@@ -361,7 +360,7 @@ namespace MadVolley
             m_LabelTitle.SetPosition(new Vector2(0, 0.8f));
             m_LabelTitle.SetSize(new Vector2(0.2f, 0.2f));
             m_LabelTitle.SetText(CLocalization.GetLocText(ELocText.TitleOptions));
-            m_LabelTitle.SetFontIndex((int)EFontVolley.SEASIDE_BIG);
+            m_LabelTitle.SetFontIndex((int)Font.Title);
             m_LabelTitle.SetVisible(true);
 
             m_PanelOption.AddObject(m_LabelTitle);
@@ -388,11 +387,11 @@ namespace MadVolley
             l_uIndex = (uint)EOptionIndex.OPTION_LANGUAGE;
             m_aButtonOption[l_uIndex] = new CUIButtonDynamic(l_Normal, l_Over, l_Pressed);
             l_Button = (CUIButtonDynamic)m_aButtonOption[l_uIndex];
-            // Two languages follow in order from ELocText.English. They must match the order of
+            // Two languages follow in order from ELocText.LanguageFrench. They must match the order of
             // ELocLanguage and the limits of 2 checked in UpdateSelection.
             for (int i = 0; i < 2; ++i)
             {
-                l_Button.AddText(l_sLanguage + " : " + CLocalization.GetLocText((ELocText)((int)ELocText.English + i)));
+                l_Button.AddText(l_sLanguage + " : " + CLocalization.GetLocText((ELocText)((int)ELocText.LanguageFrench + i)));
             }
             l_Button.SetCurrentTextIndex((uint)m_eLanguage);
 
@@ -466,7 +465,7 @@ namespace MadVolley
                 }
                 m_aButtonOption[l_uIndex].SetColor(Color.Black);
                 m_aButtonOption[l_uIndex].SetVisible(true);
-                m_aButtonOption[l_uIndex].SetState(EButtonState.BASIC);
+                m_aButtonOption[l_uIndex].SetState(EButtonState.BUTTON_STATE_NORMAL);
                 m_PanelOption.AddObject(m_aButtonOption[l_uIndex]);
 
                 // After the row before last, an extra gap is left above Apply. The rows sit at y
@@ -509,7 +508,7 @@ namespace MadVolley
             l_Button.RemoveAllTexts();
             for (int i = 0; i < 2; ++i)
             {
-                l_Button.AddText(l_sLanguage + " : " + CLocalization.GetLocText((ELocText)((int)ELocText.English + i)));
+                l_Button.AddText(l_sLanguage + " : " + CLocalization.GetLocText((ELocText)((int)ELocText.LanguageFrench + i)));
             }
             l_Button.SetCurrentTextIndex(l_uLngIndex);
             // Music

@@ -112,11 +112,11 @@ namespace MadVolley
                 {
                     if( CGame.m_GameMgr.GetGameConfig().GetGameModeIndex() == EGameModeIndex.GAME_MODE_CLASSIC )
                     {
-                        return CMenuStateMachine.m_aStates[(int)ELocalGameState.LoadClassicGame];
+                        return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_VERSUS];
                     }
                     else
                     {
-                        return CMenuStateMachine.m_aStates[(int)ELocalGameState.CharacterSelection];
+                        return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_HERO_SELECTION];
                     }
                 }
             }
@@ -158,11 +158,11 @@ namespace MadVolley
                     // instead of returning to the local game menu.
                     if( CGame.IsServer() )
                     {
-                        return CMenuStateMachine.m_aStates[(int)EMenuState.Network_Disconnect];
+                        return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_START];
                     }
                     else
                     {
-                        return CMenuStateMachine.m_aStates[(int)EMenuState.LocalGame];
+                        return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_LOCAL_GAME];
                     }
                 }
             }
@@ -269,25 +269,25 @@ namespace MadVolley
             switch( m_eSelectionLineIndex )
             {
             case ESelectionIndex.SELECTION_L1:
-                m_ButtonMode.SetState( EButtonState.Normal );
-                m_ButtonNbPoints.SetState( EButtonState.Normal );
+                m_ButtonMode.SetState( EButtonState.BUTTON_STATE_NORMAL );
+                m_ButtonNbPoints.SetState( EButtonState.BUTTON_STATE_NORMAL );
                 break;
 
             case ESelectionIndex.SELECTION_L2:
-                m_ButtonField.SetState( EButtonState.Normal );
-                m_ButtonNbSets.SetState( EButtonState.Normal );
+                m_ButtonField.SetState( EButtonState.BUTTON_STATE_NORMAL );
+                m_ButtonNbSets.SetState( EButtonState.BUTTON_STATE_NORMAL );
                 break;
 
             case ESelectionIndex.SELECTION_L3:
                 // Clearing this line also hides the turbo lock hint that ManageSelection may have
                 // shown.
                 m_LockedText.SetVisible( false );
-                m_ButtonTurbo.SetState( EButtonState.Normal );
-                m_ButtonDifficulty.SetState( EButtonState.Normal );
+                m_ButtonTurbo.SetState( EButtonState.BUTTON_STATE_NORMAL );
+                m_ButtonDifficulty.SetState( EButtonState.BUTTON_STATE_NORMAL );
                 break;
 
             case ESelectionIndex.SELECTION_OK:
-                m_ButtonOK.SetState( EButtonState.Normal );
+                m_ButtonOK.SetState( EButtonState.BUTTON_STATE_NORMAL );
                 break;
             }
         }
@@ -299,29 +299,29 @@ namespace MadVolley
             case ESelectionIndex.SELECTION_L1:
                 if( m_ui32SelectionColumnIndex == 0 )
                 {
-                    m_ButtonMode.SetState( EButtonState.Over );
+                    m_ButtonMode.SetState( EButtonState.BUTTON_STATE_OVER );
                 }
                 else
                 {
-                    m_ButtonNbPoints.SetState( EButtonState.Over );
+                    m_ButtonNbPoints.SetState( EButtonState.BUTTON_STATE_OVER );
                 }
                 break;
 
             case ESelectionIndex.SELECTION_L2:
                 if( m_ui32SelectionColumnIndex == 0 )
                 {
-                    m_ButtonField.SetState( EButtonState.Over );
+                    m_ButtonField.SetState( EButtonState.BUTTON_STATE_OVER );
                 }
                 else
                 {
-                    m_ButtonNbSets.SetState( EButtonState.Over );
+                    m_ButtonNbSets.SetState( EButtonState.BUTTON_STATE_OVER );
                 }
                 break;
 
             case ESelectionIndex.SELECTION_L3:
                 if( m_ui32SelectionColumnIndex == 0 )
                 {
-                    m_ButtonTurbo.SetState( EButtonState.Over );
+                    m_ButtonTurbo.SetState( EButtonState.BUTTON_STATE_OVER );
 
                     // The locked hint appears only while the disabled turbo button has focus.
                     // ManageDeselection hides it again.
@@ -332,13 +332,13 @@ namespace MadVolley
                 }
                 else
                 {
-                    m_ButtonDifficulty.SetState( EButtonState.Over );
+                    m_ButtonDifficulty.SetState( EButtonState.BUTTON_STATE_OVER );
                 }
 
                 break;
 
             case ESelectionIndex.SELECTION_OK:
-                m_ButtonOK.SetState( EButtonState.Over );
+                m_ButtonOK.SetState( EButtonState.BUTTON_STATE_OVER );
                 break;
             }
         }
@@ -420,7 +420,7 @@ namespace MadVolley
                         bSound = !m_ButtonMode.GetDisabled();
                         if( bSound )
                         {
-                            m_ButtonMode.SetState( EButtonState.Clicked );
+                            m_ButtonMode.SetState( EButtonState.BUTTON_STATE_PRESSED );
                         }
                     }
                     else
@@ -428,7 +428,7 @@ namespace MadVolley
                         bSound = !m_ButtonNbPoints.GetDisabled();
                         if( bSound )
                         {
-                            m_ButtonNbPoints.SetState( EButtonState.Clicked );
+                            m_ButtonNbPoints.SetState( EButtonState.BUTTON_STATE_PRESSED );
                         }
                     }
                     break;
@@ -439,7 +439,7 @@ namespace MadVolley
                         bSound = !m_ButtonField.GetDisabled();
                         if( bSound )
                         {
-                            m_ButtonField.SetState( EButtonState.Clicked );
+                            m_ButtonField.SetState( EButtonState.BUTTON_STATE_PRESSED );
                         }
                     }
                     else
@@ -447,7 +447,7 @@ namespace MadVolley
                         bSound = !m_ButtonNbSets.GetDisabled();
                         if( bSound )
                         {
-                            m_ButtonNbSets.SetState( EButtonState.Clicked );
+                            m_ButtonNbSets.SetState( EButtonState.BUTTON_STATE_PRESSED );
                         }
                     }
                     break;
@@ -458,7 +458,7 @@ namespace MadVolley
                         bSound = !m_ButtonTurbo.GetDisabled();
                         if( bSound )
                         {
-                            m_ButtonTurbo.SetState( EButtonState.Clicked );
+                            m_ButtonTurbo.SetState( EButtonState.BUTTON_STATE_PRESSED );
                         }
                     }
                     else
@@ -466,7 +466,7 @@ namespace MadVolley
                         bSound = !m_ButtonDifficulty.GetDisabled();
                         if( bSound )
                         {
-                            m_ButtonDifficulty.SetState( EButtonState.Clicked );
+                            m_ButtonDifficulty.SetState( EButtonState.BUTTON_STATE_PRESSED );
                         }
                     }
                     break;
@@ -559,7 +559,7 @@ namespace MadVolley
 
             m_ButtonMode.SetCurrentTextIndex( m_iButtonModePos );
             m_ButtonMode.SetVisible( true );
-            m_ButtonMode.SetState( EButtonState.Over );
+            m_ButtonMode.SetState( EButtonState.BUTTON_STATE_OVER );
 
             m_PanelNbPlayers.AddObject( m_ButtonMode );
 
@@ -584,7 +584,7 @@ namespace MadVolley
             m_ButtonField.SetColor( Color.Black );
             m_ButtonField.SetCurrentTextIndex( m_iButtonFieldPos );
             m_ButtonField.SetVisible( true );
-            m_ButtonField.SetState( EButtonState.Normal );
+            m_ButtonField.SetState( EButtonState.BUTTON_STATE_NORMAL );
 
             m_PanelNbPlayers.AddObject( m_ButtonField );
 
@@ -601,7 +601,7 @@ namespace MadVolley
             m_ButtonNbPoints.SetSize( new Vector2( 0.7f, 0.2f ) );
             m_ButtonNbPoints.SetColor( Color.Black );
             m_ButtonNbPoints.SetVisible( true );
-            m_ButtonNbPoints.SetState( EButtonState.Normal );
+            m_ButtonNbPoints.SetState( EButtonState.BUTTON_STATE_NORMAL );
             m_ButtonNbPoints.SetCurrentTextIndex( m_iButtonNbPointsPos );
 
             m_PanelNbPlayers.AddObject( m_ButtonNbPoints );
@@ -620,7 +620,7 @@ namespace MadVolley
             m_ButtonNbSets.SetColor( Color.Black );
             m_ButtonNbSets.SetCurrentTextIndex( m_iButtonNbSetsPos );
             m_ButtonNbSets.SetVisible( true );
-            m_ButtonNbSets.SetState( EButtonState.Normal );
+            m_ButtonNbSets.SetState( EButtonState.BUTTON_STATE_NORMAL );
 
             m_PanelNbPlayers.AddObject( m_ButtonNbSets );
 
@@ -641,7 +641,7 @@ namespace MadVolley
             m_ButtonDifficulty.SetColor( Color.Black );
             m_ButtonDifficulty.SetCurrentTextIndex( m_iButtonDifficultyPos );
             m_ButtonDifficulty.SetVisible( true );
-            m_ButtonDifficulty.SetState( EButtonState.Normal );
+            m_ButtonDifficulty.SetState( EButtonState.BUTTON_STATE_NORMAL );
 
             m_PanelNbPlayers.AddObject( m_ButtonDifficulty );
 
@@ -659,7 +659,7 @@ namespace MadVolley
             m_ButtonTurbo.SetSize( new Vector2( 0.7f, 0.2f ) );
             m_ButtonTurbo.SetColor( Color.Black );
             m_ButtonTurbo.SetVisible( true );
-            m_ButtonTurbo.SetState( EButtonState.Normal );
+            m_ButtonTurbo.SetState( EButtonState.BUTTON_STATE_NORMAL );
 
             m_PanelNbPlayers.AddObject( m_ButtonTurbo );
 
@@ -681,7 +681,7 @@ namespace MadVolley
             m_ButtonOK.SetColor( Color.Black );
             m_ButtonOK.SetText( CLocalization.GetLocText( ELocText.Ok ) );
             m_ButtonOK.SetVisible( true );
-            m_ButtonOK.SetState( EButtonState.Normal );
+            m_ButtonOK.SetState( EButtonState.BUTTON_STATE_NORMAL );
 
             m_PanelNbPlayers.AddObject( m_ButtonOK );
 

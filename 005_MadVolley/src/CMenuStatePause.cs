@@ -72,7 +72,7 @@ namespace MadVolley
             m_ButtonBack.SetColor(Color.Black);
             m_ButtonBack.SetVisible(true);
             m_ButtonBack.SetText(CLocalization.GetLocText(ELocText.PauseBack));
-            m_ButtonBack.SetState(EButtonState.STATE_NORMAL);
+            m_ButtonBack.SetState(EButtonState.BUTTON_STATE_NORMAL);
             m_Panel.AddObject(m_ButtonBack);
 
             v2Pos -= new Vector2(0, 0.3f);
@@ -83,7 +83,7 @@ namespace MadVolley
             m_ButtonOptions.SetColor(Color.Black);
             m_ButtonOptions.SetVisible(true);
             m_ButtonOptions.SetText(CLocalization.GetLocText(ELocText.PauseOptions));
-            m_ButtonOptions.SetState(EButtonState.STATE_NORMAL);
+            m_ButtonOptions.SetState(EButtonState.BUTTON_STATE_NORMAL);
             m_Panel.AddObject(m_ButtonOptions);
 
             v2Pos -= new Vector2(0, 0.3f);
@@ -94,7 +94,7 @@ namespace MadVolley
             m_ButtonTuto.SetColor(Color.Black);
             m_ButtonTuto.SetVisible(true);
             m_ButtonTuto.SetText(CLocalization.GetLocText(ELocText.PauseTuto));
-            m_ButtonTuto.SetState(EButtonState.STATE_NORMAL);
+            m_ButtonTuto.SetState(EButtonState.BUTTON_STATE_NORMAL);
             m_Panel.AddObject(m_ButtonTuto);
 
             // Restart is only offered in mini-games. The up/down handling skips its index
@@ -109,7 +109,7 @@ namespace MadVolley
                 m_ButtonRestart.SetColor(Color.Black);
                 m_ButtonRestart.SetVisible(true);
                 m_ButtonRestart.SetText(CLocalization.GetLocText(ELocText.PauseRestart));
-                m_ButtonRestart.SetState(EButtonState.STATE_NORMAL);
+                m_ButtonRestart.SetState(EButtonState.BUTTON_STATE_NORMAL);
                 m_Panel.AddObject(m_ButtonRestart);
             }
 
@@ -123,7 +123,7 @@ namespace MadVolley
             m_ButtonQuit.SetColor(Color.Black);
             m_ButtonQuit.SetVisible(true);
             m_ButtonQuit.SetText(CLocalization.GetLocText(ELocText.PauseQuit));
-            m_ButtonQuit.SetState(EButtonState.STATE_NORMAL);
+            m_ButtonQuit.SetState(EButtonState.BUTTON_STATE_NORMAL);
             m_Panel.AddObject(m_ButtonQuit);
 
             CGame.m_GraphicManager.SetColorClear(Color.Black);
@@ -139,19 +139,19 @@ namespace MadVolley
             switch (m_eCurrentSelection)
             {
                 case ESelectionIndex.SELECTION_BACK:
-                    m_ButtonBack.SetState(EButtonState.STATE_NORMAL);
+                    m_ButtonBack.SetState(EButtonState.BUTTON_STATE_NORMAL);
                     break;
                 case ESelectionIndex.SELECTION_OPTIONS:
-                    m_ButtonOptions.SetState(EButtonState.STATE_NORMAL);
+                    m_ButtonOptions.SetState(EButtonState.BUTTON_STATE_NORMAL);
                     break;
                 case ESelectionIndex.SELECTION_TUTO:
-                    m_ButtonTuto.SetState(EButtonState.STATE_NORMAL);
+                    m_ButtonTuto.SetState(EButtonState.BUTTON_STATE_NORMAL);
                     break;
                 case ESelectionIndex.SELECTION_RESTART:
-                    m_ButtonRestart.SetState(EButtonState.STATE_NORMAL);
+                    m_ButtonRestart.SetState(EButtonState.BUTTON_STATE_NORMAL);
                     break;
                 case ESelectionIndex.SELECTION_QUIT:
-                    m_ButtonQuit.SetState(EButtonState.STATE_NORMAL);
+                    m_ButtonQuit.SetState(EButtonState.BUTTON_STATE_NORMAL);
                     break;
             }
 
@@ -161,7 +161,7 @@ namespace MadVolley
             if (!netMgr.IsWorking() || CGame.IsLocalGamer(netMgr.GetPauseGamer()))
             {
                 // Menu Up
-                if (inputMgr.GetCommand(ECommandVolley.UP, CProfileManager.GetPlayerIndex()).IsActivated())
+                if (inputMgr.GetCommand(ECommandVolley.UP, CProfileManager.GetPlayerIndex(0)).IsActivated())
                 {
                     // Going up from the first entry wraps to the last one, SELECTION_QUIT.
                     if (m_eCurrentSelection == (ESelectionIndex)0)
@@ -177,7 +177,7 @@ namespace MadVolley
                     CMenuSoundManager.GetInstance().Play(EMenuSound.MENU_SOUND_CHANGE);
                 }
                 // Menu Down
-                else if (inputMgr.GetCommand(ECommandVolley.DOWN, CProfileManager.GetPlayerIndex()).IsActivated())
+                else if (inputMgr.GetCommand(ECommandVolley.DOWN, CProfileManager.GetPlayerIndex(0)).IsActivated())
                 {
                     // Going down wraps from Quit back to Back, because of the modulo by
                     // SELECTION_NUMBER.
@@ -195,19 +195,19 @@ namespace MadVolley
             switch (m_eCurrentSelection)
             {
                 case ESelectionIndex.SELECTION_BACK:
-                    m_ButtonBack.SetState(EButtonState.STATE_OVER);
+                    m_ButtonBack.SetState(EButtonState.BUTTON_STATE_OVER);
                     break;
                 case ESelectionIndex.SELECTION_OPTIONS:
-                    m_ButtonOptions.SetState(EButtonState.STATE_OVER);
+                    m_ButtonOptions.SetState(EButtonState.BUTTON_STATE_OVER);
                     break;
                 case ESelectionIndex.SELECTION_TUTO:
-                    m_ButtonTuto.SetState(EButtonState.STATE_OVER);
+                    m_ButtonTuto.SetState(EButtonState.BUTTON_STATE_OVER);
                     break;
                 case ESelectionIndex.SELECTION_RESTART:
-                    m_ButtonRestart.SetState(EButtonState.STATE_OVER);
+                    m_ButtonRestart.SetState(EButtonState.BUTTON_STATE_OVER);
                     break;
                 case ESelectionIndex.SELECTION_QUIT:
-                    m_ButtonQuit.SetState(EButtonState.STATE_OVER);
+                    m_ButtonQuit.SetState(EButtonState.BUTTON_STATE_OVER);
                     break;
             }
 
@@ -217,7 +217,7 @@ namespace MadVolley
             if (!netMgr.IsWorking() || CGame.IsLocalGamer(netMgr.GetPauseGamer()))
             {
                 // Menu Back
-                if (inputMgr.GetInput(EInputVolley.BACK, CProfileManager.GetPlayerIndex()).IsPressed())
+                if (inputMgr.GetInput(EInputVolley.BACK, CProfileManager.GetPlayerIndex(0)).IsPressed())
                 {
                     CYellowPages.GetServiceAudio().ResumeAllSound();
                     CMenuSoundManager.GetInstance().Play(EMenuSound.MENU_SOUND_BACK);
@@ -229,11 +229,11 @@ namespace MadVolley
                         netMgr.SetWantPause(true);
                     }
                     else
-                        return CMenuStateMachine.m_aStates[(uint)EMenuState.STATE_MINI_GAME];
+                        return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_GAME];
                 }
 
                 // Menu Accept
-                if (inputMgr.GetInput(EInputVolley.ACCEPT, CProfileManager.GetPlayerIndex()).IsPressed())
+                if (inputMgr.GetInput(EInputVolley.ACCEPT, CProfileManager.GetPlayerIndex(0)).IsPressed())
                 {
                     // Accept is checked after Back in the same frame. If both fire on the host,
                     // the Back return wins.
@@ -248,11 +248,11 @@ namespace MadVolley
                                 return this;
                             }
                             else
-                                return CMenuStateMachine.m_aStates[(uint)EMenuState.STATE_MINI_GAME];
+                                return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_GAME];
 
                         case ESelectionIndex.SELECTION_OPTIONS:
                             CMenuSoundManager.GetInstance().Play(EMenuSound.MENU_SOUND_ACCEPT);
-                            CMenuStateOptions stateOptions = (CMenuStateOptions)(CMenuStateMachine.m_aStates[(uint)EMenuState.STATE_OPTIONS]);
+                            CMenuStateOptions stateOptions = (CMenuStateOptions)(CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_OPTIONS]);
                             // Options and Tuto are given this state so that they can come back to
                             // the pause menu.
                             stateOptions.SetStatePrecedent(this);
@@ -260,7 +260,7 @@ namespace MadVolley
 
                         case ESelectionIndex.SELECTION_TUTO:
                             CMenuSoundManager.GetInstance().Play(EMenuSound.MENU_SOUND_ACCEPT);
-                            CMenuStateTuto stateTuto = (CMenuStateTuto)(CMenuStateMachine.m_aStates[(uint)EMenuState.STATE_TUTO]);
+                            CMenuStateTuto stateTuto = (CMenuStateTuto)(CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_TUTO]);
                             stateTuto.SetStatePrecedent(this);
                             return stateTuto;
 
@@ -290,7 +290,7 @@ namespace MadVolley
                             InitGame(ui32MiniGameType);
 
                             CMenuSoundManager.GetInstance().Play(EMenuSound.MENU_SOUND_ACCEPT);
-                            return CMenuStateMachine.m_aStates[(uint)EMenuState.STATE_MINI_GAME];
+                            return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_GAME];
 
                         case ESelectionIndex.SELECTION_QUIT:
                             foreach (CHero hero in CGame.m_lHero)
@@ -303,7 +303,7 @@ namespace MadVolley
                             CMenuSoundManager.GetInstance().PlayMusic();
                             CYellowPages.GetServiceAudio().StopAllSound();
                             CMenuSoundManager.GetInstance().Play(EMenuSound.MENU_SOUND_ACCEPT);
-                            return CMenuStateMachine.m_aStates[(uint)EMenuState.STATE_MENU_SINGLEPLAYER];
+                            return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_START];
                     }
                 }
             }
@@ -362,19 +362,19 @@ namespace MadVolley
             switch (m_eCurrentSelection)
             {
                 case ESelectionIndex.SELECTION_BACK:
-                    m_ButtonBack.SetState(EButtonState.STATE_NORMAL);
+                    m_ButtonBack.SetState(EButtonState.BUTTON_STATE_NORMAL);
                     break;
                 case ESelectionIndex.SELECTION_OPTIONS:
-                    m_ButtonOptions.SetState(EButtonState.STATE_NORMAL);
+                    m_ButtonOptions.SetState(EButtonState.BUTTON_STATE_NORMAL);
                     break;
                 case ESelectionIndex.SELECTION_TUTO:
-                    m_ButtonTuto.SetState(EButtonState.STATE_NORMAL);
+                    m_ButtonTuto.SetState(EButtonState.BUTTON_STATE_NORMAL);
                     break;
                 case ESelectionIndex.SELECTION_RESTART:
-                    m_ButtonRestart.SetState(EButtonState.STATE_NORMAL);
+                    m_ButtonRestart.SetState(EButtonState.BUTTON_STATE_NORMAL);
                     break;
                 case ESelectionIndex.SELECTION_QUIT:
-                    m_ButtonQuit.SetState(EButtonState.STATE_NORMAL);
+                    m_ButtonQuit.SetState(EButtonState.BUTTON_STATE_NORMAL);
                     break;
             }
 

@@ -4,8 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using SoulEngine.Core;
 using SoulEngine.Game;
 using SoulEngine.Graphic;
-using SoulEngine.Input;
-using SoulEngine.SoundManagement;
 
 namespace MadVolley
 {

@@ -10,10 +10,7 @@ using System.Collections.Generic;
 
 using SoulEngine.Core;
 using SoulEngine.Game;
-using SoulEngine.Maths;
 using SoulEngine.Graphic;
-using SoulEngine.Physic;
-using SoulEngine.Resource;
 using SoulEngine.Services;
 
 namespace MadVolley
@@ -60,7 +57,7 @@ namespace MadVolley
             if (m_lButtons.Count > 0)
             {
                 m_i32CurrentButton = 0;
-                m_lButtons[m_i32CurrentButton].SetState(EButtonState.ACTIVE);
+                m_lButtons[m_i32CurrentButton].SetState(EButtonState.BUTTON_STATE_OVER);
             }
 
             // Refresh shows the accept and back prompts again, and Exit hides them.
@@ -77,7 +74,7 @@ namespace MadVolley
             {
                 // Checked before any input, so a player who lost the sign-in or online privilege
                 // is sent back to the gamertag menu.
-                return CMenuStateMachine.m_aStates[(int)EVolleyState.MENU_GAMERTAG];
+                return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_XBOX_LIVE];
             }
 
             // Runs every frame, so disabled flags follow a trial-mode change while the menu is
@@ -99,14 +96,14 @@ namespace MadVolley
             // We go back
             CInputManager inputManager = CGame.m_InputManager;
 
-            if (inputManager.GetInput((int)EInputVolley.BACK, CProfileManager.GetPlayerIndex(0)).IsPressed())
+            if (inputManager.GetInput(EInputVolley.BACK, CProfileManager.GetPlayerIndex(0)).IsPressed())
             {
                 CMenuSoundManager.GetInstance().Play(EMenuSound.MENU_SOUND_BACK);
 
-                return CMenuStateMachine.m_aStates[(int)EVolleyState.MENU_MAIN];
+                return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_START];
             }
             // We start a game
-            else if (inputManager.GetInput((int)EInputVolley.ACCEPT, CProfileManager.GetPlayerIndex(0)).IsPressed())
+            else if (inputManager.GetInput(EInputVolley.ACCEPT, CProfileManager.GetPlayerIndex(0)).IsPressed())
             {
                 // Disabled buttons (trial-locked) and the empty list play the wrong sound instead
                 // of joining.
@@ -121,7 +118,7 @@ namespace MadVolley
                     // Otherwise the player stays on this list.
                     if (netWork.IsWorking())
                     {                        
-                        return CMenuStateMachine.m_aStates[(int)EVolleyState.MENU_PLAYER_SELECTION];
+                        return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_ONLINE_GAME];
                     }
                 }
                 else
@@ -151,7 +148,7 @@ namespace MadVolley
 
             // Checked after the refresh block, so a press sets the flag and it is consumed on the
             // next Update.
-            if ( inputManager.GetInput((int)EInputVolley.INVITATION, CProfileManager.GetPlayerIndex(0)).IsPressed())
+            if ( inputManager.GetInput(EInputVolley.INVITATION, CProfileManager.GetPlayerIndex(0)).IsPressed())
             {
                 CMenuStateMachine.HideAcceptAndBack();
                 m_bRefreshNextFrame = true;
@@ -188,7 +185,7 @@ namespace MadVolley
         {
             if (m_i32CurrentButton >= 0)
             {
-                m_lButtons[m_i32CurrentButton].SetState(EButtonState.INACTIVE);
+                m_lButtons[m_i32CurrentButton].SetState(EButtonState.BUTTON_STATE_NORMAL);
             }
         }
 
@@ -196,7 +193,7 @@ namespace MadVolley
         {
             if (m_i32CurrentButton >= 0)
             {
-                m_lButtons[m_i32CurrentButton].SetState(EButtonState.ACTIVE);
+                m_lButtons[m_i32CurrentButton].SetState(EButtonState.BUTTON_STATE_OVER);
             }
         }
 
@@ -208,7 +205,7 @@ namespace MadVolley
         {
             CInputManager inputManager = CGame.m_InputManager;
 
-            if (inputManager.GetCommand((int)ECommandVolley.DOWN, CProfileManager.GetPlayerIndex(0)).IsActivated())
+            if (inputManager.GetCommand(ECommandVolley.DOWN, CProfileManager.GetPlayerIndex(0)).IsActivated())
             {
                 m_i32CurrentButton = (m_i32CurrentButton + 1) % m_lButtons.Count;
 
@@ -217,7 +214,7 @@ namespace MadVolley
                     CMenuSoundManager.GetInstance().Play(EMenuSound.MENU_SOUND_CHANGE);
                 }
             }
-            else if (inputManager.GetCommand((int)ECommandVolley.UP, CProfileManager.GetPlayerIndex(0)).IsActivated())
+            else if (inputManager.GetCommand(ECommandVolley.UP, CProfileManager.GetPlayerIndex(0)).IsActivated())
             {
                 // Also catches -1, so UP with no selection jumps to the last button.
                 if (m_i32CurrentButton <= 0)
@@ -300,7 +297,7 @@ namespace MadVolley
                     m_lButtons[i32Index].SetSize(new Vector2(0.8f, 0.15f));
                     m_lButtons[i32Index].SetColor(Color.Black);
                     m_lButtons[i32Index].SetVisible(true);
-                    m_lButtons[i32Index].SetState(EButtonState.INACTIVE);
+                    m_lButtons[i32Index].SetState(EButtonState.BUTTON_STATE_NORMAL);
 
                     // Only the first two entries (indices 0 and 1) stay usable in trial mode,
                     // matching UpdateTrialMode.
@@ -319,7 +316,7 @@ namespace MadVolley
             // Refresh icon and its label sit side by side, at x = -0.09 and x = 0.09.
             m_QuadRefresh = CGame.m_GraphicManager.Create2DQuad(new Vector2(-0.09f, -0.9f), v2Size, "Sprites/Menu/menu_invitation");
             m_QuadRefresh.SetVisibility(true);
-            m_QuadRefresh.SetPriority(EGraphicPriority.UI_FRONT);
+            m_QuadRefresh.SetPriority(EGraphicPriority.Front);
 
             v2Size = new Vector2(0.3f, 0.16f);
             m_TextRefresh = new CText2D();
@@ -397,7 +394,7 @@ namespace MadVolley
                         m_lButtons[i].SetSize(new Vector2(0.8f, 0.15f));
                         m_lButtons[i].SetColor(Color.Black);
                         m_lButtons[i].SetVisible(true);
-                        m_lButtons[i].SetState(EButtonState.INACTIVE);
+                        m_lButtons[i].SetState(EButtonState.BUTTON_STATE_NORMAL);
 
                         m_lButtons[i].SetDisabled( i > 1 && CGame.GetIsTrialMode() );
 

@@ -9,7 +9,6 @@ using SoulEngine.Graphic;
 using SoulEngine.Tools;
 using SoulEngine.Game;
 using SoulEngine.Core;
-using SoulEngine.GameObject;
 using SoulEngine.Services;
 
 namespace MadVolley
@@ -148,7 +147,7 @@ namespace MadVolley
             m_ButtonLocalGame.SetColor(Color.Black);
             m_ButtonLocalGame.SetVisible(true);
             m_ButtonLocalGame.SetText(CLocalization.GetLocText(ELocText.StartLocalGame));
-            m_ButtonLocalGame.SetState(EButtonState.BUTTON_NORMAL);
+            m_ButtonLocalGame.SetState(EButtonState.BUTTON_STATE_NORMAL);
             m_PanelTitle.AddObject(m_ButtonLocalGame);
 
             //------------------------
@@ -164,7 +163,7 @@ namespace MadVolley
             m_ButtonXBoxLive.SetColor(Color.Black);
             m_ButtonXBoxLive.SetVisible(true);
             m_ButtonXBoxLive.SetText(CLocalization.GetLocText(ELocText.StartLive));
-            m_ButtonXBoxLive.SetState(EButtonState.BUTTON_NORMAL);
+            m_ButtonXBoxLive.SetState(EButtonState.BUTTON_STATE_NORMAL);
             m_PanelTitle.AddObject(m_ButtonXBoxLive);
 
             //------------------------
@@ -178,7 +177,7 @@ namespace MadVolley
             m_ButtonMiniGames.SetColor(Color.Black);
             m_ButtonMiniGames.SetVisible(true);
             m_ButtonMiniGames.SetText(CLocalization.GetLocText(ELocText.StartMiniGame));
-            m_ButtonMiniGames.SetState(EButtonState.BUTTON_NORMAL);
+            m_ButtonMiniGames.SetState(EButtonState.BUTTON_STATE_NORMAL);
             m_PanelTitle.AddObject(m_ButtonMiniGames);
 
             //------------------------
@@ -192,7 +191,7 @@ namespace MadVolley
             m_ButtonStats.SetColor(Color.Black);
             m_ButtonStats.SetVisible(true);
             m_ButtonStats.SetText(CLocalization.GetLocText(ELocText.StartStats));
-            m_ButtonStats.SetState(EButtonState.BUTTON_NORMAL);
+            m_ButtonStats.SetState(EButtonState.BUTTON_STATE_NORMAL);
             m_PanelTitle.AddObject(m_ButtonStats);
 
             //------------------------
@@ -206,7 +205,7 @@ namespace MadVolley
             m_ButtonOptions.SetColor(Color.Black);
             m_ButtonOptions.SetVisible(true);
             m_ButtonOptions.SetText(CLocalization.GetLocText(ELocText.StartOptions));
-            m_ButtonOptions.SetState(EButtonState.BUTTON_NORMAL);
+            m_ButtonOptions.SetState(EButtonState.BUTTON_STATE_NORMAL);
             m_PanelTitle.AddObject(m_ButtonOptions);
 
             //------------------------
@@ -220,7 +219,7 @@ namespace MadVolley
             m_ButtonBuyGame.SetColor(Color.Black);
             m_ButtonBuyGame.SetVisible(true);
             m_ButtonBuyGame.SetText(CLocalization.GetLocText(ELocText.BuyGame));
-            m_ButtonBuyGame.SetState(EButtonState.BUTTON_NORMAL);
+            m_ButtonBuyGame.SetState(EButtonState.BUTTON_STATE_NORMAL);
             m_PanelTitle.AddObject(m_ButtonBuyGame);
 
             //Sky display
@@ -316,7 +315,7 @@ namespace MadVolley
             }
 
             m_FallingStar = new CFallingStar();
-            m_FallingStar.Initialize2D("Sprites/Fx/FallingStar", "Sprites/Fx/FallingStar", 1.0f, 0.9f, CGame.GetScreenRatio());
+            m_FallingStar.Initialize2D("Sprites/FX/FallingStar", "Sprites/FX/FallingStar", 1.0f, 0.9f, CGame.GetScreenRatio());
             m_fStarTimer = 0.0f;
 
             // Any network session still open from earlier play is closed when the menu is entered.
@@ -338,12 +337,12 @@ namespace MadVolley
             //Update color selection
             switch (m_eCurrentSelection)
             {
-                case ESelectionIndex.SELECTION_LOCAL_GAME: m_ButtonLocalGame.SetState(EButtonState.BUTTON_NORMAL); break;
-                case ESelectionIndex.SELECTION_OPTIONS: m_ButtonOptions.SetState(EButtonState.BUTTON_NORMAL); break;
-                case ESelectionIndex.SELECTION_XBOX_LIVE: m_ButtonXBoxLive.SetState(EButtonState.BUTTON_NORMAL); break;
-                case ESelectionIndex.SELECTION_STATS: m_ButtonStats.SetState(EButtonState.BUTTON_NORMAL); break;
-                case ESelectionIndex.SELECTION_MINI_GAMES: m_ButtonMiniGames.SetState(EButtonState.BUTTON_NORMAL); break;
-                case ESelectionIndex.SELECTION_BUY: m_ButtonBuyGame.SetState(EButtonState.BUTTON_NORMAL); break;
+                case ESelectionIndex.SELECTION_LOCAL_GAME: m_ButtonLocalGame.SetState(EButtonState.BUTTON_STATE_NORMAL); break;
+                case ESelectionIndex.SELECTION_OPTIONS: m_ButtonOptions.SetState(EButtonState.BUTTON_STATE_NORMAL); break;
+                case ESelectionIndex.SELECTION_XBOX_LIVE: m_ButtonXBoxLive.SetState(EButtonState.BUTTON_STATE_NORMAL); break;
+                case ESelectionIndex.SELECTION_STATS: m_ButtonStats.SetState(EButtonState.BUTTON_STATE_NORMAL); break;
+                case ESelectionIndex.SELECTION_MINI_GAMES: m_ButtonMiniGames.SetState(EButtonState.BUTTON_STATE_NORMAL); break;
+                case ESelectionIndex.SELECTION_BUY: m_ButtonBuyGame.SetState(EButtonState.BUTTON_STATE_NORMAL); break;
             }
 
             // Menu input is ignored while the system guide is open, so presses meant for it do not
@@ -354,12 +353,12 @@ namespace MadVolley
             //Update color selection
             switch (m_eCurrentSelection)
             {
-                case ESelectionIndex.SELECTION_LOCAL_GAME: m_ButtonLocalGame.SetState(EButtonState.BUTTON_OVER); break;
-                case ESelectionIndex.SELECTION_OPTIONS: m_ButtonOptions.SetState(EButtonState.BUTTON_OVER); break;
-                case ESelectionIndex.SELECTION_XBOX_LIVE: m_ButtonXBoxLive.SetState(EButtonState.BUTTON_OVER); break;
-                case ESelectionIndex.SELECTION_STATS: m_ButtonStats.SetState(EButtonState.BUTTON_OVER); break;
-                case ESelectionIndex.SELECTION_MINI_GAMES: m_ButtonMiniGames.SetState(EButtonState.BUTTON_OVER); break;
-                case ESelectionIndex.SELECTION_BUY: m_ButtonBuyGame.SetState(EButtonState.BUTTON_OVER); break;
+                case ESelectionIndex.SELECTION_LOCAL_GAME: m_ButtonLocalGame.SetState(EButtonState.BUTTON_STATE_OVER); break;
+                case ESelectionIndex.SELECTION_OPTIONS: m_ButtonOptions.SetState(EButtonState.BUTTON_STATE_OVER); break;
+                case ESelectionIndex.SELECTION_XBOX_LIVE: m_ButtonXBoxLive.SetState(EButtonState.BUTTON_STATE_OVER); break;
+                case ESelectionIndex.SELECTION_STATS: m_ButtonStats.SetState(EButtonState.BUTTON_STATE_OVER); break;
+                case ESelectionIndex.SELECTION_MINI_GAMES: m_ButtonMiniGames.SetState(EButtonState.BUTTON_STATE_OVER); break;
+                case ESelectionIndex.SELECTION_BUY: m_ButtonBuyGame.SetState(EButtonState.BUTTON_STATE_OVER); break;
             }
 
             if (!Guide.IsVisible)

@@ -60,7 +60,7 @@ namespace MadVolley
             v2Pos.Y = -0.1f;
             v2Size = new Vector2(0.4f, 0.4f * CGame.GetScreenRatio());
 
-            m_QuadCup = CGraphicManager.GetInstance().Create2DQuad(v2Pos, v2Size, "Sprites/Menu/tournament/cup");
+            m_QuadCup = CGraphicManager.GetInstance().Create2DQuad(v2Pos, v2Size, "Sprites/Menu/Tournament/cup");
             m_QuadCup.SetVisibility(true);
 
             m_QuadCup.SetLayerDepth(0.4f);

@@ -66,7 +66,7 @@ namespace MadVolley
             LoadMenu();
             m_eButtonIndex = ETournamentParamsIndex.TOURNAMENT_PARAMS_ADD_PLAYER;
             // Selection always starts on Add Player each time the screen is entered.
-            m_aButtons[(int)m_eButtonIndex].SetState(EButtonState.EBUTTONSTATE_SELECTED);
+            m_aButtons[(int)m_eButtonIndex].SetState(EButtonState.BUTTON_STATE_OVER);
             CMenuStateMachine.DisplayAcceptAndBack();
         }
 
@@ -120,7 +120,7 @@ namespace MadVolley
             // before input handling, so a new player goes straight to hero choice.
             if (m_bChooseHero)
             {
-                return CMenuStateMachine.m_aStates[(int)EMenuState.MENU_CHOOSE_HERO];
+                return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_HERO_SELECTION];
             }
             if (!Guide.IsVisible)
             {
@@ -130,7 +130,7 @@ namespace MadVolley
                 {
                     CMenuSoundManager.GetInstance().Play(EMenuSound.MENU_SOUND_BACK);
 
-                    return CMenuStateMachine.m_aStates[(int)EMenuState.MENU_MODE_SELECTION];
+                    return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_LOCAL_GAME];
                 }
 
                 if (inputManager.GetInput(EInputVolley.ACCEPT, CProfileManager.GetPlayerIndex(0)).IsPressed())
@@ -264,7 +264,7 @@ namespace MadVolley
                             }
                             // The button is forced into the down state here so that its dynamic
                             // text can switch before NotifyModeChanged reads the new text index.
-                            m_aButtons[(int)ETournamentParamsIndex.TOURNAMENT_PARAMS_MODE].SetState(EButtonState.EBUTTONSTATE_DOWN);
+                            m_aButtons[(int)ETournamentParamsIndex.TOURNAMENT_PARAMS_MODE].SetState(EButtonState.BUTTON_STATE_PRESSED);
                             NotifyModeChanged();
                             break;
                         case ETournamentParamsIndex.TOURNAMENT_PARAMS_OK:
@@ -297,7 +297,7 @@ namespace MadVolley
                                     }
                                 }
                                 
-                                return CMenuStateMachine.m_aStates[(int)EMenuState.MENU_TOURNAMENT];
+                                return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_TOURNAMENT_TREE];
                             }
                             break;
                     }
@@ -337,12 +337,12 @@ namespace MadVolley
 
         public void ManageDeselection()
         {
-            m_aButtons[(int)m_eButtonIndex].SetState(EButtonState.EBUTTONSTATE_CONFIG);
+            m_aButtons[(int)m_eButtonIndex].SetState(EButtonState.BUTTON_STATE_NORMAL);
         }
 
         public void ManageSelection()
         {
-            m_aButtons[(int)m_eButtonIndex].SetState(EButtonState.EBUTTONSTATE_SELECTED);
+            m_aButtons[(int)m_eButtonIndex].SetState(EButtonState.BUTTON_STATE_OVER);
         }
         
         public bool UpdateSelection()
@@ -448,7 +448,7 @@ namespace MadVolley
                 m_aButtons[ite].SetSize(new Vector2(0.8f, 0.15f));
                 m_aButtons[ite].SetColor(Color.Black);
                 m_aButtons[ite].SetVisible(true);
-                m_aButtons[ite].SetState(EButtonState.EBUTTONSTATE_CONFIG);
+                m_aButtons[ite].SetState(EButtonState.BUTTON_STATE_NORMAL);
                 strMsg = "";
                 switch((ETournamentParamsIndex)ite)
                 {

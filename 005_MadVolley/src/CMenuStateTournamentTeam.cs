@@ -30,7 +30,7 @@ namespace MadVolley
 
             m_i32ButtonIndex = 0;
             m_aButtons[ m_i32ButtonIndex ].
-                SetState( EButtonState.BS_ON );
+                SetState( EButtonState.BUTTON_STATE_OVER );
 
             CMenuStateMachine.DisplayAccept();
         }
@@ -75,7 +75,7 @@ namespace MadVolley
             
                         CGame.m_ai32TournamentTeam[ CGame.m_ui32NbPlayers - 1 ] = m_i32ButtonIndex;
 
-                        return CMenuStateMachine.m_aStates[ EMenuState.MENU_ST_ROSTER ];
+                        return CMenuStateMachine.m_aStates[ (int)EMenuIndex.MENU_TOURNAMENT_PARAMS ];
                     }
                     else
                     {
@@ -105,13 +105,13 @@ namespace MadVolley
         public void ManageDeselection()
         {
             // manage current button
-            m_aButtons[ m_i32ButtonIndex ].SetState( EButtonState.BS_OFF );
+            m_aButtons[ m_i32ButtonIndex ].SetState( EButtonState.BUTTON_STATE_NORMAL );
         }
 
         public void ManageSelection()
         {
             // manage selected button
-            m_aButtons[ m_i32ButtonIndex ].SetState( EButtonState.BS_ON );
+            m_aButtons[ m_i32ButtonIndex ].SetState( EButtonState.BUTTON_STATE_OVER );
         }
 
         public bool UpdateSelection()
@@ -191,7 +191,7 @@ namespace MadVolley
                 m_aButtons[ index ].SetSize( new Vector2( 0.3f, 0.15f ) );
                 m_aButtons[ index ].SetColor( Color.Black );
                 m_aButtons[ index ].SetVisible( true );
-                m_aButtons[ index ].SetState( EButtonState.BS_OFF );
+                m_aButtons[ index ].SetState( EButtonState.BUTTON_STATE_NORMAL );
 
                 float bX = -0.6f + ( index % 4 ) * 0.4f;
                 float bY = 0.4f - ( index / 4 ) * 0.6f;

@@ -218,7 +218,7 @@ namespace MadVolley
             m_Labels.SetSize(new Vector2(1.0f, 0.3f));
             m_Labels.SetPosition(new Vector2(.4f, .72f));
             m_Labels.SetText(szText);
-            m_Labels.SetAlign(CText2D.ETextAlign.TEXT_ALIGN_CENTERED);
+            m_Labels.SetAlign(CText2D.ETextAlign.Center);
         }
     }
 }

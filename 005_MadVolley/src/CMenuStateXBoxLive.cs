@@ -83,7 +83,7 @@ namespace MadVolley
             m_ButtonCreateSession.SetVisible(true);
 
             m_ButtonCreateSession.SetText(strText);
-            m_ButtonCreateSession.SetState(EButtonState.BUTTON_STATE_CLICKABLE);
+            m_ButtonCreateSession.SetState(EButtonState.BUTTON_STATE_NORMAL);
 
             m_PanelXBoxLive.AddObject(m_ButtonCreateSession);
 
@@ -101,7 +101,7 @@ namespace MadVolley
             m_ButtonJoinSession.SetVisible(true);
 
             m_ButtonJoinSession.SetText(strTextQuit);
-            m_ButtonJoinSession.SetState(EButtonState.BUTTON_STATE_CLICKABLE);
+            m_ButtonJoinSession.SetState(EButtonState.BUTTON_STATE_NORMAL);
 
             m_PanelXBoxLive.AddObject(m_ButtonJoinSession);
 
@@ -126,15 +126,15 @@ namespace MadVolley
 
             if (pProfile == null || !pProfile.Privileges.AllowOnlineSessions)
             {
-                return CMenuStateMachine.m_aStates[(int)EMenu.MENU_MAIN];
+                return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_START];
             }
 
             // Resets the current button to clickable before the selection moves, so the button
             // that loses focus does not stay highlighted.
             switch (m_eCurrentIndex)
             {
-                case ESelectionIndex.SELECTION_CREATE: m_ButtonCreateSession.SetState(EButtonState.BUTTON_STATE_CLICKABLE); break;
-                case ESelectionIndex.SELECTION_JOIN: m_ButtonJoinSession.SetState(EButtonState.BUTTON_STATE_CLICKABLE); break;
+                case ESelectionIndex.SELECTION_CREATE: m_ButtonCreateSession.SetState(EButtonState.BUTTON_STATE_NORMAL); break;
+                case ESelectionIndex.SELECTION_JOIN: m_ButtonJoinSession.SetState(EButtonState.BUTTON_STATE_NORMAL); break;
             }
 
 
@@ -167,12 +167,12 @@ namespace MadVolley
                     // create call; otherwise the menu stays here and ACCEPT can be tried again.
                     network.CreateSession();
                     if (network.IsWorking())
-                        return CMenuStateMachine.m_aStates[(int)EMenu.MENU_XBOXLIVELOBBY];
+                        return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_ONLINE_GAME];
                 }
                 else
                 {
                     // Joining does not open a session here; the search screen handles it.
-                    return CMenuStateMachine.m_aStates[(int)EMenu.MENU_XBOXLIVESEARCH];
+                    return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_SERVER_LIST];
                 }
             }
 
@@ -181,7 +181,7 @@ namespace MadVolley
                 // Any session left from an earlier create is killed before going back to the main
                 // menu.
                 CNetworkManager.GetInstance().KillSession();
-                return CMenuStateMachine.m_aStates[(int)EMenu.MENU_MAIN];
+                return CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_START];
             }
 
             return base.Update(a_Time);

@@ -71,7 +71,7 @@ namespace MadVolley
             m_Text2DScorePoint.SetText("0");
             m_Text2DScorePoint.SetVisible(false);
             m_Text2DScorePoint.SetFontIndex(2);
-            m_Text2DScorePoint.SetAlign(CText2D.ETextAlign.CENTERED);
+            m_Text2DScorePoint.SetAlign(CText2D.ETextAlign.Center);
             CGame.m_Text2DManager.RegisterText2D(m_Text2DScorePoint);
 
             CGraphicManager graphicManager = CGraphicManager.GetInstance();

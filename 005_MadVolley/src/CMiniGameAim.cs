@@ -71,10 +71,10 @@ namespace MadVolley
 			tblRound.m_v2Position.X = fMiddleX;
 			tblRound.m_v2Position.Y = fHeight - 0.1f;
 
-			tblRound.SetFormType((uint)(EGameCollisionForms.STATIC_2));
-			tblRound.SetFormCollideWithType((uint)EGameCollisionForms.DYNAMIC_1);
+			tblRound.SetFormType((uint)(EFormType.Wall));
+			tblRound.SetFormCollideWithType((uint)EFormType.Ball);
 
-			CGame.GetServiceCollision().RegisterFormStatic(tblRound);
+			CYellowPages.GetServiceCollision().RegisterFormStatic(tblRound);
 			m_lForms.Add(tblRound);
 
 			//Net
@@ -84,10 +84,10 @@ namespace MadVolley
 			NetRectangle.m_v2Position.X = fMiddleX;
 			NetRectangle.m_v2Position.Y = fHeight * 0.5f - 0.1f;
 
-			CGame.GetServiceCollision().RegisterFormStatic(NetRectangle);
+			CYellowPages.GetServiceCollision().RegisterFormStatic(NetRectangle);
 
-			NetRectangle.SetFormType((uint)(EGameCollisionForms.STATIC_2));
-			NetRectangle.SetFormCollideWithType((uint)(EGameCollisionForms.DYNAMIC_1));
+			NetRectangle.SetFormType((uint)(EFormType.Wall));
+			NetRectangle.SetFormCollideWithType((uint)(EFormType.Ball));
 
 			m_lForms.Add(NetRectangle);
 
@@ -100,10 +100,10 @@ namespace MadVolley
 			VerticalRectangle.m_v2Position.X = fMiddleX;
 			VerticalRectangle.m_v2Position.Y = fHeight;
 
-			CGame.GetServiceCollision().RegisterFormStatic(VerticalRectangle);
+			CYellowPages.GetServiceCollision().RegisterFormStatic(VerticalRectangle);
 
-			VerticalRectangle.SetFormType((uint)(EGameCollisionForms.STATIC_2));
-			VerticalRectangle.SetFormCollideWithType((uint)(EGameCollisionForms.DYNAMIC_2));
+			VerticalRectangle.SetFormType((uint)(EFormType.Wall));
+			VerticalRectangle.SetFormCollideWithType((uint)(EFormType.Hero));
 
 			m_lForms.Add(VerticalRectangle);
 
@@ -115,12 +115,12 @@ namespace MadVolley
 			BottomCollisionForm.m_v2Position.X = fMiddleX;
 			BottomCollisionForm.m_v2Position.Y = 0.25f;
 
-			CGame.GetServiceCollision().RegisterFormStatic(BottomCollisionForm);
+			CYellowPages.GetServiceCollision().RegisterFormStatic(BottomCollisionForm);
 
-			BottomCollisionForm.SetFormType((uint)(EGameCollisionForms.STATIC_2));
+			BottomCollisionForm.SetFormType((uint)(EFormType.Wall));
 			// Ground collides with all three dynamic layers; it is also published on CGame so
 			// other code can test ball landings against it.
-			BottomCollisionForm.SetFormCollideWithType((uint)(EGameCollisionForms.DYNAMIC_1 | EGameCollisionForms.DYNAMIC_2 | EGameCollisionForms.DYNAMIC_3));
+			BottomCollisionForm.SetFormCollideWithType((uint)(EFormType.Ball | EFormType.Hero | EFormType.Projectile));
 
 			CGame.m_BottomCollisionForm = BottomCollisionForm;
 
@@ -134,10 +134,10 @@ namespace MadVolley
 			tblLeftWall.m_v2Position.X = -8f;
 			tblLeftWall.m_v2Position.Y = 50f;
 
-			CGame.GetServiceCollision().RegisterFormStatic(tblLeftWall);
+			CYellowPages.GetServiceCollision().RegisterFormStatic(tblLeftWall);
 
-			tblLeftWall.SetFormType((uint)(EGameCollisionForms.STATIC_2));
-			tblLeftWall.SetFormCollideWithType((uint)(EGameCollisionForms.DYNAMIC_1));
+			tblLeftWall.SetFormType((uint)(EFormType.Wall));
+			tblLeftWall.SetFormCollideWithType((uint)(EFormType.Ball));
 
 			m_lForms.Add(tblLeftWall);
 
@@ -150,10 +150,10 @@ namespace MadVolley
 			tblLeftWallBis.m_v2Position.X = -8.65f;
 			tblLeftWallBis.m_v2Position.Y = 50f;
 
-			CGame.GetServiceCollision().RegisterFormStatic(tblLeftWallBis);
+			CYellowPages.GetServiceCollision().RegisterFormStatic(tblLeftWallBis);
 
-			tblLeftWallBis.SetFormType((uint)(EGameCollisionForms.STATIC_2));
-			tblLeftWallBis.SetFormCollideWithType((uint)(EGameCollisionForms.DYNAMIC_2));
+			tblLeftWallBis.SetFormType((uint)(EFormType.Wall));
+			tblLeftWallBis.SetFormCollideWithType((uint)(EFormType.Hero));
 
 			m_lForms.Add(tblLeftWallBis);
 
@@ -164,10 +164,10 @@ namespace MadVolley
 			tblRightWall.m_v2Position.X = 8f;
 			tblRightWall.m_v2Position.Y = 50f;
 
-			CGame.GetServiceCollision().RegisterFormStatic(tblRightWall);
+			CYellowPages.GetServiceCollision().RegisterFormStatic(tblRightWall);
 
-			tblRightWall.SetFormType((uint)(EGameCollisionForms.STATIC_2));
-			tblRightWall.SetFormCollideWithType((uint)(EGameCollisionForms.DYNAMIC_1));
+			tblRightWall.SetFormType((uint)(EFormType.Wall));
+			tblRightWall.SetFormCollideWithType((uint)(EFormType.Ball));
 
 			m_lForms.Add(tblRightWall);
 
@@ -177,20 +177,20 @@ namespace MadVolley
 			tblRightWallBis.m_v2Position.X = 8.65f;
 			tblRightWallBis.m_v2Position.Y = 50f;
 
-			CGame.GetServiceCollision().RegisterFormStatic(tblRightWallBis);
+			CYellowPages.GetServiceCollision().RegisterFormStatic(tblRightWallBis);
 
-			tblRightWallBis.SetFormType((uint)(EGameCollisionForms.STATIC_2));
-			tblRightWallBis.SetFormCollideWithType((uint)(EGameCollisionForms.DYNAMIC_2));
+			tblRightWallBis.SetFormType((uint)(EFormType.Wall));
+			tblRightWallBis.SetFormCollideWithType((uint)(EFormType.Hero));
 			
 			m_lForms.Add(tblRightWallBis);
 
 
 			//Player
 			m_Round = new CRound();
-			CGame.GetServiceCollision().RegisterFormDynamic(m_Round);
+			CYellowPages.GetServiceCollision().RegisterFormDynamic(m_Round);
 			m_Round.SetOwner(this);
-			m_Round.SetFormType((uint)EGameCollisionForms.DYNAMIC_1);
-			m_Round.SetFormCollideWithType((uint)EGameCollisionForms.DYNAMIC_1);
+			m_Round.SetFormType((uint)EFormType.Ball);
+			m_Round.SetFormCollideWithType((uint)EFormType.Ball);
 
 			m_Round.m_fRadius = AIM_OBJECTIVE_RADIUS_MAX;
 
@@ -204,7 +204,7 @@ namespace MadVolley
 			// the drawn ring match the collision radius.
 			m_Renderable = CGame.m_GraphicManager.Create3DRectangle(2f, 2f, parent, "Sprites/FX/AimBonus");
 			m_Renderable.SetColor(Color.Red);
-			m_Renderable.SetPriority(EGraphicPriority.UNDER_4);
+			m_Renderable.SetPriority(EGraphicPriority.Field);
 
 			m_Particles = CGame.m_FXManager.CreateParticleEmitter(1, CGame.m_SceneTree, "Sprites/FX/AimBonus");
 			CParticleEmitterSettings settings = m_Particles.GetSettings();
@@ -476,7 +476,7 @@ namespace MadVolley
 			m_SoundBonusCatched.Unload();
 			m_Gauge.Unload();
 			m_Particles.Unload();
-			CGame.GetServiceCollision().UnregisterFormDynamic(m_Round);
+			CYellowPages.GetServiceCollision().UnregisterFormDynamic(m_Round);
 			m_Renderable.Unload();
 		}
 

@@ -43,10 +43,10 @@ namespace MadVolley
             _BottomForm.m_v2Position.X = _fXCenter; 
             _BottomForm.m_v2Position.Y = 0.25f;
             SoulEngine.Game.CYellowPages.GetServiceCollision().RegisterFormStatic(_BottomForm);
-            _BottomForm.SetFormType(EFormType.FormType_Limits);
+            _BottomForm.SetFormType((uint)EFormType.Wall);
             // Unlike the side walls, the floor also stops heroes and other characters, not only
             // the ball.
-            _BottomForm.SetFormCollideWithType(EFormType.FormType_Ball | EFormType.FormType_Hero | EFormType.FormType_Character);
+            _BottomForm.SetFormCollideWithType((uint)(EFormType.Ball | EFormType.Hero));
             // The bottom form is also published on CGame, so the rest of the game can use it as
             // the floor.
             CGame.m_BottomCollisionForm = _BottomForm;
@@ -61,8 +61,8 @@ namespace MadVolley
             _LeftForm.m_v2Position.X = -8.0f;
             _LeftForm.m_v2Position.Y = 50.0f;
             SoulEngine.Game.CYellowPages.GetServiceCollision().RegisterFormStatic(_LeftForm);
-            _LeftForm.SetFormType(EFormType.FormType_Limits);
-            _LeftForm.SetFormCollideWithType(EFormType.FormType_Ball);
+            _LeftForm.SetFormType((uint)EFormType.Wall);
+            _LeftForm.SetFormCollideWithType((uint)EFormType.Ball);
             m_lForms.Add(_LeftForm);
 
             CRectangle _LeftFormLimit;
@@ -72,8 +72,8 @@ namespace MadVolley
             _LeftFormLimit.m_v2Position.X = -8.65f;
             _LeftFormLimit.m_v2Position.Y = 50.0f;
             SoulEngine.Game.CYellowPages.GetServiceCollision().RegisterFormStatic(_LeftFormLimit);
-            _LeftFormLimit.SetFormType(EFormType.FormType_Limits);
-            _LeftFormLimit.SetFormCollideWithType(EFormType.FormType_Hero);
+            _LeftFormLimit.SetFormType((uint)EFormType.Wall);
+            _LeftFormLimit.SetFormCollideWithType((uint)EFormType.Hero);
             m_lForms.Add(_LeftFormLimit);
 												
             CRectangle _RightForm;
@@ -83,8 +83,8 @@ namespace MadVolley
             _RightForm.m_v2Position.X = 8.0f;
             _RightForm.m_v2Position.Y = 50.0f;
             SoulEngine.Game.CYellowPages.GetServiceCollision().RegisterFormStatic(_RightForm);
-            _RightForm.SetFormType(EFormType.FormType_Limits);
-            _RightForm.SetFormCollideWithType(EFormType.FormType_Ball);
+            _RightForm.SetFormType((uint)EFormType.Wall);
+            _RightForm.SetFormCollideWithType((uint)EFormType.Ball);
             m_lForms.Add(_RightForm);
 
             CRectangle _RightFormLimit;
@@ -94,8 +94,8 @@ namespace MadVolley
             _RightFormLimit.m_v2Position.X = 8.65f;
             _RightFormLimit.m_v2Position.Y = 50.0f;
             SoulEngine.Game.CYellowPages.GetServiceCollision().RegisterFormStatic(_RightFormLimit);
-            _RightFormLimit.SetFormType(EFormType.FormType_Limits);
-            _RightFormLimit.SetFormCollideWithType(EFormType.FormType_Hero);
+            _RightFormLimit.SetFormType((uint)EFormType.Wall);
+            _RightFormLimit.SetFormCollideWithType((uint)EFormType.Hero);
             m_lForms.Add(_RightFormLimit);
 
             m_MissileBonus.SetOwner(this);
@@ -157,7 +157,7 @@ namespace MadVolley
 
             CBloc _Bloc;
 
-            Texture2D _Bloc_Texture = CGraphicManager.GetInstance().GetContentManager().Load<Texture2D>("Sprites/Fx/Bloc");
+            Texture2D _Bloc_Texture = CGraphicManager.GetInstance().GetContentManager().Load<Texture2D>("Sprites/FX/Bloc");
 
             for(int i = 0; i < ARKANOID_NB_LINES; i++)
             {
@@ -252,7 +252,7 @@ namespace MadVolley
                     this,
                     new Vector2(a_Bloc.GetSceneNode().GetPosition().X, a_Bloc.GetSceneNode().GetPosition().Y),
                     -1.0f,
-                    (uint)EFormType.FormType_Hero);
+                    (uint)EFormType.Hero);
 
                 m_MissileBonus.SetAlive(true);
             }

@@ -79,8 +79,8 @@ namespace MadVolley
             shape.m_fWidth = 17.5f;
             shape.m_v2Position = new Vector2(posX, 0.25f);
             CYellowPages.GetServiceCollision().RegisterFormStatic(shape);
-            shape.SetFormType((uint)CGame.ECollisionType.Wall);
-            shape.SetFormCollideWithType((uint)(CGame.ECollisionType.Player1 | CGame.ECollisionType.Player2 | CGame.ECollisionType.Ball));
+            shape.SetFormType((uint)EFormType.Wall);
+            shape.SetFormCollideWithType((uint)(EFormType.Hero | EFormType.Ball | EFormType.Ball));
             CGame.m_BottomCollisionForm = shape;
 
             m_lForms.Add(shape);
@@ -91,10 +91,10 @@ namespace MadVolley
             shape.m_fWidth = 0.5f;
             shape.m_v2Position = new Vector2(-8.0f, 50.0f);
             CYellowPages.GetServiceCollision().RegisterFormStatic(shape);
-            shape.SetFormType((uint)CGame.ECollisionType.Wall);
+            shape.SetFormType((uint)EFormType.Wall);
             // The two wall pairs are offset by 0.65 so Player1 and Player2 are stopped at slightly
             // different x limits.
-            shape.SetFormCollideWithType((uint)CGame.ECollisionType.Player1);
+            shape.SetFormCollideWithType((uint)EFormType.Hero);
             m_lForms.Add(shape);
 
             // II : Left Wall 2
@@ -103,8 +103,8 @@ namespace MadVolley
             shape.m_fWidth = 0.5f;
             shape.m_v2Position = new Vector2(-8.65f, 50.0f);
             CYellowPages.GetServiceCollision().RegisterFormStatic(shape);
-            shape.SetFormType((uint)CGame.ECollisionType.Wall);
-            shape.SetFormCollideWithType((uint)CGame.ECollisionType.Player2);
+            shape.SetFormType((uint)EFormType.Wall);
+            shape.SetFormCollideWithType((uint)EFormType.Ball);
             m_lForms.Add(shape);
 
             // III : Right Wall
@@ -113,8 +113,8 @@ namespace MadVolley
             shape.m_fWidth = 0.5f;
             shape.m_v2Position = new Vector2(8.0f, 50.0f);
             CYellowPages.GetServiceCollision().RegisterFormStatic(shape);
-            shape.SetFormType((uint)CGame.ECollisionType.Wall);
-            shape.SetFormCollideWithType((uint)CGame.ECollisionType.Player1);
+            shape.SetFormType((uint)EFormType.Wall);
+            shape.SetFormCollideWithType((uint)EFormType.Hero);
             m_lForms.Add(shape);
 
             // IV : Right Wall 2
@@ -123,8 +123,8 @@ namespace MadVolley
             shape.m_fWidth = 0.5f;
             shape.m_v2Position = new Vector2(8.65f, 50.0f);
             CYellowPages.GetServiceCollision().RegisterFormStatic(shape);
-            shape.SetFormType((uint)CGame.ECollisionType.Wall);
-            shape.SetFormCollideWithType((uint)CGame.ECollisionType.Player2);
+            shape.SetFormType((uint)EFormType.Wall);
+            shape.SetFormCollideWithType((uint)EFormType.Ball);
             m_lForms.Add(shape);
 
             // Basket //
@@ -141,8 +141,8 @@ namespace MadVolley
             m_ShapeBasket = new CRound();
             CYellowPages.GetServiceCollision().RegisterFormDynamic(m_ShapeBasket);
             m_ShapeBasket.SetOwner(this);
-            m_ShapeBasket.SetFormType((uint)CGame.ECollisionType.Wall);
-            m_ShapeBasket.SetFormCollideWithType((uint)(CGame.ECollisionType.Player1 | CGame.ECollisionType.Player2));
+            m_ShapeBasket.SetFormType((uint)EFormType.Wall);
+            m_ShapeBasket.SetFormCollideWithType((uint)(EFormType.Hero | EFormType.Ball));
             // Left rim post sits 0.4 inside the left edge of the basket sprite: 5.65 - 2.1 + 0.4 =
             // 3.95.
             m_ShapeBasket.m_v2Position = new Vector2(v3Position.X - (BASKET_BASKET_WIDTH / 2.0f) + 0.4f, v3Position.Y);
@@ -153,8 +153,8 @@ namespace MadVolley
             m_ShapeBasket2 = new CRound();
             CYellowPages.GetServiceCollision().RegisterFormDynamic(m_ShapeBasket2);
             m_ShapeBasket2.SetOwner(this);
-            m_ShapeBasket2.SetFormType((uint)CGame.ECollisionType.Wall);
-            m_ShapeBasket2.SetFormCollideWithType((uint)(CGame.ECollisionType.Player1 | CGame.ECollisionType.Player2));
+            m_ShapeBasket2.SetFormType((uint)EFormType.Wall);
+            m_ShapeBasket2.SetFormCollideWithType((uint)(EFormType.Hero | EFormType.Ball));
             // Right rim post sits 0.25 inside the right edge: 5.65 + 2.1 - 0.25 = 7.5, with a
             // larger radius than the left post.
             m_ShapeBasket2.m_v2Position = new Vector2(v3Position.X + (BASKET_BASKET_WIDTH / 2.0f) - 0.25f, v3Position.Y);
@@ -168,7 +168,7 @@ namespace MadVolley
                 BASKET_BASKET_HEIGHT,
                 sceneParents,
                 textureBasket);
-            m_Renderable.SetPriority(EGraphicPriority.FRONT);
+            m_Renderable.SetPriority(EGraphicPriority.Front);
 
             Matrix matrix = Matrix.Identity;
             // Near-identity orientation with a tiny tilt; Forward and Up must stay roughly

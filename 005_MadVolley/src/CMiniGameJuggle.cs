@@ -51,8 +51,8 @@ namespace MadVolley
             MyRectangle.m_v2Position.X = fPositionX;
             MyRectangle.m_v2Position.Y = 0.25f;
             CYellowPages.GetServiceCollision().RegisterFormStatic(MyRectangle);
-            MyRectangle.SetFormType((int)ECollisionGroup.Category1);
-            MyRectangle.SetFormCollideWithType((int)ECollisionGroup.Category2);
+            MyRectangle.SetFormType((int)EFormType.Wall);
+            MyRectangle.SetFormCollideWithType((int)(EFormType.Hero | EFormType.Ball));
             CGame.m_BottomCollisionForm = MyRectangle;
             m_lForms.Add(MyRectangle);
 
@@ -64,8 +64,8 @@ namespace MadVolley
             oLeftRectangle.m_v2Position.X = (0) - 8;
             oLeftRectangle.m_v2Position.Y = 50;
             CYellowPages.GetServiceCollision().RegisterFormStatic(oLeftRectangle);
-            oLeftRectangle.SetFormType((int)ECollisionGroup.Category1);
-            oLeftRectangle.SetFormCollideWithType((int)ECollisionGroup.Category0);
+            oLeftRectangle.SetFormType((int)EFormType.Wall);
+            oLeftRectangle.SetFormCollideWithType((int)EFormType.Ball);
             m_lForms.Add(oLeftRectangle);
 
             CRectangle oLeftRectangleReal = new CRectangle();
@@ -74,8 +74,8 @@ namespace MadVolley
             oLeftRectangleReal.m_v2Position.X = (0) - 8.65f;
             oLeftRectangleReal.m_v2Position.Y = 50;
             CYellowPages.GetServiceCollision().RegisterFormStatic(oLeftRectangleReal);
-            oLeftRectangleReal.SetFormType((int)ECollisionGroup.Category1);
-            oLeftRectangleReal.SetFormCollideWithType((int)ECollisionGroup.Category3);
+            oLeftRectangleReal.SetFormType((int)EFormType.Wall);
+            oLeftRectangleReal.SetFormCollideWithType((int)EFormType.Hero);
             m_lForms.Add(oLeftRectangleReal);
 
             CRectangle oRightRectangle = new CRectangle();
@@ -84,8 +84,8 @@ namespace MadVolley
             oRightRectangle.m_v2Position.X = (0) + 8;
             oRightRectangle.m_v2Position.Y = 50;
             CYellowPages.GetServiceCollision().RegisterFormStatic(oRightRectangle);
-            oRightRectangle.SetFormType((int)ECollisionGroup.Category1);
-            oRightRectangle.SetFormCollideWithType((int)ECollisionGroup.Category0);
+            oRightRectangle.SetFormType((int)EFormType.Wall);
+            oRightRectangle.SetFormCollideWithType((int)EFormType.Ball);
             m_lForms.Add(oRightRectangle);
 
             CRectangle oRightRectangleReal = new CRectangle();
@@ -94,8 +94,8 @@ namespace MadVolley
             oRightRectangleReal.m_v2Position.X = (0) + 8.65f;
             oRightRectangleReal.m_v2Position.Y = 50;
             CYellowPages.GetServiceCollision().RegisterFormStatic(oRightRectangleReal);
-            oRightRectangleReal.SetFormType((int)ECollisionGroup.Category1);
-            oRightRectangleReal.SetFormCollideWithType((int)ECollisionGroup.Category3);
+            oRightRectangleReal.SetFormType((int)EFormType.Wall);
+            oRightRectangleReal.SetFormCollideWithType((int)EFormType.Hero);
             m_lForms.Add(oRightRectangleReal);
 
             CGame.GetInstance().CreateHeros(1);
@@ -123,7 +123,7 @@ namespace MadVolley
 
                 CGame.m_SceneTree.AttachChild(MyNodeMissile);
 
-                MyMissile.LoadSound(-1, -1, (int)EContentSound.MetalSquish);
+                MyMissile.LoadSound(-1, -1, (int)EContentSound.BlocHit);
 
                 m_lMissiles.Add(MyMissile);
             }
@@ -188,7 +188,7 @@ namespace MadVolley
 
             m_MissileBonus.Start();
             m_MissileBonus.CreateFireParticleNormal();
-            m_MissileBonus.LoadSound(-1, (int)EContentSound.OpenningComic, -1);
+            m_MissileBonus.LoadSound(-1, (int)EContentSound.Bonus, -1);
 
             // The fire particles are recreated in Start, so the star's green tint is reapplied on
             // every start.
@@ -303,7 +303,7 @@ namespace MadVolley
                     // Missiles start 5 units above the visible top, so they fall into view rather
                     // than appearing on screen. The x spread is scaled to 15.5 * 0.5 = 7.75,
                     // against the inner walls at ±8.
-                    missile.Initialize(this, new Vector2(CRandom.GetRandomAround0() * 15.5f * 0.5f, m_fScreenHeight + 5.0f), -m_fMissileSpeed, (int)ECollisionGroup.Category4);
+                    missile.Initialize(this, new Vector2(CRandom.GetRandomAround0() * 15.5f * 0.5f, m_fScreenHeight + 5.0f), -m_fMissileSpeed, (int)EFormType.Hero);
                     missile.SetAlive(true);
                     break;
                 }
@@ -320,7 +320,7 @@ namespace MadVolley
             {
                 // The star uses collision group Category3, the group that only the outer walls at
                 // ±8.65 collide with. It spawns at the visible top, with no offset.
-                m_MissileBonus.Initialize(this, new Vector2(CRandom.GetRandomAround0() * 15.5f * 0.5f, m_fScreenHeight), -MISSILE_BONUS_VELOCITY_Y, (int)ECollisionGroup.Category3);
+                m_MissileBonus.Initialize(this, new Vector2(CRandom.GetRandomAround0() * 15.5f * 0.5f, m_fScreenHeight), -MISSILE_BONUS_VELOCITY_Y, (int)EFormType.Hero);
                 m_MissileBonus.SetAlive(true);
             }
         }

@@ -358,7 +358,7 @@ namespace MadVolley
             Vector2 v2BallVelocity = CGame.m_aBall[0].GetVelocity();
 
             // Ball has been already hitted
-            if ((CGame.m_GameMgr.GetTeamBallTouch() != Team.NONE))
+            if ((CGame.m_GameMgr.GetTeamBallTouch() != 0))
             {
                 return true;
             }

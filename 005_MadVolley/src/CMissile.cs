@@ -26,7 +26,7 @@ namespace MadVolley
 		protected float m_fMass = 1.0f;
 		protected float m_fScale = 1.0f;
 
-		protected string m_strMissilePath = "Sprites/Her_canon/missile";
+		protected string m_strMissilePath = "Sprites/Her_Canon/missile";
 		protected string m_strFxPath = "Sprites/FX/Particle";
 		protected bool m_bTooHighKill = true;
 
@@ -81,14 +81,14 @@ namespace MadVolley
 				// A plain shadow has the missile's size and later takes the missile's texture; the
 				// target marker is twice as wide.
 				m_RenderableShadow = CGame.m_GraphicManager.Create3DRectangle(2.0f * m_fRadius, 2.0f * m_fRadius, l_SceneShadow, (Texture2D)null);
-				m_RenderableShadow.SetPriority(EGraphicPriority.PRIORITY_SHADOW);
+				m_RenderableShadow.SetPriority(EGraphicPriority.Shadow);
 				m_RenderableShadow.SetColor(new Color(10, 10, 10, 75));
 				m_RenderableShadow.SetVisibility(false);
 			}
 			else
 			{
 				m_RenderableShadow = CGame.m_GraphicManager.Create3DRectangle(4.0f * m_fRadius, 4.0f * m_fRadius, l_SceneShadow, "Sprites/FX/Target");
-				m_RenderableShadow.SetPriority(EGraphicPriority.PRIORITY_SHADOW);
+				m_RenderableShadow.SetPriority(EGraphicPriority.Shadow);
 				m_RenderableShadow.SetVisibility(false);
 			}
 

@@ -91,7 +91,7 @@ namespace MadVolley
         {
             // Create Model
 
-            m_Renderable = CGame.m_GraphicManager.Create3DRectangle(1.7f, 1.7f, m_SceneNode, null);
+            m_Renderable = CGame.m_GraphicManager.Create3DRectangle(1.7f, 1.7f, m_SceneNode, (string)null);
 
             // STATIC
 
@@ -124,8 +124,8 @@ namespace MadVolley
             CServiceCollision pScolisionMgr = CYellowPages.GetServiceCollision();
             pScolisionMgr.RegisterFormDynamic(m_Round);
             m_Round.SetOwner(this);
-            m_Round.SetFormType(eFormCollisionType.FORM_C_TYPE_SONIC);
-            m_Round.SetFormCollideWithType(eFormCollisionType.FORM_C_TYPE_PHYSIC);
+            m_Round.SetFormType((uint)EFormType.Hero);
+            m_Round.SetFormCollideWithType((uint)EFormType.Ball);
             m_Round.m_fRadius = MONKEY_RADIUS;
         }
 
@@ -649,7 +649,7 @@ namespace MadVolley
             float fMonkeyXpos = m_v2Position.X;
             // The shot is aimed away from the team that last touched the ball. Right gives
             // positive angles; the other branch mirrors them with negative ones.
-            if (eLastTeam == Team.Right)
+            if (eLastTeam == Team.Team_Right)
             {
                 // Positions within 1 of the center are pushed to the side, which keeps the square
                 // root and the lower bound away from zero.

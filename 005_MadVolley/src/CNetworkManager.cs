@@ -42,6 +42,24 @@ namespace MadVolley
             NUMBER_OF_PACKET_TYPE
         }
 
+        public enum ESimpleFlagIndex
+        {
+            BIT_POINT_SCORING = 0,
+            BIT_BONUS_CATCHED,
+            BIT_THROWER_SIDE
+        }
+
+        /// <summary>
+        /// Bits 0 to 11 of the complex flags hold the 3 missiles of each of the 4 heroes.
+        /// </summary>
+        public enum EComplexFlagIndex
+        {
+            BIT_MSG_ACTIVE = 12,
+            BIT_END_OF_POINT,
+            BIT_LOSING_TEAM,
+            BIT_BALL_LAUNCHED
+        }
+
         protected PacketWriter m_PacketWriter = new PacketWriter();
         protected PacketReader m_PacketReader = new PacketReader();
 
@@ -343,7 +361,7 @@ namespace MadVolley
             }
             else
             {
-                CGame.m_StateMachine.SetStateCurrentIndex((int)EMenuIndex.MENU_HOME);
+                CGame.m_StateMachine.SetStateCurrentIndex((int)EMenuIndex.MENU_START);
             }
         }
 
@@ -931,9 +949,9 @@ namespace MadVolley
                 a_Gamer.ReceiveData(m_PacketReader, out Sender);
                 
                 int iMenuIndex = m_PacketReader.ReadByte();
-                if (CGame.m_StateMachine.GetStateCurrentIndex() != iMenuIndex && (EMenuIndex)iMenuIndex != EMenuIndex.MENU_LOADING)
+                if (CGame.m_StateMachine.GetStateCurrentIndex() != iMenuIndex && (EMenuIndex)iMenuIndex != EMenuIndex.MENU_MINI_GAMES_LOADING)
                 {
-                    if (iMenuIndex == (int)EMenuIndex.MENU_PAUSE && CGame.m_StateMachine.GetStateCurrentIndex() != 3 || iMenuIndex != (int)EMenuIndex.MENU_PAUSE && (!CGame.IsLocalGamer(m_i32PauseGamer) || (!(CGame.m_StateMachine.GetStateCurrent() is CMenuStatePause) && !(CGame.m_StateMachine.GetStateCurrent() is CMenuStateOptions) && !(CGame.m_StateMachine.GetStateCurrent() is CMenuStateTuto))))
+                    if (iMenuIndex == (int)EMenuIndex.MENU_PAUSE && CGame.m_StateMachine.GetStateCurrentIndex() != (int)EMenuIndex.MENU_PAUSE || iMenuIndex != (int)EMenuIndex.MENU_PAUSE && (!CGame.IsLocalGamer(m_i32PauseGamer) || (!(CGame.m_StateMachine.GetStateCurrent() is CMenuStatePause) && !(CGame.m_StateMachine.GetStateCurrent() is CMenuStateOptions) && !(CGame.m_StateMachine.GetStateCurrent() is CMenuStateTuto))))
                     {
                         CGame.m_StateMachine.SetStateCurrentIndex(iMenuIndex);
                     }
@@ -1107,12 +1125,12 @@ namespace MadVolley
                         {
                             CNormalMode currentMode = (CNormalMode)CGame.GetCurrentGameMode();
 
-                            currentMode.SetNbSets(Team.Team_Left, (int)m_PacketReader.ReadByte());
-                            currentMode.SetNbPoints(Team.Team_Left, (int)m_PacketReader.ReadByte());
+                            currentMode.SetNbSets(Team.Team_Left, (uint)m_PacketReader.ReadByte());
+                            currentMode.SetNbPoints(Team.Team_Left, (uint)m_PacketReader.ReadByte());
                             currentMode.GetScoreManager().SetNbPointsInLastSet(Team.Team_Left, currentMode.GetNbPoints(Team.Team_Left));
 
-                            currentMode.SetNbSets(Team.Team_Right, (int)m_PacketReader.ReadByte());
-                            currentMode.SetNbPoints(Team.Team_Right, (int)m_PacketReader.ReadByte());
+                            currentMode.SetNbSets(Team.Team_Right, (uint)m_PacketReader.ReadByte());
+                            currentMode.SetNbPoints(Team.Team_Right, (uint)m_PacketReader.ReadByte());
                             currentMode.GetScoreManager().SetNbPointsInLastSet(Team.Team_Right, currentMode.GetNbPoints(Team.Team_Right));
                         }
 
@@ -1203,13 +1221,13 @@ namespace MadVolley
                         CScoreManager scoreManager = ((CNormalMode)CGame.GetCurrentGameMode()).GetScoreManager();
                         if (CGame.m_GameMgr.GetGameConfig().GetSetNb() == 1)
                         {
-                            scoreManager.SetNbPointsInLastSet(Team.Team_Left, (int)m_PacketReader.ReadByte());
-                            scoreManager.SetNbPointsInLastSet(Team.Team_Right, (int)m_PacketReader.ReadByte());
+                            scoreManager.SetNbPointsInLastSet(Team.Team_Left, (uint)m_PacketReader.ReadByte());
+                            scoreManager.SetNbPointsInLastSet(Team.Team_Right, (uint)m_PacketReader.ReadByte());
                         }
                         else
                         {
-                            scoreManager.SetNbSets(Team.Team_Left, (int)m_PacketReader.ReadByte());
-                            scoreManager.SetNbSets(Team.Team_Right, (int)m_PacketReader.ReadByte());
+                            scoreManager.SetNbSets(Team.Team_Left, (uint)m_PacketReader.ReadByte());
+                            scoreManager.SetNbSets(Team.Team_Right, (uint)m_PacketReader.ReadByte());
                         }
 
                         CGameStats stats = CGame.m_GameMgr.GetGameStats();

@@ -33,8 +33,8 @@ namespace MadVolley
 			// The form is registered before its type and collision mask are set. The shown order
 			// is kept.
 			CYellowPages.GetServiceCollision().RegisterFormStatic(l_Rectangle);
-			l_Rectangle.SetFormType((uint)EFormsType.EFormsType_WorldLimit);
-			l_Rectangle.SetFormCollideWithType((uint)EFormsCollideWithType.EFormsCollideWithType_World);
+			l_Rectangle.SetFormType((uint)EFormType.Wall);
+			l_Rectangle.SetFormCollideWithType((uint)(EFormType.Hero | EFormType.Ball | EFormType.Projectile));
 			// The floor is published so other systems can test contact with the ground.
 			CGame.m_BottomCollisionForm = l_Rectangle;
 			m_lForms.Add(l_Rectangle);
@@ -48,8 +48,8 @@ namespace MadVolley
             l_Rectangle2.m_v2Position.X = l_fFieldCenterX - 8;
             l_Rectangle2.m_v2Position.Y = 50f;
 			CYellowPages.GetServiceCollision().RegisterFormStatic(l_Rectangle2);
-			l_Rectangle2.SetFormType((uint)EFormsType.EFormsType_WorldLimit);
-			l_Rectangle2.SetFormCollideWithType((uint)EFormsCollideWithType.EFormsCollideWithType_Heroes);
+			l_Rectangle2.SetFormType((uint)EFormType.Wall);
+			l_Rectangle2.SetFormCollideWithType((uint)EFormType.Hero);
 			m_lForms.Add(l_Rectangle2);
 
 			CRectangle l_Rectangle3 = new CRectangle();
@@ -58,8 +58,8 @@ namespace MadVolley
             l_Rectangle3.m_v2Position.X = l_fFieldCenterX - 8.65f;
             l_Rectangle3.m_v2Position.Y = 50f;
 			CYellowPages.GetServiceCollision().RegisterFormStatic(l_Rectangle3);
-			l_Rectangle3.SetFormType((uint)EFormsType.EFormsType_WorldLimit);
-			l_Rectangle3.SetFormCollideWithType((uint)EFormsCollideWithType.EFormsCollideWithType_Ball);
+			l_Rectangle3.SetFormType((uint)EFormType.Wall);
+			l_Rectangle3.SetFormCollideWithType((uint)EFormType.Ball);
 			m_lForms.Add(l_Rectangle3);
 
 			CRectangle l_Rectangle5 = new CRectangle();
@@ -68,8 +68,8 @@ namespace MadVolley
             l_Rectangle5.m_v2Position.X = 8f;
             l_Rectangle5.m_v2Position.Y = 50f;
 			CYellowPages.GetServiceCollision().RegisterFormStatic(l_Rectangle5);
-			l_Rectangle5.SetFormType((uint)EFormsType.EFormsType_WorldLimit);
-			l_Rectangle5.SetFormCollideWithType((uint)EFormsCollideWithType.EFormsCollideWithType_Heroes);
+			l_Rectangle5.SetFormType((uint)EFormType.Wall);
+			l_Rectangle5.SetFormCollideWithType((uint)EFormType.Hero);
 			m_lForms.Add(l_Rectangle5);
 
 			CRectangle l_Rectangle6 = new CRectangle();
@@ -78,8 +78,8 @@ namespace MadVolley
             l_Rectangle6.m_v2Position.X = 8.65f;
             l_Rectangle6.m_v2Position.Y = 50f;
 			CYellowPages.GetServiceCollision().RegisterFormStatic(l_Rectangle6);
-			l_Rectangle6.SetFormType((uint)EFormsType.EFormsType_WorldLimit);
-			l_Rectangle6.SetFormCollideWithType((uint)EFormsCollideWithType.EFormsCollideWithType_Ball);
+			l_Rectangle6.SetFormType((uint)EFormType.Wall);
+			l_Rectangle6.SetFormCollideWithType((uint)EFormType.Ball);
 			m_lForms.Add(l_Rectangle6);
 
 			// Create net
@@ -88,8 +88,8 @@ namespace MadVolley
             l_Net1.m_fRadius = l_fNetHalfWidth;
             l_Net1.m_v2Position.X = l_fFieldCenterX;
 			l_Net1.m_v2Position.Y = l_fNetScreenY - l_fNetHalfWidth;
-			l_Net1.SetFormType((uint)EFormsType.EFormsType_WorldLimit);
-			l_Net1.SetFormCollideWithType((uint)EFormsCollideWithType.EFormsCollideWithType_Heroes);
+			l_Net1.SetFormType((uint)EFormType.Wall);
+			l_Net1.SetFormCollideWithType((uint)EFormType.Hero);
 			CYellowPages.GetServiceCollision().RegisterFormStatic(l_Net1);
 			m_lForms.Add(l_Net1);
 
@@ -101,8 +101,8 @@ namespace MadVolley
             l_Net2.m_v2Position.X = l_fFieldCenterX;
             l_Net2.m_v2Position.Y = l_fNetScreenY * 0.5f - l_fNetHalfWidth;
 			CYellowPages.GetServiceCollision().RegisterFormStatic(l_Net2);
-			l_Net2.SetFormType((uint)EFormsType.EFormsType_WorldLimit);
-			l_Net2.SetFormCollideWithType((uint)EFormsCollideWithType.EFormsCollideWithType_Heroes);
+			l_Net2.SetFormType((uint)EFormType.Wall);
+			l_Net2.SetFormCollideWithType((uint)EFormType.Hero);
 			m_lForms.Add(l_Net2);
 
 			CRectangle l_Net3 = new CRectangle();
@@ -113,8 +113,8 @@ namespace MadVolley
             l_Net3.m_v2Position.X = l_fFieldCenterX;
             l_Net3.m_v2Position.Y = l_fNetScreenY;
 			CYellowPages.GetServiceCollision().RegisterFormStatic(l_Net3);
-			l_Net3.SetFormType((uint)EFormsType.EFormsType_WorldLimit);
-			l_Net3.SetFormCollideWithType((uint)EFormsCollideWithType.EFormsCollideWithType_Ball);
+			l_Net3.SetFormType((uint)EFormType.Wall);
+			l_Net3.SetFormCollideWithType((uint)EFormType.Ball);
 			m_lForms.Add(l_Net3);
 			
 			// Heroes and ball
@@ -165,8 +165,8 @@ namespace MadVolley
             m_Text2DScorePointLeft.SetColor(Color.DarkBlue);
             m_Text2DScorePointLeft.SetText("0");
             m_Text2DScorePointLeft.SetVisible(false);
-            m_Text2DScorePointLeft.SetFontIndex((int)EFonts.EFONTS_Interface);
-            m_Text2DScorePointLeft.SetAlign(CText2D.ETextAlign.CText2D_ETextAlign_Right);
+            m_Text2DScorePointLeft.SetFontIndex((int)Font.Score);
+            m_Text2DScorePointLeft.SetAlign(CText2D.ETextAlign.Right);
 			CGame.m_Text2DManager.RegisterText2D(m_Text2DScorePointLeft);
 
             m_Text2DScorePointRight = new CText2D();
@@ -175,8 +175,8 @@ namespace MadVolley
             m_Text2DScorePointRight.SetColor(Color.DarkBlue);
             m_Text2DScorePointRight.SetText("0");
             m_Text2DScorePointRight.SetVisible(false);
-            m_Text2DScorePointRight.SetFontIndex((int)EFonts.EFONTS_Interface);
-            m_Text2DScorePointRight.SetAlign(CText2D.ETextAlign.CText2D_ETextAlign_Left);
+            m_Text2DScorePointRight.SetFontIndex((int)Font.Score);
+            m_Text2DScorePointRight.SetAlign(CText2D.ETextAlign.Left);
             CGame.m_Text2DManager.RegisterText2D(m_Text2DScorePointRight);
 
             m_Text2DNewRound = new CText2D();
@@ -185,8 +185,8 @@ namespace MadVolley
             m_Text2DNewRound.SetColor(Color.DarkBlue);
             m_Text2DNewRound.SetText("ROUND");
             m_Text2DNewRound.SetVisible(false);
-            m_Text2DNewRound.SetFontIndex((int)EFonts.EFONTS_Interface);
-            m_Text2DNewRound.SetAlign(CText2D.ETextAlign.CText2D_ETextAlign_Center);
+            m_Text2DNewRound.SetFontIndex((int)Font.Score);
+            m_Text2DNewRound.SetAlign(CText2D.ETextAlign.Center);
 			CGame.m_Text2DManager.RegisterText2D(m_Text2DNewRound);
 
             m_Text2DNewRoundNb = new CText2D();
@@ -195,8 +195,8 @@ namespace MadVolley
             m_Text2DNewRoundNb.SetColor(Color.DarkBlue);
             m_Text2DNewRoundNb.SetText("0");
             m_Text2DNewRoundNb.SetVisible(false);
-            m_Text2DNewRoundNb.SetFontIndex((int)EFonts.EFONTS_Interface);
-            m_Text2DNewRoundNb.SetAlign(CText2D.ETextAlign.CText2D_ETextAlign_Center);
+            m_Text2DNewRoundNb.SetFontIndex((int)Font.Score);
+            m_Text2DNewRoundNb.SetAlign(CText2D.ETextAlign.Center);
             CGame.m_Text2DManager.RegisterText2D(m_Text2DNewRoundNb);
             
 			// Create 2D quads for score

@@ -123,7 +123,7 @@ namespace MadVolley
 
         public void LoadforPlayer(bool a_bForce)
         {
-            PlayerIndex playerIndex = CProfileManager.GetPlayerIndex();
+            PlayerIndex playerIndex = CProfileManager.GetPlayerIndex(0);
             // Reloads only when forced or when the active pad changes. The profile is reset first,
             // so the defaults apply if no device gets chosen.
             if (a_bForce || (int)playerIndex != m_CurrentPlayerIndex)
@@ -175,7 +175,7 @@ namespace MadVolley
                 {
                     // Each gamer gets their own file, named with the gamer name appended, for
                     // example PowaVolleyProfilePlayerOne.
-                    string filename = string.Format("{0}{1}", m_szFileName, CProfileManager.GetPlayerName((PlayerIndex)m_CurrentPlayerIndex));
+                    string filename = string.Format("{0}{1}", m_szFileName, CProfileManager.GetPlayerName(0));
                     // Create the file.
                     string filepath = Path.Combine(container.Path, filename);
                     if (File.Exists(filepath))
@@ -216,8 +216,7 @@ namespace MadVolley
                 // Open the storage container.
                 using (StorageContainer container = m_Device.OpenContainer(m_szGameName))
                 {
-                    // The file name uses the name of PlayerIndex 0, not m_CurrentPlayerIndex as
-                    // SaveProfile does.
+                    // The file name uses the name of profile slot 0, as SaveProfile does.
                     string filename = string.Format("{0}{1}", m_szFileName, CProfileManager.GetPlayerName(0));
                     // Check for the file.
                     string filepath = Path.Combine(container.Path, filename);

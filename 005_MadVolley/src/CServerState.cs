@@ -1,6 +1,4 @@
 using SoulEngine.Core;
-using SoulEngine.Enums;
-using SoulEngine.Graphic.D3D;
 using SoulEngine.Game;
 
 namespace MadVolley

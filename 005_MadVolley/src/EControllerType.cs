@@ -7,5 +7,6 @@ namespace MadVolley
 	{
 		CONTROLLER_TYPE_PLAYER,
 		CONTROLLER_TYPE_AI,
+		Type_Null,
 	}
 }

@@ -4,6 +4,8 @@ namespace MadVolley
 	public enum ELocTexure
 	{
 		HowToPlay,
+		Quit1,
+		Quit2,
 
 		/// <summary>
 		/// Number counts the localized textures and must stay last.

@@ -1,4 +1,3 @@
-using SoulEngine.Enum;
 
 namespace MadVolley
 {
