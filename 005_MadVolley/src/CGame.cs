@@ -107,6 +107,11 @@ namespace MadVolley
 		public static bool m_bNeedGameReset = true;
 		#endregion
 
+		private const int SDL_GL_MULTISAMPLEBUFFERS = 13;
+		private const int SDL_GL_MULTISAMPLESAMPLES = 14;
+		[System.Runtime.InteropServices.DllImport("libSDL2-2.0.so.0")]
+		private static extern int SDL_GL_SetAttribute(int a_iAttribute, int a_iValue);
+
 		#region Constructor
 		public CGame()
 		{
@@ -129,7 +134,21 @@ namespace MadVolley
 			m_GraphicsDeviceMgr.PreferredBackBufferHeight = this.Window.ClientBounds.Height;
 			m_GraphicsDeviceMgr.SynchronizeWithVerticalRetrace = true;
 			m_GraphicsDeviceMgr.PreferMultiSampling = true;
-			m_GraphicsDeviceMgr.ApplyChanges();
+			try
+			{
+				m_GraphicsDeviceMgr.ApplyChanges();
+			}
+			catch (NoSuitableGraphicsDeviceException)
+			{
+				// Multisampling is only a preference: without it on this device, start without it.
+				// SDL keeps the multisample request of the failed try, and the window its visual,
+				// unless the request is cleared and the window made again.
+				SDL_GL_SetAttribute(SDL_GL_MULTISAMPLEBUFFERS, 0);
+				SDL_GL_SetAttribute(SDL_GL_MULTISAMPLESAMPLES, 0);
+				Window.GetType().GetMethod("CreateWindow", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(Window, null);
+				m_GraphicsDeviceMgr.PreferMultiSampling = false;
+				m_GraphicsDeviceMgr.ApplyChanges();
+			}
 
 			this.IsFixedTimeStep = true;
 
