@@ -89,7 +89,7 @@ namespace MadVolley
             l_Net1.m_v2Position.X = l_fFieldCenterX;
 			l_Net1.m_v2Position.Y = l_fNetScreenY - l_fNetHalfWidth;
 			l_Net1.SetFormType((uint)EFormType.Wall);
-			l_Net1.SetFormCollideWithType((uint)EFormType.Hero);
+			l_Net1.SetFormCollideWithType((uint)EFormType.Ball);
 			CYellowPages.GetServiceCollision().RegisterFormStatic(l_Net1);
 			m_lForms.Add(l_Net1);
 
@@ -102,19 +102,19 @@ namespace MadVolley
             l_Net2.m_v2Position.Y = l_fNetScreenY * 0.5f - l_fNetHalfWidth;
 			CYellowPages.GetServiceCollision().RegisterFormStatic(l_Net2);
 			l_Net2.SetFormType((uint)EFormType.Wall);
-			l_Net2.SetFormCollideWithType((uint)EFormType.Hero);
+			l_Net2.SetFormCollideWithType((uint)EFormType.Ball);
 			m_lForms.Add(l_Net2);
 
 			CRectangle l_Net3 = new CRectangle();
-			// The ball's net blocker is twice the net height, centred at 4.35, so it spans y 0 to
-			// 8.7, well above the hero net.
+			// The heroes' net blocker is twice the net height, centred at 4.35, so it spans y 0 to
+			// 8.7, well above the ball's net (cap and post), as in CMiniGameAim.
 			l_Net3.m_fHeight = 2 * l_fNetScreenY;
 			l_Net3.m_fWidth = 0.2f;
             l_Net3.m_v2Position.X = l_fFieldCenterX;
             l_Net3.m_v2Position.Y = l_fNetScreenY;
 			CYellowPages.GetServiceCollision().RegisterFormStatic(l_Net3);
 			l_Net3.SetFormType((uint)EFormType.Wall);
-			l_Net3.SetFormCollideWithType((uint)EFormType.Ball);
+			l_Net3.SetFormCollideWithType((uint)EFormType.Hero);
 			m_lForms.Add(l_Net3);
 			
 			// Heroes and ball
