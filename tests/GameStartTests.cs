@@ -1,0 +1,35 @@
+using System;
+
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace MadVolley.Tests
+{
+    public class GameStartTests
+    {
+        [Fact]
+        public void TheGameReachesTheStartMenuWhoseKeysOpenHelpAndOptionsAndComeBack()
+        {
+            GameHarness.EnsureStarted();
+
+            // The Logo screen lasts 6.5 s and then waits for the menu content loaded on the
+            // background thread.
+            Assert.True(GameHarness.RunUntilMenu(EMenuIndex.MENU_START, TimeSpan.FromSeconds(60)),
+                        "Start menu not reached; current menu " + (EMenuIndex)GameHarness.GetMenuIndex());
+
+            // The focus starts on Local game. Down goes Local game, Xbox Live, Mini-games,
+            // Stats, Help & Options (the same four steps with or without the trial's Buy entry).
+            for (int i = 0; i < 4; ++i)
+            {
+                GameHarness.PressKey(Keys.Down);
+            }
+            GameHarness.PressKey(Keys.Enter);
+            Assert.True(GameHarness.RunUntilMenu(EMenuIndex.MENU_HELP_OPTIONS, TimeSpan.FromSeconds(5)),
+                        "Enter on the fifth Start entry led to " + (EMenuIndex)GameHarness.GetMenuIndex());
+
+            GameHarness.PressKey(Keys.Escape);
+            Assert.True(GameHarness.RunUntilMenu(EMenuIndex.MENU_START, TimeSpan.FromSeconds(5)),
+                        "Escape on Help & Options led to " + (EMenuIndex)GameHarness.GetMenuIndex());
+        }
+    }
+}
