@@ -136,6 +136,7 @@ namespace MadVolley
 					    m_aHero[iIndex].m_eHero = a_eHero;
                         m_aHero[iIndex].m_bAI = false;
                         m_aHero[iIndex].m_iGamerIndex = a_iGamerIndex;
+                        m_aHero[iIndex].m_iPlayerIndex = a_iGamerIndex;
                         m_aHero[iIndex].m_iTeamIndex = a_iTeamIndex;
 
 					    return;
@@ -159,6 +160,7 @@ namespace MadVolley
 		    m_aHero[ui32IndexPlace].m_eHero = a_eHero;
 		    m_aHero[ui32IndexPlace].m_bAI = false;
             m_aHero[ui32IndexPlace].m_iGamerIndex = a_iGamerIndex;
+            m_aHero[ui32IndexPlace].m_iPlayerIndex = a_iGamerIndex;
             m_aHero[ui32IndexPlace].m_iTeamIndex = a_iTeamIndex;
 	    }
 
