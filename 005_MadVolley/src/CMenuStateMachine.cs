@@ -514,11 +514,11 @@ namespace MadVolley
         
         
         /// <summary>
-        /// Refreshes the prompt texts after a language change. The pad-disconnected text is not
-        /// refreshed here.
+        /// Refreshes the prompt texts and the pad-disconnected text after a language change.
         /// </summary>
         public void NotifyLanguageChanged()
         {
+            m_TextPadDisconnected.SetText(CLocalization.GetLocText(ELocText.PadDisconnected));
             m_TextAccept.SetText(CLocalization.GetLocText(ELocText.Accept));
             m_TextBack.SetText(CLocalization.GetLocText(ELocText.Back));
             m_TextRestart.SetText(CLocalization.GetLocText(ELocText.Restart));

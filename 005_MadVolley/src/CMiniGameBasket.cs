@@ -281,10 +281,10 @@ namespace MadVolley
             m_Gauge.SetValue(BASKET_NB_MAX_BALL - 1);
 
             // All three balls are parked below the field at y = -10 so none can score or count as
-            // lost at start.
+            // lost at start, each at its own x: balls parked on one spot collide with each other.
             for (int ballIndex = 0; ballIndex < 3; ++ballIndex)
             {
-                CGame.m_aBall[ballIndex].SetPosition(new Vector2(0.0f, -10.0f));
+                CGame.m_aBall[ballIndex].SetPosition(new Vector2(2.0f * ballIndex, -10.0f));
                 m_v2PreviousBallPos[ballIndex] = CGame.m_aBall[ballIndex].GetPosition();
             }
         }
@@ -301,7 +301,7 @@ namespace MadVolley
         public void BallHitGround(CBall a_Ball)
         {
             a_Ball.SetLaunched(false);
-            a_Ball.SetPosition(new Vector2(0.0f, -10.0f));
+            a_Ball.SetPosition(new Vector2(2.0f * System.Array.IndexOf(CGame.m_aBall, a_Ball), -10.0f));
 
             Matrix matScene = a_Ball.GetSceneNode().GetMatrix();
             m_ParticlesBallOnGround.Impulse(matScene);
@@ -372,7 +372,7 @@ namespace MadVolley
                     m_ParticlesSuccess.Impulse(matScene);
 
                     CGame.m_aBall[ballIndex].ReInit();
-                    CGame.m_aBall[ballIndex].SetPosition(new Vector2(0.0f, -10.0f));
+                    CGame.m_aBall[ballIndex].SetPosition(new Vector2(2.0f * ballIndex, -10.0f));
                     CGame.m_aBall[ballIndex].SetLaunched(false);
 
                     // Same end condition as BallHitGround, checked here because the last airborne

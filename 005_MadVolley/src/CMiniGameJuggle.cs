@@ -303,7 +303,7 @@ namespace MadVolley
                     // Missiles start 5 units above the visible top, so they fall into view rather
                     // than appearing on screen. The x spread is scaled to 15.5 * 0.5 = 7.75,
                     // against the inner walls at ±8.
-                    missile.Initialize(this, new Vector2(CRandom.GetRandomAround0() * 15.5f * 0.5f, m_fScreenHeight + 5.0f), -m_fMissileSpeed, (int)EFormType.Hero);
+                    missile.Initialize(this, new Vector2(CRandom.GetRandomAround0() * 15.5f * 0.5f, m_fScreenHeight + 5.0f), -m_fMissileSpeed, (int)(EFormType.Hero | EFormType.Ball));
                     missile.SetAlive(true);
                     break;
                 }
