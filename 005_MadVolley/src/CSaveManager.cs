@@ -268,7 +268,7 @@ namespace MadVolley
                             s = reader.ReadLine();
                             int iLanguage = Convert.ToInt32(s);
                             CGame.m_eLanguage = (ELocLanguage)iLanguage;
-
+                            CGame.m_StateMachine.NotifyLanguageChanged();
                         }
                     }
                 }
