@@ -14,15 +14,6 @@ namespace MadVolley.Tests
     {
         private static readonly System.TimeSpan Timeout = System.TimeSpan.FromSeconds(30);
 
-        /// <summary>
-        /// Runs a test body on the game thread, from the Start menu.
-        /// </summary>
-        private static void OnGame(System.Action a_Body)
-        {
-            Assert.True(GameHarness.RunUntilMenu(EMenuIndex.MENU_START, System.TimeSpan.FromSeconds(60)), "Start menu not reached");
-            GameHarness.Invoke(a_Body);
-        }
-
         private static CState Current()
         {
             return CGame.m_StateMachine.GetStateCurrent();
@@ -84,7 +75,7 @@ namespace MadVolley.Tests
         [Fact]
         public void QuickMatchLostFiveNilEndsOnGameOverWithTheRightSideWinningAndADefeatSaved()
         {
-            OnGame(() =>
+            GameHarness.OnGame(() =>
             {
                 CSaveManager Save = CSaveManager.GetInstance();
                 uint ui32Games = Save.m_ui32GameNb, ui32Victories = Save.m_ui32VictoryNb, ui32Defeats = Save.m_ui32DefeatNb;
@@ -129,7 +120,7 @@ namespace MadVolley.Tests
         [Fact]
         public void ARallyWonByTheReceiverOnlyMovesTheServe()
         {
-            OnGame(() =>
+            GameHarness.OnGame(() =>
             {
                 try
                 {
@@ -162,7 +153,7 @@ namespace MadVolley.Tests
         [Fact]
         public void A15PointSetNeedsATwoPointLeadAndTheMatchEndsAtTheChosenSets()
         {
-            OnGame(() =>
+            GameHarness.OnGame(() =>
             {
                 Guide.IsTrialMode = false;
                 try
@@ -207,7 +198,7 @@ namespace MadVolley.Tests
         [Fact]
         public void TheFourthTouchInARowLosesTheRallyForThatSide()
         {
-            OnGame(() =>
+            GameHarness.OnGame(() =>
             {
                 try
                 {

@@ -22,15 +22,6 @@ namespace MadVolley.Tests
     {
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(30);
 
-        /// <summary>
-        /// Runs a test body on the game thread, from the Start menu.
-        /// </summary>
-        private static void OnGame(Action a_Body)
-        {
-            Assert.True(GameHarness.RunUntilMenu(EMenuIndex.MENU_START, TimeSpan.FromSeconds(60)), "Start menu not reached");
-            GameHarness.Invoke(a_Body);
-        }
-
         private static CState Current()
         {
             return CGame.m_StateMachine.GetStateCurrent();
@@ -39,22 +30,6 @@ namespace MadVolley.Tests
         private static void GoTo(EMenuIndex a_eIndex)
         {
             CGame.m_StateMachine.SetStateCurrentIndex((int)a_eIndex);
-        }
-
-        /// <summary>
-        /// A mini-game's own member, such as Accuracy's target or Wall breaker's blocks.
-        /// </summary>
-        private static T Field<T>(object a_Object, string a_strName)
-        {
-            for (Type type = a_Object.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo field = type.GetField(a_strName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (field != null)
-                {
-                    return (T)field.GetValue(a_Object);
-                }
-            }
-            throw new MissingFieldException(a_Object.GetType().Name, a_strName);
         }
 
         /// <summary>
@@ -190,14 +165,14 @@ namespace MadVolley.Tests
         [Fact]
         public void AccuracyScoresTheStreakOfHitsFromThePlayersSideEndsAfterFiveBallsAndRestartsFromScoreAndPause()
         {
-            OnGame(() =>
+            GameHarness.OnGame(() =>
             {
                 try
                 {
                     // Trial: Accuracy is the mini-game open to it.
                     CMiniGameAim Aim = StartMiniGame<CMiniGameAim>(0);
                     CBall Ball = CGame.m_aBall[0];
-                    CRound Target = Field<CRound>(Aim, "m_Round");
+                    CRound Target = GameHarness.GetField<CRound>(Aim, "m_Round");
 
                     // The throw put on the target before it has reached the player's side is no
                     // hit; it goes on over the net.
@@ -268,15 +243,15 @@ namespace MadVolley.Tests
         [Fact]
         public void JuggleScoresEachTouchAndFiveAStarHasMissilesBurstOnTheBallAndEndsAfterThreeBalls()
         {
-            OnGame(() =>
+            GameHarness.OnGame(() =>
             {
                 Guide.IsTrialMode = false;
                 try
                 {
                     CMiniGameJuggle Juggle = StartMiniGame<CMiniGameJuggle>(1);
                     CBall Ball = CGame.m_aBall[0];
-                    List<CMissile> lMissile = Field<List<CMissile>>(Juggle, "m_lMissiles");
-                    CMissile Star = Field<CMissile>(Juggle, "m_MissileBonus");
+                    List<CMissile> lMissile = GameHarness.GetField<List<CMissile>>(Juggle, "m_lMissiles");
+                    CMissile Star = GameHarness.GetField<CMissile>(Juggle, "m_MissileBonus");
                     CHero Hero = CGame.m_lHero[0];
 
                     // The hero sends the ball up, and again each time it has come back down,
@@ -346,7 +321,7 @@ namespace MadVolley.Tests
         [Fact]
         public void StaminaScoresOnlyTheDarkHerosReturnsOfTouchedBallsAndEndsAtTheFirstLostBall()
         {
-            OnGame(() =>
+            GameHarness.OnGame(() =>
             {
                 Guide.IsTrialMode = false;
                 try
@@ -383,7 +358,7 @@ namespace MadVolley.Tests
         [Fact]
         public void WallBreakerScoresBlocksTenForBothRowsAndFiveAStarEntersItsTableAndEndsAfterFiveBalls()
         {
-            OnGame(() =>
+            GameHarness.OnGame(() =>
             {
                 Guide.IsTrialMode = false;
                 object[] aTables = KeepTables();
@@ -391,8 +366,8 @@ namespace MadVolley.Tests
                 {
                     CMiniGameArkanoid Arkanoid = StartMiniGame<CMiniGameArkanoid>(3);
                     CBall Ball = CGame.m_aBall[0];
-                    CBloc[,] aBloc = Field<CBloc[,]>(Arkanoid, "m_aBlocs");
-                    CMissile Star = Field<CMissile>(Arkanoid, "m_MissileBonus");
+                    CBloc[,] aBloc = GameHarness.GetField<CBloc[,]>(Arkanoid, "m_aBlocs");
+                    CMissile Star = GameHarness.GetField<CMissile>(Arkanoid, "m_MissileBonus");
                     CHero Hero = CGame.m_lHero[0];
 
                     // The hero waits on the right, away from the stars that fall from the blocks.
@@ -481,7 +456,7 @@ namespace MadVolley.Tests
         [Fact]
         public void BasketScoresBallsDroppingThroughTheRimAndEndsWhenTheTenthIsLostAndNoneIsInTheAir()
         {
-            OnGame(() =>
+            GameHarness.OnGame(() =>
             {
                 Guide.IsTrialMode = false;
                 try
@@ -545,14 +520,14 @@ namespace MadVolley.Tests
                                 }
                             }
                         }
-                        if (iHeld >= 0 && iSentNb == 13 && !bTenthLost && Field<int>(Basket, "m_iNbBallLost") == 10)
+                        if (iHeld >= 0 && iSentNb == 13 && !bTenthLost && GameHarness.GetField<int>(Basket, "m_iNbBallLost") == 10)
                         {
                             bTenthLost = true;
                             GameHarness.RunFrames(5);
                             Assert.IsType<CMenuStateGame>(Current());
                         }
                         return false;
-                    }, TimeSpan.FromSeconds(180)), "the basket game did not end; " + iSentNb + " balls thrown, " + Field<int>(Basket, "m_iNbBallLost") + " lost");
+                    }, TimeSpan.FromSeconds(180)), "the basket game did not end; " + iSentNb + " balls thrown, " + GameHarness.GetField<int>(Basket, "m_iNbBallLost") + " lost");
 
                     Assert.Equal(13, iSentNb);
                     AssertScoreScreen(Basket, 3);
@@ -579,7 +554,7 @@ namespace MadVolley.Tests
         [Fact]
         public void AScoreEntersItsTableBelowTheScoresItDoesNotBeatAndIsReadBackFromTheSave()
         {
-            OnGame(() =>
+            GameHarness.OnGame(() =>
             {
                 CSaveManager Save = CSaveManager.GetInstance();
                 object[] aTables = KeepTables();

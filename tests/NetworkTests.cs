@@ -62,11 +62,6 @@ namespace MadVolley.Tests
             return Messages.ToString();
         }
 
-        private static T Field<T>(object a_Owner, string a_strName)
-        {
-            return (T)a_Owner.GetType().GetField(a_strName, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(a_Owner);
-        }
-
         /// <summary>
         /// Signed-in profile a_iIndex's gamertag as the lobby's player list shows it: 9 letters at
         /// most.
@@ -163,9 +158,9 @@ namespace MadVolley.Tests
                     // Nothing crosses by itself: the host sends its state only to gamers that are
                     // not local, and a session on one machine runs no client, so the second
                     // gamer's inbox stays empty and what the host wrote piles up in its writer.
-                    NetworkSession Session = Field<NetworkSession>(Network, "m_NetworkSession");
-                    PacketWriter Writer = Field<PacketWriter>(Network, "m_PacketWriter");
-                    PacketReader Reader = Field<PacketReader>(Network, "m_PacketReader");
+                    NetworkSession Session = GameHarness.GetField<NetworkSession>(Network, "m_NetworkSession");
+                    PacketWriter Writer = GameHarness.GetField<PacketWriter>(Network, "m_PacketWriter");
+                    PacketReader Reader = GameHarness.GetField<PacketReader>(Network, "m_PacketReader");
                     LocalNetworkGamer Host = Session.LocalGamers[0];
                     LocalNetworkGamer Second = Session.LocalGamers[1];
                     Assert.True(Host.IsHost);
@@ -226,7 +221,7 @@ namespace MadVolley.Tests
                 GameHarness.Invoke(() =>
                 {
                     Assert.Equal(0u, Network.GetServerNumber());
-                    Assert.Empty(Field<System.Collections.Generic.List<CUIButton>>(CGame.m_StateMachine.GetStateCurrent(), "m_lButtons"));
+                    Assert.Empty(GameHarness.GetField<System.Collections.Generic.List<CUIButton>>(CGame.m_StateMachine.GetStateCurrent(), "m_lButtons"));
                 });
                 GameHarness.PressKey(Keys.Enter);
                 GameHarness.RunFrames(10);

@@ -80,7 +80,7 @@ namespace MadVolley.Tests
             }
             finally
             {
-                LeaveAtStart();
+                GameHarness.LeaveAtStart();
                 GameHarness.Invoke(() => Saved.Restore());
             }
         }
@@ -154,7 +154,7 @@ namespace MadVolley.Tests
             }
             finally
             {
-                LeaveAtStart();
+                GameHarness.LeaveAtStart();
                 GameHarness.Invoke(() => Saved.Restore());
             }
         }
@@ -196,26 +196,6 @@ namespace MadVolley.Tests
                     Saved.Restore();
                 }
             });
-        }
-
-        /// <summary>
-        /// After a failure part-way: back to Start at once, a match unloaded.
-        /// </summary>
-        private static void LeaveAtStart()
-        {
-            GameHarness.HoldKeys();
-            GameHarness.Invoke(() =>
-            {
-                if (!GameHarness.IsMenuSettled(EMenuIndex.MENU_START))
-                {
-                    CGame.m_StateMachine.SetStateCurrentIndex((int)EMenuIndex.MENU_START);
-                    if (CGame.m_CurrentGameMode != null)
-                    {
-                        CGame.ResetGame();
-                    }
-                }
-            });
-            GameHarness.RunUntilMenu(EMenuIndex.MENU_START, MENU_TIMEOUT);
         }
 
         /// <summary>

@@ -69,7 +69,7 @@ namespace MadVolley.Tests
 
                 // The star on the hero in Hero selection.
                 EnterStory();
-                Assert.True(GameHarness.Invoke(() => GetField<CRenderable2DQuad[]>(EMenuIndex.MENU_HERO_SELECTION, "m_aMiniQuadStar")[(int)eHero].IsVisible()),
+                Assert.True(GameHarness.Invoke(() => GameHarness.GetField<CRenderable2DQuad[]>(CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_HERO_SELECTION], "m_aMiniQuadStar")[(int)eHero].IsVisible()),
                             "no star on " + eHero + " in Hero selection");
                 GameHarness.PressKey(Keys.Escape);
                 Assert.True(GameHarness.RunUntilMenu(EMenuIndex.MENU_LOCAL_GAME, MENU_TIMEOUT), "Escape on Hero selection did not lead to Local game");
@@ -77,7 +77,7 @@ namespace MadVolley.Tests
                 // Turbo in Params (Enter on Quick game, where Local game puts the focus).
                 GameHarness.PressKey(Keys.Enter);
                 Assert.True(GameHarness.RunUntilMenu(EMenuIndex.MENU_PARAMS, MENU_TIMEOUT), "Quick game did not lead to Params");
-                Assert.False(GameHarness.Invoke(() => GetField<CUIButtonDynamic>(EMenuIndex.MENU_PARAMS, "m_ButtonTurbo").GetDisabled()),
+                Assert.False(GameHarness.Invoke(() => GameHarness.GetField<CUIButtonDynamic>(CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_PARAMS], "m_ButtonTurbo").GetDisabled()),
                              "Turbo is still locked after a finished story");
                 GameHarness.PressKey(Keys.Escape);
                 Assert.True(GameHarness.RunUntilMenu(EMenuIndex.MENU_LOCAL_GAME, MENU_TIMEOUT), "Escape on Params did not lead to Local game");
@@ -86,7 +86,7 @@ namespace MadVolley.Tests
             }
             finally
             {
-                LeaveAtStart();
+                GameHarness.LeaveAtStart();
                 GameHarness.Invoke(() => Guide.IsTrialMode = true);
             }
         }
@@ -119,7 +119,7 @@ namespace MadVolley.Tests
             }
             finally
             {
-                LeaveAtStart();
+                GameHarness.LeaveAtStart();
                 GameHarness.Invoke(() => Guide.IsTrialMode = true);
             }
         }
@@ -199,31 +199,5 @@ namespace MadVolley.Tests
                         "Game over not reached; current menu " + (EMenuIndex)GameHarness.GetMenuIndex());
         }
 
-        /// <summary>
-        /// After a failure part-way: back to Start at once, the match unloaded, so the other tests
-        /// can run. Does nothing when the test ended on Start.
-        /// </summary>
-        private static void LeaveAtStart()
-        {
-            GameHarness.HoldKeys();
-            GameHarness.Invoke(() =>
-            {
-                if (!GameHarness.IsMenuSettled(EMenuIndex.MENU_START))
-                {
-                    CGame.m_StateMachine.SetStateCurrentIndex((int)EMenuIndex.MENU_START);
-                    if (CGame.m_CurrentGameMode != null)
-                    {
-                        CGame.ResetGame();
-                    }
-                }
-            });
-            GameHarness.RunUntilMenu(EMenuIndex.MENU_START, MENU_TIMEOUT);
-        }
-
-        private static T GetField<T>(EMenuIndex a_eMenu, string a_strName)
-        {
-            object State = CMenuStateMachine.m_aStates[(int)a_eMenu];
-            return (T)State.GetType().GetField(a_strName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(State);
-        }
     }
 }

@@ -104,7 +104,7 @@ namespace MadVolley.Tests
                 {
                     CTournamentManager Manager = CGame.m_GameMgr.GetTournamentManager();
                     Assert.Equal(ui32Human, Manager.GetWinnerIndex());
-                    Assert.Equal("Christophe.", GetField<CUILabel>(EMenuIndex.MENU_TOURNAMENT_ENDED, "m_LabelName").GetText());
+                    Assert.Equal("Christophe.", GameHarness.GetField<CUILabel>(CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_TOURNAMENT_ENDED], "m_LabelName").GetText());
 
                     // Saved: read back from the save file the way the game loads it at start-up.
                     CSaveManager SaveManager = CSaveManager.GetInstance();
@@ -135,7 +135,7 @@ namespace MadVolley.Tests
                 {
                     Assert.True(GameHarness.IsMenuSettled(EMenuIndex.MENU_TOURNAMENT_PARAMS), "an empty name led to " + (EMenuIndex)GameHarness.GetMenuIndex());
                     Assert.Equal(0u, CGame.m_ui32NbPlayers);
-                    Assert.Empty(GetField<List<CUILabel>>(EMenuIndex.MENU_TOURNAMENT_PARAMS, "m_lPlayerNames"));
+                    Assert.Empty(GameHarness.GetField<List<CUILabel>>(CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_TOURNAMENT_PARAMS], "m_lPlayerNames"));
                 });
 
                 // OK with no player.
@@ -161,7 +161,7 @@ namespace MadVolley.Tests
                 {
                     Assert.True(GameHarness.IsMenuSettled(EMenuIndex.MENU_TOURNAMENT_PARAMS));
                     Assert.Equal(1u, CGame.m_ui32NbPlayers);
-                    Assert.Equal(new List<string> { "Ann" }, GetField<List<CUILabel>>(EMenuIndex.MENU_TOURNAMENT_PARAMS, "m_lPlayerNames").ConvertAll(Label => Label.GetText()));
+                    Assert.Equal(new List<string> { "Ann" }, GameHarness.GetField<List<CUILabel>>(CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_TOURNAMENT_PARAMS], "m_lPlayerNames").ConvertAll(Label => Label.GetText()));
                 });
 
                 GameHarness.PressKey(Keys.Escape);
@@ -268,7 +268,7 @@ namespace MadVolley.Tests
                     Assert.Equal(2 * ui32WinnerTeam + 1, Manager.GetWinnerIndex());
                     string strName = CHero.g_aszHeroNames[(int)Manager.GetTournamentHero(2 * ui32WinnerTeam + 1).m_eHero]
                                    + " & " + CHero.g_aszHeroNames[(int)Manager.GetTournamentHero(2 * ui32WinnerTeam).m_eHero];
-                    Assert.Equal(strName, GetField<CUILabel>(EMenuIndex.MENU_TOURNAMENT_ENDED, "m_LabelName").GetText());
+                    Assert.Equal(strName, GameHarness.GetField<CUILabel>(CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_TOURNAMENT_ENDED], "m_LabelName").GetText());
                     Assert.Equal(ui32TournamentNb, CSaveManager.GetInstance().m_ui32TournamentNb);
                 });
 
@@ -346,7 +346,7 @@ namespace MadVolley.Tests
             }
             finally
             {
-                LeaveAtStart();
+                GameHarness.LeaveAtStart();
                 GameHarness.Invoke(() =>
                 {
                     Guide.KeyboardInputAnswer = null;
@@ -468,41 +468,15 @@ namespace MadVolley.Tests
         {
             GameHarness.Invoke(() =>
             {
-                Assert.Equal(a_strMessage, GetField<CUILabel>(EMenuIndex.MENU_TOURNAMENT_PARAMS, "m_LabelError").GetText());
-                Assert.True(GetField<float>(EMenuIndex.MENU_TOURNAMENT_PARAMS, "m_fErrorTimer") > 0.0f, "the message is not shown");
+                Assert.Equal(a_strMessage, GameHarness.GetField<CUILabel>(CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_TOURNAMENT_PARAMS], "m_LabelError").GetText());
+                Assert.True(GameHarness.GetField<float>(CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_TOURNAMENT_PARAMS], "m_fErrorTimer") > 0.0f, "the message is not shown");
             });
         }
 
         private static CUILabel TreeLabel(uint a_ui32Index)
         {
-            return GetField<CUILabel[]>(EMenuIndex.MENU_TOURNAMENT_TREE, "m_LabelTree")[a_ui32Index];
+            return GameHarness.GetField<CUILabel[]>(CMenuStateMachine.m_aStates[(int)EMenuIndex.MENU_TOURNAMENT_TREE], "m_LabelTree")[a_ui32Index];
         }
 
-        /// <summary>
-        /// After a failure part-way: back to Start at once, the match unloaded, so the other tests
-        /// can run. Does nothing when the test ended on Start.
-        /// </summary>
-        private static void LeaveAtStart()
-        {
-            GameHarness.HoldKeys();
-            GameHarness.Invoke(() =>
-            {
-                if (!GameHarness.IsMenuSettled(EMenuIndex.MENU_START))
-                {
-                    CGame.m_StateMachine.SetStateCurrentIndex((int)EMenuIndex.MENU_START);
-                    if (CGame.m_CurrentGameMode != null)
-                    {
-                        CGame.ResetGame();
-                    }
-                }
-            });
-            GameHarness.RunUntilMenu(EMenuIndex.MENU_START, MENU_TIMEOUT);
-        }
-
-        private static T GetField<T>(EMenuIndex a_eMenu, string a_strName)
-        {
-            object State = CMenuStateMachine.m_aStates[(int)a_eMenu];
-            return (T)State.GetType().GetField(a_strName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(State);
-        }
     }
 }
