@@ -1,4 +1,6 @@
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
 using SoulEngine.Game;
 using Xunit;
 
@@ -226,6 +228,50 @@ namespace MadVolley.Tests
                 }
                 finally
                 {
+                    LeaveMatch();
+                }
+            });
+        }
+
+        [Fact]
+        public void TheCanonsCannonballLaunchesItsServe()
+        {
+            GameHarness.OnGame(() =>
+            {
+                Guide.IsTrialMode = false;
+                try
+                {
+                    // Quick, singles, and the Canon chosen by keys as a player does (the cursor
+                    // starts on the last hero chosen: Blobby, as at the first start).
+                    CGame.m_GameMgr.GetGameConfig().SetGameModeIndex(EGameModeIndex.GAME_MODE_QUICK);
+                    CGame.m_aeHeroIndex[0] = EHero.HERO_BLOBBY;
+                    GoTo(EMenuIndex.MENU_PARAMS);
+                    ((CMenuStateParams)Current()).SetButtonValue(0, 0);
+                    GoTo(EMenuIndex.MENU_HERO_SELECTION);
+                    for (int i = 0; i < 3; ++i)
+                    {
+                        GameHarness.PressKey(Keys.Right);
+                    }
+                    GameHarness.PressKey(Keys.Enter);
+                    Assert.True(GameHarness.RunUntil(() => Current() is CMenuStateGame, Timeout), "VS never led to the match");
+
+                    Assert.IsType<CHeroCanon>(HeroOf(Team.Team_Left));
+                    Assert.Equal(Team.Team_Left, CGame.m_GameMgr.GetServingTeam());
+                    CBall Ball = CGame.m_aBall[0];
+                    Assert.False(Ball.GetLaunched());
+                    Vector2 v2ServeSpot = Ball.GetPosition();
+
+                    // The jump input, held as a player holds it (a jump reads a held key), fires a
+                    // cannonball up into the serve ball, which flies off.
+                    GameHarness.HoldKeys(Keys.Enter);
+                    Assert.True(GameHarness.RunUntil(() => Ball.GetLaunched(), Timeout), "the cannonball never launched the serve");
+                    GameHarness.RunFrames(10);
+                    Assert.NotEqual(v2ServeSpot, Ball.GetPosition());
+                }
+                finally
+                {
+                    GameHarness.HoldKeys();
+                    Guide.IsTrialMode = true;
                     LeaveMatch();
                 }
             });

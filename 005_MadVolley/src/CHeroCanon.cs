@@ -105,7 +105,7 @@ namespace MadVolley
             m_Round.SetOwner(this);
             m_Round.SetFormType((uint)EFormType.Hero);
 
-            m_Round.SetFormCollideWithType((uint)(EFormType.Ball | EFormType.Wall | EFormType.Projectile));
+            m_Round.SetFormCollideWithType((uint)(EFormType.Wall | EFormType.Projectile));
             m_Round.m_fRadius = CHero.HERO_DEFAULT_RADIUS;
         }
 
@@ -308,8 +308,9 @@ namespace MadVolley
                     if (!m_aMissile[i].IsAlive())
                     {
                         // The ball spawns 1.3 units above the hero's centre and is given the value
-                        // 11. It collides with structures, characters, terrain and the post top.
-                        m_aMissile[i].Initialize(this, m_Round.GetPosition() + new Vector2(0f, 1.3f), 11f, (uint)(EFormType.Wall | EFormType.Hero));
+                        // 11. It collides with structures, characters (heroes and the ball), terrain and
+                        // the post top.
+                        m_aMissile[i].Initialize(this, m_Round.GetPosition() + new Vector2(0f, 1.3f), 11f, (uint)(EFormType.Wall | EFormType.Hero | EFormType.Ball));
                         m_aMissile[i].SetAlive(true);
                         m_fReloadTimer = CANON_RELOAD_TIME;
                         StartAnimation(GetAnimation(EHeroAnim.Jump), 0f);
@@ -543,9 +544,9 @@ namespace MadVolley
                 {
                     UsePower(true);
                     m_v2PowerInitialPos = m_Round.GetPosition() + new Vector2(0f, 1.3f);
-                    // The shell collides only with characters and terrain, so structures and the
-                    // post top do not stop it.
-                    m_MissilePower.Initialize(this, m_v2PowerInitialPos, 0f, (uint)(EFormType.Hero | EFormType.Wall));
+                    // The shell collides only with characters (heroes and the ball) and terrain, so
+                    // structures and the post top do not stop it.
+                    m_MissilePower.Initialize(this, m_v2PowerInitialPos, 0f, (uint)(EFormType.Hero | EFormType.Ball | EFormType.Wall));
 
                     // The shell lands on the other side: x = 3.875 for the left team and x =
                     // -3.875 for the right team. The start tangent leans slightly back toward the
@@ -707,7 +708,7 @@ namespace MadVolley
                 }
                 else if (CurrClientState.m_baMissiles.GetBit(i) && !Missile.IsAlive())
                 {
-                    Missile.Initialize(this, m_Round.GetPosition() + new Vector2(0f, 1.3f), 11f, (uint)(EFormType.Wall | EFormType.Hero));
+                    Missile.Initialize(this, m_Round.GetPosition() + new Vector2(0f, 1.3f), 11f, (uint)(EFormType.Wall | EFormType.Hero | EFormType.Ball));
                     Missile.SetAlive(true);
                     StartAnimation(GetAnimation(EHeroAnim.Jump), 0f);
                     CGame.m_aClientState[m_ui32HeroIndex].m_bMissileLaunched = false;
@@ -722,7 +723,7 @@ namespace MadVolley
             // This rebuilds the same launch as ManagePowerGauge for a power started over the
             // network. Keep the positions and tangents identical.
             m_v2PowerInitialPos = m_Round.GetPosition() + new Vector2(0f, 1.3f);
-            m_MissilePower.Initialize(this, m_v2PowerInitialPos, 0f, (uint)(EFormType.Hero | EFormType.Wall));
+            m_MissilePower.Initialize(this, m_v2PowerInitialPos, 0f, (uint)(EFormType.Hero | EFormType.Ball | EFormType.Wall));
 
             if (m_eHeroTeam == Team.Team_Left)
             {
