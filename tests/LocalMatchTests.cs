@@ -30,9 +30,10 @@ namespace MadVolley.Tests
         /// Local game's Quick entry, then Params (singles; a_iPointsButton 0, 1 or 2 picks 5, 10 or
         /// 15 points and a_iSetsButton 0, 1 or 2 picks 1, 2 or 3 sets, as the host's sync does;
         /// the choices outlive the screen, so each test makes its own), Hero selection and VS,
-        /// which makes the CNormalMode and goes on to the match by itself.
+        /// which makes the CNormalMode and goes on to the match by itself. a_ChooseHero, when
+        /// given, plays Hero selection by keys up to VS instead.
         /// </summary>
-        private static CNormalMode StartQuickMatch(int a_iPointsButton, int a_iSetsButton)
+        private static CNormalMode StartQuickMatch(int a_iPointsButton, int a_iSetsButton, System.Action a_ChooseHero = null)
         {
             CGame.m_GameMgr.GetGameConfig().SetGameModeIndex(EGameModeIndex.GAME_MODE_QUICK);
             GoTo(EMenuIndex.MENU_PARAMS);
@@ -41,7 +42,14 @@ namespace MadVolley.Tests
             Params.SetButtonValue(1, a_iPointsButton);
             Params.SetButtonValue(3, a_iSetsButton);
             GoTo(EMenuIndex.MENU_HERO_SELECTION);
-            GoTo(EMenuIndex.MENU_VERSUS);
+            if (a_ChooseHero != null)
+            {
+                a_ChooseHero();
+            }
+            else
+            {
+                GoTo(EMenuIndex.MENU_VERSUS);
+            }
 
             Assert.True(GameHarness.RunUntil(() => Current() is CMenuStateGame, Timeout), "VS never led to the match");
             return Assert.IsType<CNormalMode>(CGame.m_CurrentGameMode);
@@ -241,19 +249,17 @@ namespace MadVolley.Tests
                 Guide.IsTrialMode = false;
                 try
                 {
-                    // Quick, singles, and the Canon chosen by keys as a player does (the cursor
-                    // starts on the last hero chosen: Blobby, as at the first start).
-                    CGame.m_GameMgr.GetGameConfig().SetGameModeIndex(EGameModeIndex.GAME_MODE_QUICK);
+                    // The Canon chosen by keys as a player does (the cursor starts on the last
+                    // hero chosen: Blobby, as at the first start).
                     CGame.m_aeHeroIndex[0] = EHero.HERO_BLOBBY;
-                    GoTo(EMenuIndex.MENU_PARAMS);
-                    ((CMenuStateParams)Current()).SetButtonValue(0, 0);
-                    GoTo(EMenuIndex.MENU_HERO_SELECTION);
-                    for (int i = 0; i < 3; ++i)
+                    StartQuickMatch(0, 0, () =>
                     {
-                        GameHarness.PressKey(Keys.Right);
-                    }
-                    GameHarness.PressKey(Keys.Enter);
-                    Assert.True(GameHarness.RunUntil(() => Current() is CMenuStateGame, Timeout), "VS never led to the match");
+                        for (int i = 0; i < 3; ++i)
+                        {
+                            GameHarness.PressKey(Keys.Right);
+                        }
+                        GameHarness.PressKey(Keys.Enter);
+                    });
 
                     Assert.IsType<CHeroCanon>(HeroOf(Team.Team_Left));
                     Assert.Equal(Team.Team_Left, CGame.m_GameMgr.GetServingTeam());

@@ -53,10 +53,7 @@ namespace MadVolley.Tests
                 GameHarness.Invoke(() =>
                 {
                     CSaveManager SaveManager = CSaveManager.GetInstance();
-                    bool bProfileLoaded = SaveManager.m_bProfileLoaded;
-                    SaveManager.ResetProfile();
-                    SaveManager.LoadProfile();
-                    SaveManager.m_bProfileLoaded = bProfileLoaded;
+                    SaveManager.LoadforPlayer(true);
 
                     Assert.True(SaveManager.GetStoryFinished(eHero), "the story of " + eHero + " is not saved as finished");
                     Assert.Equal(ui32StoryNb + 1, SaveManager.m_ui32StoryNb);

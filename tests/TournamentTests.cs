@@ -81,10 +81,7 @@ namespace MadVolley.Tests
                     aui32Winner[ui32Match] = bLeftWins ? ui32Left : ui32Right;
                     uint ui32Loser = bLeftWins ? ui32Right : ui32Left;
 
-                    GameHarness.PressKey(Keys.Enter);
-                    EMenuIndex eNext = (ui32Match < 6) ? EMenuIndex.MENU_TOURNAMENT_TREE : EMenuIndex.MENU_TOURNAMENT_ENDED;
-                    Assert.True(GameHarness.RunUntilMenu(eNext, MENU_TIMEOUT),
-                                "Enter after match " + ui32Match + " led to " + (EMenuIndex)GameHarness.GetMenuIndex());
+                    LeaveGameOver(ui32Match);
 
                     GameHarness.Invoke(() =>
                     {
@@ -108,10 +105,7 @@ namespace MadVolley.Tests
 
                     // Saved: read back from the save file the way the game loads it at start-up.
                     CSaveManager SaveManager = CSaveManager.GetInstance();
-                    bool bProfileLoaded = SaveManager.m_bProfileLoaded;
-                    SaveManager.ResetProfile();
-                    SaveManager.LoadProfile();
-                    SaveManager.m_bProfileLoaded = bProfileLoaded;
+                    SaveManager.LoadforPlayer(true);
                     Assert.Equal(ui32TournamentNb + 1, SaveManager.m_ui32TournamentNb);
                 });
 
@@ -245,10 +239,7 @@ namespace MadVolley.Tests
                     aui32Winner[ui32Match] = bLeftWins ? ui32Left : ui32Right;
                     uint ui32Loser = bLeftWins ? ui32Right : ui32Left;
 
-                    GameHarness.PressKey(Keys.Enter);
-                    EMenuIndex eNext = (ui32Match < 6) ? EMenuIndex.MENU_TOURNAMENT_TREE : EMenuIndex.MENU_TOURNAMENT_ENDED;
-                    Assert.True(GameHarness.RunUntilMenu(eNext, MENU_TIMEOUT),
-                                "Enter after match " + ui32Match + " led to " + (EMenuIndex)GameHarness.GetMenuIndex());
+                    LeaveGameOver(ui32Match);
 
                     GameHarness.Invoke(() =>
                     {
@@ -462,6 +453,18 @@ namespace MadVolley.Tests
             });
             Assert.True(GameHarness.RunUntilMenu(EMenuIndex.MENU_GAME_OVER, MATCH_TIMEOUT),
                         "Game over not reached; current menu " + (EMenuIndex)GameHarness.GetMenuIndex());
+        }
+
+        /// <summary>
+        /// Enter on Game over after match a_ui32Match: the tree, or Tournament ended after the
+        /// final (the seventh match).
+        /// </summary>
+        private static void LeaveGameOver(uint a_ui32Match)
+        {
+            GameHarness.PressKey(Keys.Enter);
+            EMenuIndex eNext = (a_ui32Match < 6) ? EMenuIndex.MENU_TOURNAMENT_TREE : EMenuIndex.MENU_TOURNAMENT_ENDED;
+            Assert.True(GameHarness.RunUntilMenu(eNext, MENU_TIMEOUT),
+                        "Enter after match " + a_ui32Match + " led to " + (EMenuIndex)GameHarness.GetMenuIndex());
         }
 
         private static void AssertError(string a_strMessage)

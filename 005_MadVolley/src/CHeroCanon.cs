@@ -308,8 +308,8 @@ namespace MadVolley
                     if (!m_aMissile[i].IsAlive())
                     {
                         // The ball spawns 1.3 units above the hero's centre and is given the value
-                        // 11. It collides with structures, characters (heroes and the ball), terrain and
-                        // the post top.
+                        // 11. It collides with structures, characters (heroes and the ball),
+                        // terrain and the post top.
                         m_aMissile[i].Initialize(this, m_Round.GetPosition() + new Vector2(0f, 1.3f), 11f, (uint)(EFormType.Wall | EFormType.Hero | EFormType.Ball));
                         m_aMissile[i].SetAlive(true);
                         m_fReloadTimer = CANON_RELOAD_TIME;
