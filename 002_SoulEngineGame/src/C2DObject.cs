@@ -26,11 +26,17 @@ namespace SoulEngine.Game {
         public C2DObject( Vector2 a_v2Pos, Vector2 a_v2Size, string a_strTexture ) {
             CGraphicManager GMInstance = CGraphicManager.GetInstance();
             m_pRenderable = GMInstance.Create2DQuad( a_v2Pos, a_v2Size, a_strTexture );
+            m_v2Position = a_v2Pos;
+            m_v2Size = a_v2Size;
+            m_bVisible = true;
         }
 
         public C2DObject( Vector2 a_v2Pos, Vector2 a_v2Size, Texture2D a_Texture ) {
             CGraphicManager GMInstance = CGraphicManager.GetInstance();
             m_pRenderable = GMInstance.Create2DQuad( a_v2Pos, a_v2Size, a_Texture );
+            m_v2Position = a_v2Pos;
+            m_v2Size = a_v2Size;
+            m_bVisible = true;
         }
         
         public void SetPosition( Vector2 a_v2Pos ) {
