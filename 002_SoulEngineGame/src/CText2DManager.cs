@@ -132,8 +132,11 @@ namespace SoulEngine.Game
 
         public void UnregisterText2D(CText2D a_Text2D)
         {
-            // Unlike registration, this removal does not take the list lock.
-            m_vText2D.Remove(a_Text2D);
+            // Like registration, this removal takes the list lock.
+            lock (m_vText2D)
+            {
+                m_vText2D.Remove(a_Text2D);
+            }
         }
     };
 }
