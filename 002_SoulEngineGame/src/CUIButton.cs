@@ -132,7 +132,7 @@ namespace SoulEngine.Game {
                         if( bInside ) {
                             m_eState = EButtonState.BUTTON_STATE_OVER;
                         }
-                        m_Object2D.SetTexture( m_TextureOver ); 
+                        m_Object2D.SetTexture( bInside ? m_TextureOver : m_TextureNormal ); 
                     break;
                     case EButtonState.BUTTON_STATE_OVER: 
                         if( bInside == false)  {
