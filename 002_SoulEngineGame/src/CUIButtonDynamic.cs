@@ -80,13 +80,13 @@ namespace SoulEngine.Game
         {
             base.Update(a_fdt);
 
-            // This also advances on every update while pressed, in addition to the advance in
-            // SetState, so one press can step more than once.
+            // While pressed, this keeps the caption in step with the current index; the advance
+            // itself happens once in SetState.
             switch (m_eState)
             {
                 case EButtonState.BUTTON_STATE_PRESSED:
                 {
-                    m_ui32CurrentText = (m_ui32CurrentText + 1) % (uint)m_lTexts.Count;
+                    m_ui32CurrentText = m_ui32CurrentText % (uint)m_lTexts.Count;
                     m_Text2D.SetText(m_lTexts[(int)m_ui32CurrentText]);
                     break;
                 }
