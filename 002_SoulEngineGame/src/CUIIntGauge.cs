@@ -118,6 +118,7 @@ namespace SoulEngine.Game {
                 m_aQuad[i].SetVisibility( m_bVisible && (m_iCurrentValue > i) );
                 m_aQuad[i].SetPosition( Pos );
                 m_aQuad[i].SetSize( m_v2Size );
+                m_aQuad[i].SetColor( Color.White );
                 
                 Pos += m_v2NextRelativePos;
 
@@ -131,8 +132,8 @@ namespace SoulEngine.Game {
                     // The lost point is forced visible while it flickers, though its index is at
                     // or past the current value.
                     m_aQuad[i].SetVisibility( m_bVisible );
-                    // The colour written during the flicker is not reset to opaque afterwards, so
-                    // that quad keeps its last alpha until it is shown again.
+                    // The colour written during the flicker is reset to opaque on every later
+                    // update in which this quad is not flickering.
                     m_aQuad[i].SetColor( c );
                 }
             }
