@@ -36,9 +36,8 @@ namespace SoulEngine.Services
 
         public void Initialize()
         {
-            // Clears the window length given to the constructor, so after Initialize the suite can
-            // only fire in the frame the first command is active.
-            m_BetweenCommandsDuration = 0.0f;
+            // Clears any running window; the window length given to the constructor is kept.
+            m_BetweenCommandsTime = 0.0f;
             m_bFirstIsActivated = false;
         }
 
