@@ -192,8 +192,8 @@ namespace SoulEngine.Services
 
                         if (PadState.IsButtonDown(saInputPad[(int)m_eId - (int)EInputId.INPUT_ID_PAD_A]))
                         {
-                            // Ids from TRIGGER_LEFT onward are analog; only the left-stick
-                            // directions set a value, the rest keep the previous one.
+                            // Ids from TRIGGER_LEFT onward are analog; each sets its value from
+                            // the matching trigger or stick axis.
                             if (m_eId >= EInputId.TRIGGER_LEFT)
                             {
                                 switch (m_eId)
@@ -211,10 +211,28 @@ namespace SoulEngine.Services
                                     case EInputId.STICK_LEFT_DOWN:
                                         m_fInputValue = - PadState.ThumbSticks.Left.Y;
                                         break;
+                                    case EInputId.TRIGGER_LEFT:
+                                        m_fInputValue = PadState.Triggers.Left;
+                                        break;
+                                    case EInputId.TRIGGER_RIGHT:
+                                        m_fInputValue = PadState.Triggers.Right;
+                                        break;
+                                    case EInputId.STICK_RIGHT_LEFT:
+                                        m_fInputValue = - PadState.ThumbSticks.Right.X;
+                                        break;
+                                    case EInputId.STICK_RIGHT_RIGHT:
+                                        m_fInputValue = PadState.ThumbSticks.Right.X;
+                                        break;
+                                    case EInputId.STICK_RIGHT_UP:
+                                        m_fInputValue = PadState.ThumbSticks.Right.Y;
+                                        break;
+                                    case EInputId.STICK_RIGHT_DOWN:
+                                        m_fInputValue = - PadState.ThumbSticks.Right.Y;
+                                        break;
                                 }
 
-                                // Below the 0.7 threshold the state is left as it was, so a stick
-                                // held lightly stays in its previous state.
+                                // Below the 0.7 threshold the input counts as up, so a stick
+                                // held lightly releases like a button.
                                 if ( m_fInputValue >= 0.7f || m_fInputValue <= -0.7f)
                                 {
                                     if (EInputState.PRESSED == m_eState || EInputState.HOLD == m_eState)
@@ -224,6 +242,17 @@ namespace SoulEngine.Services
                                     else
                                     {
                                         m_eState = EInputState.PRESSED;
+                                    }
+                                }
+                                else
+                                {
+                                    if (EInputState.PRESSED == m_eState || EInputState.HOLD == m_eState)
+                                    {
+                                        m_eState = EInputState.RELEASED;
+                                    }
+                                    else
+                                    {
+                                        m_eState = EInputState.NONE;
                                     }
                                 }
                             }
