@@ -90,8 +90,8 @@ namespace SoulEngine.Services
             // Frustum is built from the set view, so shake never affects culling.
             BoundingFrustum Frustum = new BoundingFrustum(m_CameraViewMatrix * m_CameraProjectionMatrix);
 
-            // Only full containment counts; spheres crossing an edge are reported as outside.
-            return (Frustum.Contains(a_BoundingSphere) == ContainmentType.Contains);
+            // Full containment and partial intersection both count; only disjoint spheres are outside.
+            return (Frustum.Contains(a_BoundingSphere) != ContainmentType.Disjoint);
         }
     }
 }
