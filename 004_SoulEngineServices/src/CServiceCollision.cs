@@ -237,10 +237,10 @@ namespace SoulEngine.Services
             Ray LineSecondRay = new Ray(v3SecondStart, v3SecondDir);
 
             // vector facing the line
-            Vector2 lineNormal = a_LineSecond.GetStart() + a_LineSecond.GetNormal();
+            Vector2 lineNormal = a_LineSecond.GetNormal();
 
             // vector between circle and line
-            Vector2 roundToLine = a_RoundFirst.GetPosition() + a_LineSecond.GetNormal();
+            Vector2 roundToLine = a_RoundFirst.GetPosition() - a_LineSecond.GetStart();
 
             // This is the distance along the ray to the sphere; a null result or a value past the
             // segment end means no hit.
