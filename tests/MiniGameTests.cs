@@ -454,6 +454,36 @@ namespace MadVolley.Tests
         }
 
         [Fact]
+        public void AWallBreakerBlockOfTwoLivesLosesOneAtOneTouchOfTheBall()
+        {
+            GameHarness.OnGame(() =>
+            {
+                Guide.IsTrialMode = false;
+                try
+                {
+                    CMiniGameArkanoid Arkanoid = StartMiniGame<CMiniGameArkanoid>(3);
+                    CBall Ball = CGame.m_aBall[0];
+                    CBloc Bloc = GameHarness.GetField<CBloc[,]>(Arkanoid, "m_aBlocs")[1, 0];
+
+                    // Two lives, as a refill may give; the ball hits it once from below.
+                    Bloc.SetLife(2);
+                    Vector3 v3Bloc = Bloc.GetSceneNode().GetPosition();
+                    PutBall(Ball, new Vector2(v3Bloc.X, v3Bloc.Y - 0.7f));
+                    Assert.True(GameHarness.RunUntil(() => GameHarness.GetField<int>(Bloc, "m_iCurrentLife") < 2, Timeout), "the ball never hit the block");
+                    GameHarness.RunFrames(10);
+                    Assert.True(Bloc.IsAlive());
+                    Assert.Equal(1, GameHarness.GetField<int>(Bloc, "m_iCurrentLife"));
+                    Assert.Equal(0, Arkanoid.GetScore());
+                }
+                finally
+                {
+                    Guide.IsTrialMode = true;
+                    LeaveToStart();
+                }
+            });
+        }
+
+        [Fact]
         public void BasketScoresBallsDroppingThroughTheRimAndEndsWhenTheTenthIsLostAndNoneIsInTheAir()
         {
             GameHarness.OnGame(() =>

@@ -200,6 +200,9 @@ namespace MadVolley
                         --m_iCurrentLife;
                         InitBaseColor();
 
+                        m_fCurrentAlpha = 0;
+                        m_Round.SetAwake(false);
+
                         // The owner is told only when life reaches zero; further hits are not
                         // expected because SetIsAlive(false) puts the collision form to sleep.
                         if (m_iCurrentLife <= 0)
