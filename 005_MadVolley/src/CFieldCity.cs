@@ -82,7 +82,7 @@ namespace MadVolley
             pSettings = m_ParticleBonusCatched.GetSettings();
             pSettings.fMaxLife = BAR_RADIUS;
             pSettings.fEmittionGape = 0.2f;
-            pSettings.cInitialColor = new Color(282, 202, 2, 255);
+            pSettings.cInitialColor = new Color(238, 202, 2, 255);
             pSettings.cInitialColor.A = 255;
             pSettings.cFinalColor = new Color(247, 120, 77, 255);
             pSettings.cFinalColor.A = 0;
