@@ -447,7 +447,7 @@ namespace MadVolley
                             {
                                 LaunchGroundContactEffect();
                                 m_v3HeadOffset.Y = -0.1f;
-                                m_fBodyScale = HERO_JUMP_DURATION;
+                                m_fBodyScale = COEF_1;
                             }
                                 
                         }
