@@ -553,7 +553,8 @@ namespace MadVolley
                 // In a networked game the mode follows the connected player count and cannot be
                 // changed here. For example, 2 players gives 2 / 2 - 1 = 0 (simple) and 4 players
                 // gives 1 (double).
-                m_iButtonModePos = (uint)network.GetPlayerNumber() / 2 - 1;
+                uint uiNbConnected = (uint)network.GetPlayerNumber();
+                m_iButtonModePos = ( uiNbConnected < 2 ) ? 0u : uiNbConnected / 2 - 1;
                 m_ButtonMode.SetDisabled( true );
             }
 
