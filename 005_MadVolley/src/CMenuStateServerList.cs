@@ -287,7 +287,7 @@ namespace MadVolley
             // names have been read.
             using (AvailableNetworkSessionCollection sessionsGet = NetworkSession.Find(NetworkSessionType.PlayerMatch, lGamers, null))
             {
-                for (i32Index = 0; i32Index < (int)ui32Servers; i32Index++)
+                for (i32Index = 0; i32Index < (int)ui32Servers && i32Index < sessionsGet.Count; i32Index++)
                 {
                     m_lButtons.Add(new CUIButtonDynamic(CGame.m_ContentManager.GetMenuTexture(EMenuTexture.ButtonNormal),
                                                         CGame.m_ContentManager.GetMenuTexture(EMenuTexture.ButtonOver),
@@ -303,8 +303,7 @@ namespace MadVolley
                     // matching UpdateTrialMode.
                     m_lButtons[i32Index].SetDisabled( i32Index > 1 && CGame.GetIsTrialMode() );
 
-                    // Assumes Find returns at least as many sessions as the count from
-                    // GetServerNumber.
+                    // The loop stops at the number of sessions Find returned.
                     string strName = sessionsGet[i32Index].HostGamertag;
                     m_lButtons[i32Index].SetText(strName);
 
@@ -384,7 +383,7 @@ namespace MadVolley
 
                     // New buttons start at the current count, so the existing buttons keep their
                     // indices.
-                    for (int i = i32ServersNb; i < ui32ServerNumber; ++i)
+                    for (int i = i32ServersNb; i < ui32ServerNumber && i < sessionsGet.Count; ++i)
                     {
                         m_lButtons.Add(new CUIButtonDynamic(CGame.m_ContentManager.GetMenuTexture(EMenuTexture.ButtonNormal),
                                                     CGame.m_ContentManager.GetMenuTexture(EMenuTexture.ButtonOver),
@@ -441,6 +440,12 @@ namespace MadVolley
                 using (AvailableNetworkSessionCollection sessionsGet = NetworkSession.Find(NetworkSessionType.PlayerMatch, lGamers, null))
                 {
                     {
+                        while (m_lButtons.Count > sessionsGet.Count)
+                        {
+                            m_Panel.RemoveObject(m_lButtons[m_lButtons.Count - 1]);
+                            m_lButtons[m_lButtons.Count - 1].Unload();
+                            m_lButtons.RemoveAt(m_lButtons.Count - 1);
+                        }
                         for (int i = 0; i < m_lButtons.Count; i++)
                         {
                             m_lButtons[i].SetText(sessionsGet[i].HostGamertag);
