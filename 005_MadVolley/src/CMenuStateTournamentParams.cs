@@ -49,6 +49,8 @@ namespace MadVolley
 
         protected float m_fErrorTimer;
 
+        private IAsyncResult m_KeyboardResult;
+
 #endregion
 
 #region Public Methods
@@ -114,6 +116,13 @@ namespace MadVolley
             if (!Guide.IsVisible)
             {
                 UpdateSelection();
+            }
+
+            if (m_KeyboardResult != null && m_KeyboardResult.IsCompleted)
+            {
+                IAsyncResult keyboardResult = m_KeyboardResult;
+                m_KeyboardResult = null;
+                GetPlayerName(keyboardResult);
             }
 
             // This must be checked after the guide closes and the callback sets the flag, and
@@ -545,11 +554,11 @@ namespace MadVolley
 
         public void AddPlayer()
         {
-            Guide.BeginShowKeyboardInput(CProfileManager.GetPlayerIndex(0),
+            m_KeyboardResult = Guide.BeginShowKeyboardInput(CProfileManager.GetPlayerIndex(0),
                                          CLocalization.GetLocText(ELocText.PlayerNameTitle),
                                          CLocalization.GetLocText(ELocText.PlayerNameMsg),
                                          CLocalization.GetLocText(ELocText.Player) + " " + CGame.m_ui32NbPlayers,
-                                         new AsyncCallback(GetPlayerName), null);
+                                         null, null);
 
         }
 
@@ -570,7 +579,8 @@ namespace MadVolley
 #region Private Methods
 
         /// <summary>
-        /// Completion callback for the on-screen keyboard opened by AddPlayer. Update has already
+        /// Completion handler for the on-screen keyboard opened by AddPlayer, called from Update
+        /// once the keyboard result is complete. Update has already
         /// counted the player, so an empty or cancelled entry must undo that increment here, or the
         /// count and m_lPlayerNames would drift apart.
         /// </summary>
