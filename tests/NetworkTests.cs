@@ -20,6 +20,31 @@ namespace MadVolley.Tests
         private static readonly TimeSpan MENU_TIMEOUT = TimeSpan.FromSeconds(10);
         private static readonly TimeSpan MATCH_TIMEOUT = TimeSpan.FromSeconds(60);
 
+        /// <summary>
+        /// A writer's stream that keeps the last packet emptied from it.
+        /// </summary>
+        private sealed class CPacketRecorder : MemoryStream
+        {
+            public byte[] m_abLastPacket = new byte[0];
+
+            public override void SetLength(long a_lLength)
+            {
+                if (Length > 0)
+                {
+                    m_abLastPacket = ToArray();
+                }
+                base.SetLength(a_lLength);
+            }
+        }
+
+        private sealed class CRecordingWriter : PacketWriter
+        {
+            public CRecordingWriter(CPacketRecorder a_Recorder)
+            {
+                OutStream = a_Recorder;
+            }
+        }
+
         private static CNetworkManager Network
         {
             get { return CNetworkManager.GetInstance(); }
@@ -157,7 +182,7 @@ namespace MadVolley.Tests
 
                     // Nothing crosses by itself: the host sends its state only to gamers that are
                     // not local, and a session on one machine runs no client, so the second
-                    // gamer's inbox stays empty and what the host wrote piles up in its writer.
+                    // gamer's inbox stays empty, and the host's writer is emptied each update.
                     NetworkSession Session = GameHarness.GetField<NetworkSession>(Network, "m_NetworkSession");
                     PacketWriter Writer = GameHarness.GetField<PacketWriter>(Network, "m_PacketWriter");
                     PacketReader Reader = GameHarness.GetField<PacketReader>(Network, "m_PacketReader");
@@ -165,17 +190,22 @@ namespace MadVolley.Tests
                     LocalNetworkGamer Second = Session.LocalGamers[1];
                     Assert.True(Host.IsHost);
                     Assert.False(Second.IsDataAvailable);
+                    Assert.Equal(0, Writer.BaseStream.Length);
 
-                    // One network update's host state, as a remote machine would get it: sent to
-                    // the second gamer, which is no host, so the next update reads it as a client.
-                    Writer.Flush();
-                    Writer.BaseStream.SetLength(0);
+                    // One network update's host state, as a remote machine would get it (kept by a
+                    // recording writer): sent to the second gamer, which is no host, so the next
+                    // update reads it as a client.
+                    CPacketRecorder Recorder = new CPacketRecorder();
+                    FieldInfo WriterField = typeof(CNetworkManager).GetField("m_PacketWriter", BindingFlags.NonPublic | BindingFlags.Instance);
+                    WriterField.SetValue(Network, new CRecordingWriter(Recorder));
                     Network.Update(CGame.m_TimeManager);
-                    byte[] abState = ((MemoryStream)Writer.BaseStream).ToArray();
+                    WriterField.SetValue(Network, Writer);
+                    Assert.Equal(0, Recorder.Length);
+                    byte[] abState = Recorder.m_abLastPacket;
                     Assert.Equal((byte)EMenuIndex.MENU_GAME, abState[0]);
                     Assert.Equal((byte)CNetworkManager.EServerPacketType.PACKET_TYPE_GAME, abState[9]);
 
-                    Host.SendData(Writer, SendDataOptions.InOrder, Second);
+                    Host.SendData(abState, SendDataOptions.InOrder, Second);
                     Assert.True(Second.IsDataAvailable);
                     Network.Update(CGame.m_TimeManager);
                     Assert.False(Second.IsDataAvailable);

@@ -262,6 +262,10 @@ namespace MadVolley
                     }
                     else
                     {
+                        if (m_NetworkSession != null)
+                        {
+                            m_NetworkSession.Dispose();
+                        }
                         m_NetworkSession = null;
                     }
                 }
@@ -292,6 +296,8 @@ namespace MadVolley
             {
                 HookSessionEvents();
             }
+
+            InitDeltaTimeClientServer();
         }
 
         void HookSessionEvents()
@@ -312,13 +318,16 @@ namespace MadVolley
 
         void SessionEndedEventHandler(object a_Sender, NetworkSessionEndedEventArgs a_EvtArgs)
         {
-            Guide.BeginShowMessageBox(CLocalization.GetLocText(ELocText.MessageSessionEndedTitle),
-                                      CLocalization.GetLocText(ELocText.MessageSessionEndedMsg),
-                                      new string[] { "OK" },
-                                      0,
-                                      MessageBoxIcon.Alert,
-                                      null,
-                                      null);
+            if (!Guide.IsVisible)
+            {
+                Guide.BeginShowMessageBox(CLocalization.GetLocText(ELocText.MessageSessionEndedTitle),
+                                          CLocalization.GetLocText(ELocText.MessageSessionEndedMsg),
+                                          new string[] { "OK" },
+                                          0,
+                                          MessageBoxIcon.Alert,
+                                          null,
+                                          null);
+            }
 
             m_NetworkSession.Dispose();
             m_NetworkSession = null;
@@ -368,7 +377,7 @@ namespace MadVolley
         void UpdateLocalGamer(LocalNetworkGamer a_Gamer)
         {       
             CClientState hero = a_Gamer.Tag as CClientState;
-            if (m_NetworkSession.IsHost)
+            if (m_NetworkSession.IsHost || hero == null)
             {
                 return;
             }
@@ -716,11 +725,13 @@ namespace MadVolley
             }
             
             LocalNetworkGamer Gamer = (LocalNetworkGamer)m_NetworkSession.Host;
+            byte[] aPacketData = ((MemoryStream)m_PacketWriter.BaseStream).ToArray();
+            m_PacketWriter.BaseStream.SetLength(0);
             foreach (NetworkGamer CurGamer in m_NetworkSession.AllGamers)
             {
                 if (!CurGamer.IsLocal && !CurGamer.IsGuest)
                 {
-                    Gamer.SendData(m_PacketWriter, SendDataOptions.InOrder, CurGamer);
+                    Gamer.SendData(aPacketData, SendDataOptions.InOrder, CurGamer);
                 }
             }
         }

@@ -120,7 +120,16 @@ namespace Microsoft.Xna.Framework.Net
                 throw new ArgumentNullException("a_Data");
             }
 
-            byte[] abData = a_Data.TakeBytes();
+            SendData(a_Data.TakeBytes(), a_eOptions, a_Recipient);
+        }
+
+        /// <summary>
+        /// Puts a copy of the given bytes into the queue of the recipient, or of every other gamer
+        /// of the session when the recipient is null.
+        /// </summary>
+        public void SendData(byte[] a_abData, SendDataOptions a_eOptions, NetworkGamer a_Recipient)
+        {
+            byte[] abData = (byte[])a_abData.Clone();
 
             if (a_Recipient == null)
             {

@@ -8,17 +8,9 @@ namespace Microsoft.Xna.Framework.Net
 {
     public class PacketWriter : BinaryWriter
     {
-        private readonly MemoryStream m_Stream;
-
         public PacketWriter()
-            : this(new MemoryStream())
+            : base(new MemoryStream())
         {
-        }
-
-        private PacketWriter(MemoryStream a_Stream)
-            : base(a_Stream)
-        {
-            m_Stream = a_Stream;
         }
 
         /// <summary>
@@ -26,9 +18,9 @@ namespace Microsoft.Xna.Framework.Net
         /// </summary>
         internal byte[] TakeBytes()
         {
-            Flush();
-            byte[] abData = m_Stream.ToArray();
-            m_Stream.SetLength(0);
+            MemoryStream Stream = (MemoryStream)BaseStream;
+            byte[] abData = Stream.ToArray();
+            Stream.SetLength(0);
             return abData;
         }
     }
