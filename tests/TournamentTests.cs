@@ -269,6 +269,54 @@ namespace MadVolley.Tests
         }
 
         /// <summary>
+        /// In doubles, two teams of two players each, registered in turn as Tournament params' OK
+        /// does: every draw seats all four, each beside his teammate.
+        /// </summary>
+        [Fact]
+        public void InDoublesEveryDrawSeatsBothTeamsOfTwoWithEachPlayerBesideHisTeammate()
+        {
+            GameHarness.OnGame(() =>
+            {
+                CTournamentManager Manager = CGame.m_GameMgr.GetTournamentManager();
+                bool bModeSimple = Manager.IsModeSimple();
+                try
+                {
+                    Manager.SetModeSimple(false);
+                    int[] aiTeam = { 0, 1, 0, 1 };
+                    for (int iDraw = 0; iDraw < 200; ++iDraw)
+                    {
+                        Manager.InitializeTournament();
+                        for (int i = 0; i < aiTeam.Length; ++i)
+                        {
+                            Manager.RegisterPlayer(EHero.HERO_BLOBBY, i, aiTeam[i]);
+                        }
+
+                        List<int> lSeated = new List<int>();
+                        for (uint i = 0; i < 16; i += 2)
+                        {
+                            CTournamentHero First = Manager.GetTournamentHero(i);
+                            CTournamentHero Second = Manager.GetTournamentHero(i + 1);
+                            if (!First.m_bAI || !Second.m_bAI)
+                            {
+                                Assert.False(First.m_bAI || Second.m_bAI, "a player was seated beside an AI");
+                                Assert.Equal(First.m_iTeamIndex, Second.m_iTeamIndex);
+                                lSeated.Add(First.m_iGamerIndex);
+                                lSeated.Add(Second.m_iGamerIndex);
+                            }
+                        }
+                        lSeated.Sort();
+                        Assert.Equal(new int[] { 0, 1, 2, 3 }, lSeated);
+                    }
+                }
+                finally
+                {
+                    Manager.SetModeSimple(bModeSimple);
+                    Manager.InitializeTournament();
+                }
+            });
+        }
+
+        /// <summary>
         /// Two players who meet in a match play it each with his own pad: the one entered first
         /// with pad One, the other with pad Two.
         /// </summary>

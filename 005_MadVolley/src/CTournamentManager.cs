@@ -152,7 +152,7 @@ namespace MadVolley
 		    }
 
 		    uint ui32IndexPlace = (uint)CRandom.GetRandomInt(iHeroNb);
-            while (!m_aHero[ui32IndexPlace].m_bAI)
+            while (!m_aHero[ui32IndexPlace].m_bAI || (!m_bModeSimple && !m_aHero[ui32IndexPlace ^ 1].m_bAI && (a_iTeamIndex != -1 || m_aHero[ui32IndexPlace ^ 1].m_iTeamIndex != -1)))
 		    {
 			    ui32IndexPlace = (uint)CRandom.GetRandomInt(iHeroNb);
 		    }
