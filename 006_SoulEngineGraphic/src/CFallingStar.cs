@@ -13,7 +13,7 @@ namespace SoulEngine.Graphic
     {
         protected const int STAR_TRAIL_LENGTH   = 100;
         /// <summary>
-        /// Trail point life in seconds before being scaled by the launch duration in UpdateTrail.
+        /// Trail point life in seconds before being scaled by the launch duration in AddTrailPoint.
         /// </summary>
         protected const float STAR_TRAIL_DUR    = 1.2f;
         protected const float STAR_DISAPPEAR_DUR= 0.5f;
@@ -209,9 +209,8 @@ namespace SoulEngine.Graphic
             {
                 if (m_afTrailTimer[i] > 0)
                 {
-                    // Each point counts down from STAR_TRAIL_DUR while its fraction divides by
-                    // STAR_TRAIL_DUR*m_fDuration, so a point never starts at full scale unless the
-                    // duration is 1.
+                    // Each point counts down from STAR_TRAIL_DUR*m_fDuration and its fraction
+                    // divides by the same life, so a point starts at full scale.
                     m_afTrailTimer[i]   -= a_fdt;
                     if (m_afTrailTimer[i] <= 0)
                     {
@@ -336,7 +335,7 @@ namespace SoulEngine.Graphic
         }
         protected void AddTrailPoint(Vector3 a_v3TrailPos)
         {
-            m_afTrailTimer[m_iTrailIndex] = STAR_TRAIL_DUR;
+            m_afTrailTimer[m_iTrailIndex] = STAR_TRAIL_DUR * m_fDuration;
             if (!m_b2D)
             {
                 m_aTrail[m_iTrailIndex].GetSceneNode().SetPosition(a_v3TrailPos);
