@@ -159,9 +159,9 @@ namespace SoulEngine.Graphic
                 if (particle.IsLaunched() && m_iNbFrame > 1 && !m_bRandomFrame)
                 {
                     float fRatio = particle.GetCurrentTime() / particle.GetTotalTime();
-                    // Ratio 0..1 spread over n+1 steps; e.g. 4 frames and ratio 0.5 give frame 2
+                    // Ratio 0..1 spread over n steps; e.g. 4 frames and ratio 0.5 give frame 2
                     // in a 2x2 grid, column 0, line 1, UV u 0..0.5, v 0.5..1.
-                    int iFrame = (int)(fRatio * (m_iNbFrame + 1));
+                    int iFrame = Math.Min((int)(fRatio * m_iNbFrame), m_iNbFrame - 1);
                     int iNbLineAndColumn = (int)Math.Ceiling(Math.Sqrt(m_iNbFrame));
                     int iColumn = iFrame % iNbLineAndColumn;
                     int iLine = iFrame / iNbLineAndColumn;
