@@ -130,7 +130,7 @@ namespace SoulEngine.Graphic
 			}
 			else
 			{
-				m_bClockWiseTriangle = true;
+				m_bClockWiseTriangle = false;
 			}
         }
 
