@@ -309,7 +309,8 @@ namespace SoulEngine.Graphic
                 Rectangle lRectB = new Rectangle(lUBMin, lVBMin, lWidth, lHeight);
                 m_BlendTexture.GetData<Color>(0, lRectB, lPixelsCB, 0, lSize);
                 Rectangle lRect = new Rectangle(lUMin, lVMin, lWidth, lHeight);
-                m_Texture.GetData<Color>(0, lRect, lPixelsC, 0, lSize );
+                Texture2D lStartTexture = (m_StartBlendTexture != null) ? m_StartBlendTexture : m_Texture;
+                lStartTexture.GetData<Color>(0, lRect, lPixelsC, 0, lSize );
 
                 for (int i = 0; i < lSize; ++i)
                 {
