@@ -118,22 +118,22 @@ namespace SoulEngine.Graphic
             }
             else if (m_Parent.GetParent() == null)
             {
-                m_MatrixWorld = ((CSceneTree) m_Parent).GetMatrix() * m_Matrix;
+                m_MatrixWorld = m_Matrix * ((CSceneTree) m_Parent).GetMatrix();
             }
             else
             {
                 // Walks up to the root on every call, so the cost grows with depth and each
                 // ancestor's cached world matrix is rewritten too.
-                m_MatrixWorld = ((CSceneNode) m_Parent).ComputeMatrixWorld() * m_Matrix;
+                m_MatrixWorld = m_Matrix * ((CSceneNode) m_Parent).ComputeMatrixWorld();
             }
             return m_MatrixWorld;
         }
 
         public void UpdateMatrixWorld(Matrix a_Matrix)
         {
-            // The parent's world matrix is applied first, and then children are updated top-down,
-            // so each one sees its parent's new value.
-            m_MatrixWorld = a_Matrix * m_Matrix;
+            // The local matrix is applied before the parent's world matrix, and then children are
+            // updated top-down, so each one sees its parent's new value.
+            m_MatrixWorld = m_Matrix * a_Matrix;
 
             foreach (CSceneNode child in m_vChildren)
             {
