@@ -221,9 +221,9 @@ namespace SoulEngine.Graphic
                 }
                 else
                 {
-                    // Once the timer passes the duration, this value goes negative. Update does
+                    // Once the timer passes the duration, this value stays at zero. Update does
                     // not stop the effect by itself.
-                    lAlpha = (m_fDuration - m_fTimer) / TORNADO_DISAPPEAR_DUR * 255.0f;
+                    lAlpha = Math.Max(0.0f, (m_fDuration - m_fTimer) / TORNADO_DISAPPEAR_DUR * 255.0f);
                 }
                 // Gettting tornado  X pos.
                 float lfX = this.m_SceneNode.GetPosition().X ;
