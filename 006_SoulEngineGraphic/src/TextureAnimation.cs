@@ -352,7 +352,7 @@ namespace SoulEngine.Graphic
         {
             m_fCurrentTime += a_fdt;
 
-            if (a_fdt > 0)
+            if (a_fdt >= 0)
             {
                 // The loop can skip several frames when the step is large. Wrapping subtracts the
                 // total duration, so leftover time carries into the next cycle. The last end time
