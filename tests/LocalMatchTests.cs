@@ -7,7 +7,7 @@ using Xunit;
 namespace MadVolley.Tests
 {
     /// <summary>
-    /// Issue 7: a local match, from the Params screen through VS and the match to Game over, and
+    /// A local match, from the Params screen through VS and the match to Game over, and
     /// the rules it is scored by. The menus are chained as the program chains them; a rally is
     /// ended through CBVGameManager.SetTeamLosePoint, the call the ball makes when it lands, and
     /// the end-of-point delay runs out frame by frame.

@@ -12,7 +12,7 @@ using Xunit;
 namespace MadVolley.Tests
 {
     /// <summary>
-    /// Issue 10: the five mini-games, each started with the keys from the Start menu through
+    /// The five mini-games, each started with the keys from the Start menu through
     /// Mini-games, its loading screen and VS to the match screen, played to the Mini-game score
     /// screen, and the high-score tables. In the match the test puts the ball where a player would
     /// send it (onto the target, a block, the hero's head, the basket, the sand); the game's own

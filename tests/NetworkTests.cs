@@ -12,7 +12,7 @@ using Xunit;
 namespace MadVolley.Tests
 {
     /// <summary>
-    /// Issue 12: Xbox LIVE play (full version only) on the session stand-in, played with the keys:
+    /// Xbox LIVE play (full version only) on the session stand-in, played with the keys:
     /// Start, Xbox Live, Create session and the lobby, or Join session and the server list.
     /// </summary>
     public class NetworkTests

@@ -9,7 +9,7 @@ using Xunit;
 namespace MadVolley.Tests
 {
     /// <summary>
-    /// Issue 11: the profile (options, career counters, language) is saved to its file in the
+    /// The profile (options, career counters, language) is saved to its file in the
     /// Storage stand-in's container and read back through CSaveManager.LoadforPlayer, the load the
     /// game runs when Start is left or the player signs in again. Each test puts back the profile
     /// file, the counters, the options and the language it found.

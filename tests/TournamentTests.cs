@@ -11,7 +11,7 @@ using Xunit;
 namespace MadVolley.Tests
 {
     /// <summary>
-    /// Issue 9: the tournament (full version only), played with the keys through its screens:
+    /// The tournament (full version only), played with the keys through its screens:
     /// Local game, Tournament params (a name through the Guide's keyboard), Hero selection,
     /// Tournament team in doubles, Tournament tree, VS, the match, Game over, and at the end
     /// Tournament ended and Start. A match is decided by the game's own scoring
