@@ -544,13 +544,13 @@ namespace MadVolley
                 //Orientations de la balle selon la barre
                 if (v2BarBallDistance.X < 0.0f)
                 {
-                    v2BarBallDistance.X = (float)-0.707107f;
+                    v2BarBallDistance.X = -0.707107f;
                 }
                 else
                 {
-                    v2BarBallDistance.X = (float)0.707107f;
+                    v2BarBallDistance.X = 0.707107f;
                 }
-                v2BarBallDistance.Y = (float)0.707107f;
+                v2BarBallDistance.Y = 0.707107f;
 
                 m_v2SmahBallFinPos = m_Round2.m_v2Position;
                 m_v2SmahBallFinPos += v2BarBallDistance * (0.15f + m_SmashedBall.GetRadius());
