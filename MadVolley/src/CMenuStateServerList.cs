@@ -344,6 +344,16 @@ namespace MadVolley
         }
         
         /// <summary>
+        /// Removes from the end, so the remaining indices still match the session order.
+        /// </summary>
+        protected void RemoveLastButton()
+        {
+            m_Panel.RemoveObject(m_lButtons[m_lButtons.Count - 1]);
+            m_lButtons[m_lButtons.Count - 1].Unload();
+            m_lButtons.RemoveAt(m_lButtons.Count - 1);
+        }
+
+        /// <summary>
         /// Adds buttons up to the clamped new count, or drops extra buttons from the end. Then it
         /// relabels every button from a fresh search and keeps the selection in range.
         /// </summary>
@@ -408,11 +418,7 @@ namespace MadVolley
             {
                 for (int i = (int)a_ui32ServerNb; i < i32ServersNb; ++i)
                 {
-                    // Removes from the end, so the remaining indices still match the session
-                    // order.
-                    m_Panel.RemoveObject(m_lButtons[m_lButtons.Count - 1]);
-                    m_lButtons[m_lButtons.Count - 1].Unload();
-                    m_lButtons.RemoveAt(m_lButtons.Count - 1);
+                    RemoveLastButton();
                 }
 
             }
@@ -442,9 +448,7 @@ namespace MadVolley
                     {
                         while (m_lButtons.Count > sessionsGet.Count)
                         {
-                            m_Panel.RemoveObject(m_lButtons[m_lButtons.Count - 1]);
-                            m_lButtons[m_lButtons.Count - 1].Unload();
-                            m_lButtons.RemoveAt(m_lButtons.Count - 1);
+                            RemoveLastButton();
                         }
                         for (int i = 0; i < m_lButtons.Count; i++)
                         {
