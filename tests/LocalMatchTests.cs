@@ -282,5 +282,23 @@ namespace MadVolley.Tests
                 }
             });
         }
+
+        [Fact]
+        public void AnAIUnregisteredBeforeItsSpyStartsLeavesTheAIManager()
+        {
+            GameHarness.EnsureStarted();
+            GameHarness.Invoke(() =>
+            {
+                // A Spy made for the right side, as CreateHeros makes an AI hero: its real team is
+                // only taken when it starts, so until then it differs from its team.
+                CAIPlayer AI = new CAIPlayer();
+                AI.SetHero(CGame.GetInstance().CreateHero(EHero.HERO_SPY, 1, Team.Team_Right, true));
+                CAIManager Manager = new CAIManager();
+                Manager.RegisterAI(AI);
+                Manager.UnregisterAI(AI);
+                Assert.Empty(Manager.m_lAILeft);
+                Assert.Empty(Manager.m_lAIRight);
+            });
+        }
     }
 }

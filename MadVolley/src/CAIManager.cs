@@ -162,8 +162,6 @@ namespace MadVolley
 		
 		public void RegisterAI(CAIPlayer a_IA)
 		{
-			// Filed by GetTeam while UnregisterAI uses GetRealTeam; removal only finds the player
-			// if both give the same team.
 			if (a_IA.GetHero().GetTeam() == Team.Team_Left)
 			{
 				m_lAILeft.Add(a_IA);
@@ -176,7 +174,9 @@ namespace MadVolley
 		
 		public void UnregisterAI(CAIPlayer a_IA)
 		{
-			if (a_IA.GetHero().GetRealTeam() == Team.Team_Left)
+			// Taken from the list that holds the player: its hero's team may have changed since
+			// RegisterAI.
+			if (m_lAILeft.Contains(a_IA))
 			{
 				// Remove does nothing when the player is absent.
 				m_lAILeft.Remove(a_IA);
