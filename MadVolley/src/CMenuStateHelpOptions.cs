@@ -118,7 +118,7 @@ namespace MadVolley
 
             CMenuStateMachine.DisplayAcceptAndBack();
 
-			// All game sound is paused while this menu is open.
+			// All game sound is paused while this menu is open; Exit resumes it.
 			CYellowPages.GetServiceAudio().PauseAllSound();
         }
 
@@ -235,6 +235,8 @@ namespace MadVolley
             m_Panel.Unload();
 
             CMenuStateMachine.HideAcceptAndBack();
+
+            CYellowPages.GetServiceAudio().ResumeAllSound();
         }
 
 
